@@ -1,0 +1,8 @@
+namespace RaltaRo
+{
+    internal enum UndoRedoType
+    {
+        Stroke,
+        Element
+    }
+}

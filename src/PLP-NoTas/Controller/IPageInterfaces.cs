@@ -1,0 +1,7 @@
+namespace RaltaRo.Controller
+{
+    public interface ISaveablePage
+    {
+        void SaveNow();
+    }
+}

@@ -1,0 +1,7 @@
+namespace RaltaRo.Controller
+{
+    public interface IShortcutPage
+    {
+        void Keys();
+    }
+}

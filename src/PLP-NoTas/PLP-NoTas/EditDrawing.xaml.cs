@@ -1,0 +1,454 @@
+using NAudio.Wave;
+using System;
+using System.Linq;
+using System.Timers;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Ink;
+using System.Windows.Input;
+using System.Windows.Media;
+using System.Windows.Shapes;
+using Clipboard = System.Windows.Clipboard;
+using Color = System.Drawing.Color;
+using Image = System.Windows.Controls.Image;
+using Point = System.Windows.Point;
+using TextBox = System.Windows.Controls.TextBox;
+
+namespace RaltaRo
+{
+    /// <summary>
+    /// Interaction logic for EditDrawing.xaml
+    /// </summary>
+    public partial class EditDrawing : Page
+    {
+        private void Keys()
+        {
+            if(Keyboard.IsKeyDown(Key.LeftCtrl) && !Keyboard.IsKeyDown(Key.LeftShift) && !Keyboard.IsKeyDown(Key.LWin) && !Keyboard.IsKeyDown(Key.LeftAlt) && Keyboard.IsKeyDown(Key.S))
+            {
+                SaveButton();
+            }
+            if (Keyboard.IsKeyDown(Key.LeftCtrl) && !Keyboard.IsKeyDown(Key.LeftShift) && !Keyboard.IsKeyDown(Key.LWin) && !Keyboard.IsKeyDown(Key.LeftAlt) && Keyboard.IsKeyDown(Key.W))
+            {
+                Clear();
+            }
+            if (Keyboard.IsKeyDown(Key.LeftCtrl) && Keyboard.IsKeyDown(Key.LeftShift) && !Keyboard.IsKeyDown(Key.LWin) && !Keyboard.IsKeyDown(Key.LeftAlt) && Keyboard.IsKeyDown(Key.C))
+            {
+                OpenConfig();
+            }
+            if (Keyboard.IsKeyDown(Key.LeftCtrl) && Keyboard.IsKeyDown(Key.LeftShift) && !Keyboard.IsKeyDown(Key.LWin) && !Keyboard.IsKeyDown(Key.LeftAlt) && Keyboard.IsKeyDown(Key.R))
+            {
+                if (pen_btn.IsChecked == true)
+                {
+                    color_popup.IsOpen = true;
+                }
+            }
+            if (Keyboard.IsKeyDown(Key.LeftCtrl) && Keyboard.IsKeyDown(Key.LeftShift) && !Keyboard.IsKeyDown(Key.LWin) && !Keyboard.IsKeyDown(Key.LeftAlt) && Keyboard.IsKeyDown(Key.G))
+            {
+                popup1.IsOpen = true;
+            }
+            if (Keyboard.IsKeyDown(Key.LeftCtrl) && Keyboard.IsKeyDown(Key.LeftShift) && !Keyboard.IsKeyDown(Key.LWin) && !Keyboard.IsKeyDown(Key.LeftAlt) && Keyboard.IsKeyDown(Key.E))
+            {
+                Export();
+            }
+            if (Keyboard.IsKeyDown(Key.LeftCtrl) && Keyboard.IsKeyDown(Key.LeftShift) && !Keyboard.IsKeyDown(Key.LWin) && !Keyboard.IsKeyDown(Key.LeftAlt) && Keyboard.IsKeyDown(Key.A))
+            {
+                AddLink();
+            }
+            if (Keyboard.IsKeyDown(Key.LeftCtrl) && Keyboard.IsKeyDown(Key.LeftShift) && !Keyboard.IsKeyDown(Key.LWin) && !Keyboard.IsKeyDown(Key.LeftAlt) && Keyboard.IsKeyDown(Key.R) && allowRecord)
+            {
+                if (Recorder_Btn.IsChecked == false)
+                {
+                    Recorder_Btn.IsChecked = true;
+                    StartRecording();
+                }
+                else
+                {
+                    Recorder_Btn.IsChecked = false;
+                    StopRecording();
+                }
+                allowRecord = false;
+            }
+            if (Keyboard.IsKeyUp(Key.LeftCtrl) && Keyboard.IsKeyUp(Key.LeftShift) && !Keyboard.IsKeyDown(Key.LWin) && !Keyboard.IsKeyDown(Key.LeftAlt) && Keyboard.IsKeyUp(Key.R) && !allowRecord)
+            {
+                allowRecord = true;
+            }
+            if(Utilities.isTabMenuOpen == false && Keyboard.IsKeyDown(Key.LeftCtrl) && !Keyboard.IsKeyDown(Key.LeftShift) && !Keyboard.IsKeyDown(Key.LWin) && !Keyboard.IsKeyDown(Key.LeftAlt))
+            {
+                if (Keyboard.IsKeyDown(Key.D1) || Keyboard.IsKeyDown(Key.NumPad1))
+                {
+                    Select();
+                }
+            }
+            if (Utilities.isTabMenuOpen == false && Keyboard.IsKeyDown(Key.LeftCtrl) && !Keyboard.IsKeyDown(Key.LeftShift) && !Keyboard.IsKeyDown(Key.LWin) && !Keyboard.IsKeyDown(Key.LeftAlt))
+            {
+                if (Keyboard.IsKeyDown(Key.D2) || Keyboard.IsKeyDown(Key.NumPad2))
+                {
+                    Pen();
+                }
+            }
+            if (Utilities.isTabMenuOpen == false && Keyboard.IsKeyDown(Key.LeftCtrl) && !Keyboard.IsKeyDown(Key.LeftShift) && !Keyboard.IsKeyDown(Key.LWin) && !Keyboard.IsKeyDown(Key.LeftAlt))
+            {
+                if (Keyboard.IsKeyDown(Key.D3) || Keyboard.IsKeyDown(Key.NumPad3))
+                {
+                    Erase();
+                }
+            }
+            if (Utilities.isTabMenuOpen == false && Keyboard.IsKeyDown(Key.LeftCtrl) && !Keyboard.IsKeyDown(Key.LeftShift) && !Keyboard.IsKeyDown(Key.LWin) && !Keyboard.IsKeyDown(Key.LeftAlt))
+            {
+                if (Keyboard.IsKeyDown(Key.D4) || Keyboard.IsKeyDown(Key.NumPad4))
+                {
+                    StrokeErase();
+                }
+            }
+            if (ink.GetSelectedElements().Count == 1 && ink.GetSelectedElements()[0].IsFocused == false)
+            {
+                int val = 0;
+                if (Keyboard.IsKeyDown(Key.OemPlus) && allowRight)
+                {
+                    val = 5;
+                    allowRight = false;
+                }
+                else if (Keyboard.IsKeyDown(Key.OemMinus) && allowLeft)
+                {
+                    val = -5;
+                    allowLeft = false;
+                }
+                if (Keyboard.IsKeyUp(Key.OemPlus) && !allowRight)
+                {
+                    allowRight = true;
+                }
+                else if (Keyboard.IsKeyUp(Key.OemMinus) && !allowLeft)
+                {
+                    allowLeft = true;
+                }
+                if (ink.GetSelectedElements()[0] is System.Windows.Controls.RichTextBox)
+                {
+                    var tt = ink.GetSelectedElements()[0] as System.Windows.Controls.RichTextBox;
+                    if (tt != null)
+                    {
+                        double AngleRight = 0;
+                        if ((tt.RenderTransform as RotateTransform) is RotateTransform rr)
+                        {
+                            AngleRight = rr.Angle;
+                        }
+                        tt.RenderTransform = new RotateTransform(AngleRight + val, tt.Width / 2, tt.Height / 2);
+                    }
+                }
+                else if (ink.GetSelectedElements()[0] is Image)
+                {
+                    var im = ink.GetSelectedElements()[0] as System.Windows.Controls.Image;
+                    if (im != null)
+                    {
+                        double AngleRight = 0;
+                        if ((im.RenderTransform as RotateTransform) is RotateTransform rr)
+                        {
+                            AngleRight = rr.Angle;
+                        }
+                        im.RenderTransform = new RotateTransform(AngleRight + val, im.Width / 2, im.Height / 2);
+                    }
+                }
+                else if (ink.GetSelectedElements()[0] is System.Windows.Shapes.Rectangle)
+                {
+                    var Rect = ink.GetSelectedElements()[0] as System.Windows.Shapes.Rectangle;
+                    if (Rect != null)
+                    {
+                        double AngleRight = 0;
+                        if ((Rect.RenderTransform as RotateTransform) is RotateTransform rr)
+                        {
+                            AngleRight = rr.Angle;
+                        }
+                        Rect.RenderTransform = new RotateTransform(AngleRight + val, Rect.Width / 2, Rect.Height / 2);
+                    }
+                }
+                else if (ink.GetSelectedElements()[0] is System.Windows.Shapes.Ellipse)
+                {
+                    var Ellip = ink.GetSelectedElements()[0] as System.Windows.Shapes.Ellipse;
+                    if (Ellip != null)
+                    {
+                        double AngleRight = 0;
+                        if ((Ellip.RenderTransform as RotateTransform) is RotateTransform rr)
+                        {
+                            AngleRight = rr.Angle;
+                        }
+                        Ellip.RenderTransform = new RotateTransform(AngleRight + val, Ellip.Width / 2, Ellip.Height / 2);
+                    }
+                }
+            }
+        }
+        Point GetUIElementWidth(UIElement ui)
+        {
+            if(ui is RichTextBox)
+            {
+                var RICH = ui as RichTextBox;
+                return new Point(RICH.Width, RICH.Height);
+            }
+            else if (ui is Grid)
+            {
+                var Grid1 = ui as Grid;
+                return new Point(Grid1.Width, Grid1.Height);
+            }
+            else if (ui is Ellipse)
+            {
+                var Grid1 = ui as Ellipse;
+                return new Point(Grid1.Width, Grid1.Height);
+            }
+            else if (ui is System.Windows.Shapes.Rectangle)
+            {
+                var Grid1 = ui as System.Windows.Shapes.Rectangle;
+                return new Point(Grid1.Width, Grid1.Height); 
+            }
+            else if (ui is System.Windows.Shapes.Line)
+            {
+                var Grid1 = ui as System.Windows.Shapes.Line;
+                return new Point(Grid1.Width, Grid1.Height);
+            }
+            else if (ui is Image)
+            {
+                var Grid1 = ui as Image;
+                return new Point(Grid1.Width, Grid1.Height);
+            }
+            return new Point();
+        }
+        private void ink_MouseWheel(object sender, MouseWheelEventArgs e)
+        {
+            if (Keyboard.IsKeyDown(Key.LeftCtrl) && !Keyboard.IsKeyDown(Key.LeftShift) && !Keyboard.IsKeyDown(Key.LWin) && !Keyboard.IsKeyDown(Key.LeftAlt))
+            {
+                if (e.Delta > 0)
+                {
+                    S_Zoom.Value += 0.1;
+                }
+                else
+                {
+                    S_Zoom.Value -= 0.1;
+                }
+            }
+            else if (!Keyboard.IsKeyDown(Key.LeftCtrl) && !Keyboard.IsKeyDown(Key.LeftShift) && !Keyboard.IsKeyDown(Key.LWin) && !Keyboard.IsKeyDown(Key.LeftAlt))
+            {
+                if (e.Delta > 0)
+                {
+                    var Stokes = ink.Children;
+                    StrokeCollection s = ink.Strokes;
+                    Point HighestUIElement = new Point(0, 0);
+                    Point HighestStroke = new Point(0, 0);
+                    Point HighestFinal = new Point(0, 0);
+                    foreach (UIElement elem in Stokes)
+                    {
+                        if (HighestUIElement.Y < (InkCanvas.GetTop(elem) + GetUIElementWidth(elem).Y))
+                        {
+                            HighestUIElement.Y = InkCanvas.GetTop(elem) + GetUIElementWidth(elem).Y; ;
+                        }
+                    }
+                    foreach(Stroke s1 in s)
+                    {
+                        Point highest = new Point(0, 0);
+                        foreach (var st in s1.StylusPoints)
+                        {
+                            if(highest.Y < st.Y)
+                            {
+                                highest = (Point)st;
+                            }
+                        }
+                        if(HighestStroke.Y < highest.Y)
+                        {
+                            HighestStroke.Y = highest.Y;
+                        }
+                    }
+                    if(HighestUIElement.Y > (HighestStroke.Y))
+                    {
+                        HighestFinal.Y = HighestUIElement.Y;
+                    }
+                    else
+                    {
+                        HighestFinal.Y = HighestStroke.Y;
+                    }
+                    if(ink.Height-10 >= HighestFinal.Y && ink.Height - 10 >= CanvasArea.ActualHeight)
+                    {
+                        ink.Height -= 10;
+                    }
+                }
+                else
+                {
+                    ink.Height += 10;
+                }
+                Console.WriteLine("TestHeight " +  ink.Height.ToString());
+            }
+            else if (!Keyboard.IsKeyDown(Key.LeftCtrl) && Keyboard.IsKeyDown(Key.LeftShift) && !Keyboard.IsKeyDown(Key.LWin) && !Keyboard.IsKeyDown(Key.LeftAlt))
+            {
+                Console.WriteLine("TestWidth " + ink.Width.ToString());
+                if (e.Delta > 0)
+                {
+                    var Stokes = ink.Children;
+                    StrokeCollection s = ink.Strokes;
+                    Point HighestUIElement = new Point(0, 0);
+                    Point HighestStroke = new Point(0, 0);
+                    Point HighestFinal = new Point(0, 0);
+                    foreach (UIElement elem in Stokes)
+                    {
+                        if (HighestUIElement.X < (InkCanvas.GetLeft(elem) + GetUIElementWidth(elem).X))
+                        {
+                            HighestUIElement.X = InkCanvas.GetLeft(elem) + GetUIElementWidth(elem).X;
+                        }
+                    }
+                    foreach (Stroke s1 in s)
+                    {
+                        Point highest = new Point(0, 0);
+                        foreach (var st in s1.StylusPoints)
+                        {
+                            if (highest.X < st.X)
+                            {
+                                highest = (Point)st;
+                            }
+                        }
+                        if (HighestStroke.X < highest.X)
+                        {
+                            HighestStroke.X = highest.X;
+                        }
+                    }
+                    if (HighestUIElement.X > (HighestStroke.X))
+                    {
+                        HighestFinal.X = HighestUIElement.X;
+                    }
+                    else
+                    {
+                        HighestFinal.X = HighestStroke.X;
+                    }
+                    if (ink.Width - 10 >= HighestFinal.X && ink.Width - 10 >= CanvasArea.ActualWidth)
+                    {
+                        ink.Width -= 10;
+                    }
+                }
+                else
+                {
+                    ink.Width += 10;
+                    SV_1.ScrollToRightEnd();
+                }
+            }
+        }
+        private void ClearSelection_Btn_Click(object sender, RoutedEventArgs e)
+        {
+            ClearInkCanvasSelection();
+        }
+        void ClearInkCanvasSelection()
+        {
+            ink.Select(null, null);
+        }
+        private void RotateLeft_Btn_Click(object sender, RoutedEventArgs e)
+        {
+            int val = -5;
+            if (ink.GetSelectedElements().Count == 1 && ink.GetSelectedElements()[0].IsFocused == false)
+            {
+                if (ink.GetSelectedElements()[0] is System.Windows.Controls.RichTextBox)
+                {
+                    var tt = ink.GetSelectedElements()[0] as System.Windows.Controls.RichTextBox;
+                    if (tt != null)
+                    {
+                        double AngleRight = 0;
+                        if((tt.RenderTransform as RotateTransform) is RotateTransform rr)
+                        {
+                            AngleRight = rr.Angle;
+                        }
+                        tt.RenderTransform = new RotateTransform(AngleRight + val, tt.Width / 2, tt.Height / 2);
+                    }
+                }
+                else if (ink.GetSelectedElements()[0] is Image)
+                {
+                    var Imge = ink.GetSelectedElements()[0] as System.Windows.Controls.Image;
+                    if (Imge != null)
+                    {
+                        double AngleRight = 0;
+                        if ((Imge.RenderTransform as RotateTransform) is RotateTransform rr)
+                        {
+                            AngleRight = rr.Angle;
+                        }
+                        Imge.RenderTransform = new RotateTransform(AngleRight + val, Imge.Width / 2, Imge.Height / 2);
+                    }
+                }
+                else if (ink.GetSelectedElements()[0] is System.Windows.Shapes.Rectangle)
+                {
+                    var Rect = ink.GetSelectedElements()[0] as System.Windows.Shapes.Rectangle;
+                    if (Rect != null)
+                    {
+                        double AngleRight = 0;
+                        if ((Rect.RenderTransform as RotateTransform) is RotateTransform rr)
+                        {
+                            AngleRight = rr.Angle;
+                        }
+                        Rect.RenderTransform = new RotateTransform(AngleRight + val, Rect.Width / 2, Rect.Height / 2);
+                    }
+                }
+                else if (ink.GetSelectedElements()[0] is System.Windows.Shapes.Ellipse)
+                {
+                    var Ellip = ink.GetSelectedElements()[0] as System.Windows.Shapes.Ellipse;
+                    if (Ellip != null)
+                    {
+                        double AngleRight = 0;
+                        if ((Ellip.RenderTransform as RotateTransform) is RotateTransform rr)
+                        {
+                            AngleRight = rr.Angle;
+                        }
+                        Ellip.RenderTransform = new RotateTransform(AngleRight + val, Ellip.Width / 2, Ellip.Height / 2);
+                    }
+                }
+            }
+        }
+        private void RotateRight_Btn_Click(object sender, RoutedEventArgs e)
+        {
+            int val = 5;
+            if (ink.GetSelectedElements().Count == 1 && ink.GetSelectedElements()[0].IsFocused == false)
+            {
+                if (ink.GetSelectedElements()[0] is System.Windows.Controls.RichTextBox)
+                {
+                    var tt = ink.GetSelectedElements()[0] as System.Windows.Controls.RichTextBox;
+                    if (tt != null)
+                    {
+                        double AngleRight = 0;
+                        if ((tt.RenderTransform as RotateTransform) is RotateTransform rr)
+                        {
+                            AngleRight = rr.Angle;
+                        }
+                        tt.RenderTransform = new RotateTransform(AngleRight + val, tt.Width / 2, tt.Height / 2);
+                    }
+                }
+                else if (ink.GetSelectedElements()[0] is Image)
+                {
+                    var Imge = ink.GetSelectedElements()[0] as System.Windows.Controls.Image;
+                    if (Imge != null)
+                    {
+                        double AngleRight = 0;
+                        if ((Imge.RenderTransform as RotateTransform) is RotateTransform rr)
+                        {
+                            AngleRight = rr.Angle;
+                        }
+                        Imge.RenderTransform = new RotateTransform(AngleRight + val, Imge.Width / 2, Imge.Height / 2);
+                    }
+                }
+                else if (ink.GetSelectedElements()[0] is System.Windows.Shapes.Rectangle)
+                {
+                    var Rect = ink.GetSelectedElements()[0] as System.Windows.Shapes.Rectangle;
+                    if (Rect != null)
+                    {
+                        double AngleRight = 0;
+                        if ((Rect.RenderTransform as RotateTransform) is RotateTransform rr)
+                        {
+                            AngleRight = rr.Angle;
+                        }
+                        Rect.RenderTransform = new RotateTransform(AngleRight + val, Rect.Width / 2, Rect.Height / 2);
+                    }
+                }
+                else if (ink.GetSelectedElements()[0] is System.Windows.Shapes.Ellipse)
+                {
+                    var Ellip = ink.GetSelectedElements()[0] as System.Windows.Shapes.Ellipse;
+                    if (Ellip != null)
+                    {
+                        double AngleRight = 0;
+                        if ((Ellip.RenderTransform as RotateTransform) is RotateTransform rr)
+                        {
+                            AngleRight = rr.Angle;
+                        }
+                        Ellip.RenderTransform = new RotateTransform(AngleRight + val, Ellip.Width / 2, Ellip.Height / 2);
+                    }
+                }
+            }
+        }
+    }
+}
