@@ -4,9 +4,9 @@ namespace RaltaRo
 {
     class CalendarThemeColors
     {
-        public Brush DisabledColor { get; set; }
-        public Brush TodayColor { get; set; }
-        public Brush ActiveColor { get; set; }
+        public SolidColorBrush DisabledColor { get; set; }
+        public SolidColorBrush TodayColor { get; set; }
+        public SolidColorBrush ActiveColor { get; set; }
         public Brush Foreground { get; set; }
         public Brush DisabledForeground { get; set; }
     }

@@ -5,7 +5,6 @@ using NAudio.Wave;
 using Ookii.Dialogs.Wpf;
 using RaltaRo.Controller;
 using RaltaRo.ListContent;
-using PLP_SystemInfo;
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -28,7 +27,6 @@ namespace RaltaRo
         int selectedIndex = 0;
         bool isEdit = false;
 
-        private LoadingWin lw = new LoadingWin();
         private string noteFolderPath = "";
 
         int indexP = -1;
@@ -36,7 +34,7 @@ namespace RaltaRo
 
         public EditTasks()
         {
-            lw.Show();
+            Loading.Show();
             InitializeComponent();
             this.noteFolderPath = DataHandler.path + "/Notivity/App/Notes/" + Utilities.listNotes[Utilities.currentNotesIndex].Name + "/";
 
@@ -89,7 +87,7 @@ namespace RaltaRo
                 Utilities.listTasks = DataHandler.LoadTasks(Utilities.pages[index].File);
                 OrderList();
                 LB_Tasks.ItemsSource = Utilities.listTasks;
-                lw.Close();
+                Loading.Hide();
                 return;
             }
             else
@@ -102,7 +100,7 @@ namespace RaltaRo
                 OrderList();
                 LB_Tasks.ItemsSource = Utilities.listTasks;
             }
-            lw.Close();
+            Loading.Hide();
 
             PageController.SavePages(Utilities.pages, noteFolderPath);
         }

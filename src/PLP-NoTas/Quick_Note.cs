@@ -1,5 +1,4 @@
 using Microsoft.Win32;
-using RaltaRo.CustomControl;
 using RaltaRo.Linking;
 using RaltaRo.ListContent;
 using System;

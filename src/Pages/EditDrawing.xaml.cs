@@ -8,17 +8,13 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using Microsoft.Win32;
-using NoteConverter;
-using RaltaRo.Utils;
 using System.Windows.Shapes;
 using Ookii.Dialogs.Wpf;
 using System.IO.Compression;
 using System.IO;
 using System.Windows.Media.Imaging;
-using WPFCustomMessageBox;
 using System.Windows.Ink;
 using RaltaRo.Controller;
-using static RaltaRo.Constants;
 
 namespace RaltaRo
 {

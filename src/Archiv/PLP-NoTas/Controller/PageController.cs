@@ -27,9 +27,9 @@ namespace RaltaRo.Controller
                     //return PageData
                     return new()
                     {
-                        Name = Path.GetFileNameWithoutExtension(paths[0]),
-                        Date = File.GetCreationTime(paths[0]),
-                        File = paths[0]
+                        Name = Path.GetFileNameWithoutExtension(item),
+                        Date = File.GetCreationTime(item),
+                        File = item
                     };
                 }
             }

@@ -39,7 +39,6 @@ namespace RaltaRo
         private List<ListContent.UndoRedoContext> redo = new();
 
 
-        LoadingWin lw = new LoadingWin();
         string backgroundMode = "0";
         string bgColor = "";
         string noteFolderPath = "";
@@ -86,7 +85,7 @@ namespace RaltaRo
 
         public EditDrawing()
         {
-            lw.Show();
+            Loading.Show();
             InitializeComponent();
 
             copyPasteElem = new UIElementCollection(ink, ink);
@@ -524,15 +523,15 @@ namespace RaltaRo
                     catch (Exception e)
                     {
                         Console.WriteLine(e.Message);
-                        lw.Close();
+                        Loading.Hide();
                     }
                 }
-                lw.Close();
+                Loading.Hide();
             }
             catch (Exception e)
             {
                 Console.WriteLine(e.Message);
-                lw.Close();
+                Loading.Hide();
             }
         }
 
