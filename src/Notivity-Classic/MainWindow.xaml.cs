@@ -1631,6 +1631,7 @@ public partial class MainWindow : Window
 				}
 
 				listNotePads[workSpaceIndex].Image = TB_WSImage.Text.Trim();
+				DataHandler.Save();
 
 
 				try
@@ -1666,6 +1667,7 @@ public partial class MainWindow : Window
 		{
 			DeleteController.DeleteWorkspace(NotepadName_TB.Text);
 
+			currentNotesIndex = -1;
 			MainFrame.Content = new Notes();
 		}
 	}
