@@ -1,0 +1,167 @@
+using RaltaRo.ListContent;
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace RaltaRo.Controller
+{
+    /// <summary>
+    /// Gathers what the planner and the dashboard show for a day: the events, the dated tasks of the task notes and
+    /// the weekly repeats of the events whose Repeat is set.
+    /// </summary>
+    public static class CalendarUtilities
+    {
+        /// <summary>
+        /// A function returning the events that cover a day.
+        /// </summary>
+        /// <param name="day">the day.</param>
+        /// <returns>a new list of the day's events (no tasks), each with its index in Utilities.calendarEvents.</returns>
+        public static List<CalendarEventContext> GetEventsOfDay(DateTime day)
+        {
+            List<CalendarEventContext> events = new();
+            for (int i = 0; i < Utilities.calendarEvents.Count; i++)
+            {
+                CalendarEventContext item = Utilities.calendarEvents[i];
+                if (!item.IsTask && item.DateDayStart.Date <= day.Date && item.DateDayEnd.Date >= day.Date)
+                {
+                    item.OriginalIndex = i;
+                    events.Add(item);
+                }
+            }
+            return events;
+        }
+
+        /// <summary>
+        /// A function returning the tasks of every task note that are dated on a day.
+        /// </summary>
+        /// <param name="day">the day.</param>
+        /// <returns>the tasks as entries with IsTask set, OriginalIndex the note's index in Utilities.listNotes
+        /// and LinkedNote the note at the task's page.</returns>
+        public static List<CalendarEventContext> GetTaskOfDay(DateTime day)
+        {
+            List<CalendarEventContext> tasks = new();
+            for (int i = 0; i < Utilities.listNotes.Count; i++)
+            {
+                NotesContent note = Utilities.listNotes[i];
+                List<PageData> pages = GetTaskPages(note);
+                for (int p = 0; p < pages.Count; p++)
+                {
+                    foreach (TaskContent task in DataHandler.LoadTasks(pages[p].File))
+                    {
+                        if (task.DateTime != default && task.DateTime.Date == day.Date)
+                        {
+                            tasks.Add(new CalendarEventContext()
+                            {
+                                EventTitle = task.Task,
+                                Description = task.Description,
+                                Location = task.Location,
+                                DateTimeStart = task.DateTime,
+                                DateTimeEnd = task.DateTime,
+                                DateDayStart = task.DateTime,
+                                DateDayEnd = task.DateTime,
+                                IsTask = true,
+                                OriginalIndex = i,
+                                LinkedNote = new NotesContent()
+                                {
+                                    Name = note.Name,
+                                    Type = note.Type,
+                                    TypeIcon = note.TypeIcon,
+                                    NotePad = note.NotePad,
+                                    PageIndex = p
+                                }
+                            });
+                        }
+                    }
+                }
+            }
+            return tasks;
+        }
+
+        /// <summary>
+        /// A function returning every task of every task note that is not done.
+        /// </summary>
+        /// <returns>the tasks, each with its note's name and the index of its page.</returns>
+        public static List<DueTaskContext> GetUndoneTasks()
+        {
+            List<DueTaskContext> tasks = new();
+            foreach (NotesContent note in Utilities.listNotes)
+            {
+                List<PageData> pages = GetTaskPages(note);
+                for (int p = 0; p < pages.Count; p++)
+                {
+                    foreach (TaskContent task in DataHandler.LoadTasks(pages[p].File))
+                    {
+                        if (!task.IsDone)
+                        {
+                            tasks.Add(new DueTaskContext()
+                            {
+                                Task = task.Task,
+                                Description = task.Description,
+                                IsDone = task.IsDone,
+                                Priority = task.Priority,
+                                DateTime = task.DateTime,
+                                Location = task.Location,
+                                NoteTypeUC = task.NoteTypeUC,
+                                TreeNoteType = task.TreeNoteType,
+                                TreeNoteName = task.TreeNoteName,
+                                PageIndex = task.PageIndex,
+                                NoteName = note.Name,
+                                GoToPageIndex = p
+                            });
+                        }
+                    }
+                }
+            }
+            return tasks;
+        }
+
+        /// <summary>
+        /// A function returning the repeats on a day of the events whose Repeat is set.
+        /// An event repeats every week on its weekday, with its times, from the week after its first day.
+        /// </summary>
+        /// <param name="day">the day.</param>
+        /// <returns>new entries, each with the index of its event in Utilities.calendarEvents.</returns>
+        public static List<CalendarEventContext> GetRepeatedEventsOfDay(DateTime day)
+        {
+            List<CalendarEventContext> events = new();
+            for (int i = 0; i < Utilities.calendarEvents.Count; i++)
+            {
+                CalendarEventContext item = Utilities.calendarEvents[i];
+                int days = (day.Date - item.DateDayStart.Date).Days;
+                if (item.Repeat && !item.IsTask && days > 0 && days % 7 == 0)
+                {
+                    events.Add(new CalendarEventContext()
+                    {
+                        EventTitle = item.EventTitle,
+                        Description = item.Description,
+                        Location = item.Location,
+                        DateTimeStart = item.DateTimeStart.AddDays(days),
+                        DateTimeEnd = item.DateTimeEnd.AddDays(days),
+                        DateDayStart = item.DateDayStart.AddDays(days),
+                        DateDayEnd = item.DateDayEnd.AddDays(days),
+                        IsTask = false,
+                        Repeat = true,
+                        LinkedNote = item.LinkedNote,
+                        OriginalIndex = i
+                    });
+                }
+            }
+            return events;
+        }
+
+        /// <summary>
+        /// A function returning the pages of a task note, as the task page keeps them in the note's pages.json.
+        /// </summary>
+        /// <param name="note">the note.</param>
+        /// <returns>the pages, or none when the note is no task note or its folder does not exist.</returns>
+        private static List<PageData> GetTaskPages(NotesContent note)
+        {
+            string noteFolderPath = DataHandler.path + "/Notivity/App/Notes/" + note.Name + "/";
+            if (note.Type != NoteTypes.Tasks || !Directory.Exists(noteFolderPath))
+            {
+                return new List<PageData>();
+            }
+            return PageController.LoadPages(noteFolderPath);
+        }
+    }
+}
