@@ -329,7 +329,7 @@ namespace RaltaRo
                     Utilities.currentNotesIndex = index;
                     Utilities.listNotes[Utilities.currentNotesIndex].PageIndex = tasks[lbTasks.SelectedIndex].GoToPageIndex;
 
-                    if (Utilities.listNotes[Utilities.currentNotesIndex].Type == NoteTypes.MultiTask)
+                    if (Utilities.listNotes[Utilities.currentNotesIndex].Type == NoteTypes.Tasks)
                     {
                         DataHandler.CreateNoteFolderFile(Utilities.listNotes[Utilities.currentNotesIndex].Name, Utilities.listNotes[Utilities.currentNotesIndex].Type);
                         NavigationService.Content = new EditTasks();
@@ -389,7 +389,7 @@ namespace RaltaRo
                         Utilities.currentNotesIndex = index;
                         Utilities.listNotes[Utilities.currentNotesIndex].PageIndex = context.LinkedNote.PageIndex;
 
-                        if (Utilities.listNotes[Utilities.currentNotesIndex].Type == NoteTypes.MultiTask)
+                        if (Utilities.listNotes[Utilities.currentNotesIndex].Type == NoteTypes.Tasks)
                         {
                             DataHandler.CreateNoteFolderFile(Utilities.listNotes[Utilities.currentNotesIndex].Name, Utilities.listNotes[Utilities.currentNotesIndex].Type);
                             NavigationService.Content = new EditTasks();
@@ -409,7 +409,7 @@ namespace RaltaRo
                         Utilities.currentNotesIndex = index;
                         Utilities.listNotes[Utilities.currentNotesIndex].PageIndex = context.LinkedNote.PageIndex;
 
-                        if (Utilities.listNotes[Utilities.currentNotesIndex].Type == NoteTypes.MultiTask)
+                        if (Utilities.listNotes[Utilities.currentNotesIndex].Type == NoteTypes.Tasks)
                         {
                             DataHandler.CreateNoteFolderFile(Utilities.listNotes[Utilities.currentNotesIndex].Name, Utilities.listNotes[Utilities.currentNotesIndex].Type);
                             NavigationService.Content = new EditTasks();

@@ -132,7 +132,7 @@ namespace RaltaRo
             }
             catch (Exception ex)
             {
-                _ = new TellBox(ex.Message, "Error");
+                _ = new TellBox(ex.Message, "Error").ShowDialog();
             }
         }
 
@@ -144,7 +144,7 @@ namespace RaltaRo
             }
             catch (Exception ex)
             {
-                _ = new TellBox(ex.Message, "Error");
+                _ = new TellBox(ex.Message, "Error").ShowDialog();
             }
         }
 
@@ -178,12 +178,12 @@ namespace RaltaRo
                 }
                 else
                 {
-                    _ = new TellBox("You made an incorrect entry.", "Error");
+                    _ = new TellBox("You made an incorrect entry.", "Error").ShowDialog();
                 }
             }
             catch (Exception ex)
             {
-                _ = new TellBox(ex.Message, "Error");
+                _ = new TellBox(ex.Message, "Error").ShowDialog();
             }
         }
 
@@ -302,8 +302,8 @@ namespace RaltaRo
                     else
                     {
                         //Calculate the Days because the overlapping
-                        TimeSpan ts = endTime - startTime;
-                        int a = ts.Days + 1;
+                        TimeSpan ts = endTime.Date - startTime.Date;
+                        int a = ts.Days;
                         for (int i = 0; i < a + 1; i++)
                         {
                             if (i == 0)
@@ -511,7 +511,7 @@ namespace RaltaRo
             {
                 TB_WebLink.Text = context.LinkedNote.Name;
             }
-            else if (context.LinkedNote.Type == NoteTypes.Task
+            else if (context.LinkedNote.Type == NoteTypes.Tasks
                 || context.LinkedNote.Type == NoteTypes.Text
                 || context.LinkedNote.Type == NoteTypes.Draw)
             {
@@ -589,9 +589,9 @@ namespace RaltaRo
                     {
                         Utilities.currentNotesIndex = index;
                         Utilities.listNotes[Utilities.currentNotesIndex].PageIndex = context.LinkedNote.PageIndex;
-                        if (Utilities.listNotes[Utilities.currentNotesIndex].Type == NoteTypes.Task)
+                        if (Utilities.listNotes[Utilities.currentNotesIndex].Type == NoteTypes.Tasks)
                         {
-                            _ = DataHandler.CreateNoteFolderFile(Utilities.listNotes[Utilities.currentNotesIndex].Name
+                            DataHandler.CreateNoteFolderFile(Utilities.listNotes[Utilities.currentNotesIndex].Name
                                 , Utilities.listNotes[Utilities.currentNotesIndex].Type);
 
                             NavigationService.Content = new EditTasks();
@@ -610,9 +610,9 @@ namespace RaltaRo
                     {
                         Utilities.currentNotesIndex = index;
                         Utilities.listNotes[Utilities.currentNotesIndex].PageIndex = context.LinkedNote.PageIndex;
-                        if (Utilities.listNotes[Utilities.currentNotesIndex].Type == NoteTypes.Task)
+                        if (Utilities.listNotes[Utilities.currentNotesIndex].Type == NoteTypes.Tasks)
                         {
-                            _ = DataHandler.CreateNoteFolderFile(Utilities.listNotes[Utilities.currentNotesIndex].Name
+                            DataHandler.CreateNoteFolderFile(Utilities.listNotes[Utilities.currentNotesIndex].Name
                                 , Utilities.listNotes[Utilities.currentNotesIndex].Type);
 
                             NavigationService.Content = new EditTasks();
@@ -620,7 +620,7 @@ namespace RaltaRo
                         }
                         else if (Utilities.listNotes[Utilities.currentNotesIndex].Type == NoteTypes.Text)
                         {
-                            _ = DataHandler.CreateNoteFolderFile(Utilities.listNotes[Utilities.currentNotesIndex].Name
+                            DataHandler.CreateNoteFolderFile(Utilities.listNotes[Utilities.currentNotesIndex].Name
                                 , Utilities.listNotes[Utilities.currentNotesIndex].Type);
 
                             NavigationService.Content = new EditText();
@@ -628,7 +628,7 @@ namespace RaltaRo
                         }
                         else if (Utilities.listNotes[Utilities.currentNotesIndex].Type == NoteTypes.Draw)
                         {
-                            _ = DataHandler.CreateNoteFolderFile(Utilities.listNotes[Utilities.currentNotesIndex].Name
+                            DataHandler.CreateNoteFolderFile(Utilities.listNotes[Utilities.currentNotesIndex].Name
                                 , Utilities.listNotes[Utilities.currentNotesIndex].Type);
 
                             NavigationService.Content = new EditDrawing();
