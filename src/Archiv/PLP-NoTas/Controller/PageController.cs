@@ -156,6 +156,27 @@ namespace RaltaRo.Controller
         }
 
         /// <summary>
+        /// Reads the Markdown of a text page (its .md beside the page's .nts).
+        /// </summary>
+        /// <param name="file">the page's file (PageData.File).</param>
+        /// <returns>the page's Markdown, or "" when it has no .md yet.</returns>
+        public static string LoadPageText(string file)
+        {
+            string pathMD = Path.ChangeExtension(file, ".md");
+            return File.Exists(pathMD) ? File.ReadAllText(pathMD) : "";
+        }
+
+        /// <summary>
+        /// Saves the Markdown of a text page to its .md.
+        /// </summary>
+        /// <param name="file">the page's file (PageData.File).</param>
+        /// <param name="text">the page's Markdown.</param>
+        public static void SavePageText(string file, string text)
+        {
+            File.WriteAllText(Path.ChangeExtension(file, ".md"), text);
+        }
+
+        /// <summary>
         /// Renames an ink page, returns the current page's path.
         /// </summary>
         /// <param name="old">the old page's name.</param>
