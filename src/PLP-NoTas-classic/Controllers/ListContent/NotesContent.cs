@@ -10,6 +10,7 @@ namespace RaltaRo.ListContent
         public string DateString { get; set; } = "";
         public NoteTypes Type { get; set; }
         public string NotePad { get; set; } = "";
+        public string Description { get; set; } = "";
         public string TypeIcon { get; set; } = "";
         public string ImagePath { get; set; } = "";
         /// <summary>The page a link opens the note at.</summary>

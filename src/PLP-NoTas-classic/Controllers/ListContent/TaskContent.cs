@@ -18,5 +18,7 @@ namespace RaltaRo.ListContent
         public NoteTypes TreeNoteType { get; set; }
         /// <summary>The linked note's name, website or file.</summary>
         public string TreeNoteName { get; set; } = "";
+        /// <summary>The page the linked note opens at.</summary>
+        public int PageIndex { get; set; }
     }
 }
