@@ -73,7 +73,7 @@ namespace RaltaRo
             Utilities.pages.Clear();
             Utilities.pages = PageController.LoadPages(noteFolderPath);
 
-            if (Utilities.listNotes[Utilities.currentNotesIndex].PageIndex < 0 || Utilities.listNotes[Utilities.currentNotesIndex].PageIndex > Utilities.pages.Count)
+            if (Utilities.listNotes[Utilities.currentNotesIndex].PageIndex < 0 || Utilities.listNotes[Utilities.currentNotesIndex].PageIndex >= Utilities.pages.Count)
             {
                 Utilities.listNotes[Utilities.currentNotesIndex].PageIndex = 0;
             }
@@ -205,6 +205,12 @@ namespace RaltaRo
         private void TB_Name_LostFocus(object sender, RoutedEventArgs e)
         {
             TextBox txtBox = sender as TextBox;
+            if (txtBox.Name != "TB_Name")
+            {
+                Utilities.listNotes[Utilities.currentNotesIndex].Description = TB_description.Text;
+                DataHandler.Save();
+                return;
+            }
             if (!string.IsNullOrEmpty(txtBox.Text) &&
                 !txtBox.Text.Contains("\"") &&
                 !txtBox.Text.Contains(" ") &&
@@ -270,7 +276,7 @@ namespace RaltaRo
 
         void AddTask()
         {
-            TaskDetailWin tDWA = new TaskDetailWin("Add a Task", TB_Name.Text);
+            TaskDetailWin tDWA = new TaskDetailWin("Add a Task", Utilities.pages[LB_Pages.SelectedIndex].File);
             tDWA.Closed += TDWA_Closed;
             tDWA.ShowDialog();
         }
@@ -340,7 +346,7 @@ namespace RaltaRo
         {
             if (LB_Tasks.SelectedIndex >= 0)
             {
-                TaskDetailWin TDWE = new TaskDetailWin(Utilities.listTasks[LB_Tasks.SelectedIndex].Task + " - Details", TB_Name.Text, LB_Tasks.SelectedIndex);
+                TaskDetailWin TDWE = new TaskDetailWin(Utilities.listTasks[LB_Tasks.SelectedIndex].Task + " - Details", Utilities.pages[LB_Pages.SelectedIndex].File, LB_Tasks.SelectedIndex);
                 TDWE.Closed += TDWE_Closed;
                 TDWE.ShowDialog();
             }
@@ -442,6 +448,10 @@ namespace RaltaRo
                 SetupLink.Visibility = Visibility.Visible;
 
                 CB_ChooseLinkedNote.SelectedIndex = 0;
+                while (CB_ChooseLinkedNote.Items.Count > 1)
+                {
+                    CB_ChooseLinkedNote.Items.RemoveAt(1);
+                }
                 foreach (var note in Utilities.listNotes)
                 {
                     CB_ChooseLinkedNote.Items.Add(note.Name);

@@ -270,11 +270,22 @@ namespace RaltaRo
             TB_Des.Text = Utilities.listTasks[index].Description;
             TB_Prio.Text = Utilities.listTasks[index].Priority.ToString();
             DP_Date.Text = Utilities.listTasks[index].Date;
-            TB_Time.Text = Utilities.listTasks[index].DateTime.ToShortTimeString();
+            TB_Time.Text = Utilities.listTasks[index].Date == "" ? "" : Utilities.listTasks[index].DateTime.ToShortTimeString();
+            TB_Location.Text = Utilities.listTasks[index].Location;
             CHB_Done.IsChecked = Utilities.listTasks[index].IsDone;
             if (Utilities.listTasks[index].TreeNoteType != NoteTypes.None)
             {
                 CB_ChooseLinkedNote.Text = Utilities.listTasks[index].TreeNoteName;
+            }
+            if (Utilities.listTasks[index].TreeNoteType == NoteTypes.Website)
+            {
+                TC_LinkS.SelectedIndex = 1;
+                TB_WebLink.Text = Utilities.listTasks[index].TreeNoteName;
+            }
+            else if (Utilities.listTasks[index].TreeNoteType == NoteTypes.File)
+            {
+                TC_LinkS.SelectedIndex = 2;
+                TB_FileLink.Text = Utilities.listTasks[index].TreeNoteName;
             }
             SP_Details.Visibility = Visibility.Visible;
             delete_btn.Visibility = Visibility.Visible;
