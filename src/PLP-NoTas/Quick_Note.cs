@@ -312,6 +312,7 @@ namespace RaltaRo
         }
         private void UpdateCB_Link()
         {
+            while (CB_ChooseLinkedNote.Items.Count > 1) CB_ChooseLinkedNote.Items.RemoveAt(1);
             CB_ChooseLinkedNote.Items.Add("None");
             CB_ChooseLinkedNote.SelectedIndex = 0;
 

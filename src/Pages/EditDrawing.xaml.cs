@@ -475,7 +475,7 @@ namespace RaltaRo
         {
             if (CB_BGColor.SelectedIndex >= 0)
             {
-                bgColor = Utilities.ToHex(colors[CB_BGColor.SelectedIndex].Color);
+                bgColor = Themes.ToHex(colors[CB_BGColor.SelectedIndex].Color);
                 WriteConfig();
                 SetBackground();
             }
@@ -506,13 +506,12 @@ namespace RaltaRo
                             StackPanel stackPanel = btn.Content as StackPanel;
                             TextBlock textBlockTitle = stackPanel.Children[0] as TextBlock;
                             TextBlock textBlockIcon = stackPanel.Children[1] as TextBlock;
-                            TextBlock textBlockType = stackPanel.Children[2] as TextBlock;
 
                             Utilities.linksInThisNote.Add(new ListContent.LinkSidebarContext()
                             {
                                 IconUC = textBlockIcon.Text,
                                 Name = textBlockTitle.Text,
-                                Type = Enum.Parse<NoteTypes>(textBlockType.Text),
+                                Type = (btn as Linking.LinkingButton).Type,
                                 Path = textBlockTitle.Text
                             });
                         }
@@ -530,7 +529,7 @@ namespace RaltaRo
                 count--;
 
                 #region Check if goToPageIndex can be applied
-                if (Utilities.goToPageIndex >= 0 && Utilities.goToPageIndex < Utilities.pages.Count && Utilities.currentPage is EditDrawing)
+                if (Utilities.goToPageIndex >= 0 && Utilities.goToPageIndex < Utilities.pages.Count && Utilities.currentPage == this)
                 {
                     if (indexP != Utilities.goToPageIndex) 
                     {
@@ -569,7 +568,7 @@ namespace RaltaRo
                 #endregion
 
                 #region If User goes in another page
-                if (!(Utilities.currentPage is EditDrawing))
+                if (Utilities.currentPage != this)
                 {
                     if(count <= 0)
                     {

@@ -14,6 +14,7 @@ using System.Reflection;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Documents;
 using System.Windows.Markup;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
@@ -278,7 +279,7 @@ namespace RaltaRo
 
                     
 
-                        var renderBitmap = new RenderTargetBitmap((int)CanvasGrid.ActualWidth, (int)CanvasGrid.ActualHeight, 192, 192, PixelFormats.Default);
+                        var renderBitmap = new RenderTargetBitmap((int)(CanvasGrid.ActualWidth * 2), (int)(CanvasGrid.ActualHeight * 2), 192, 192, PixelFormats.Default);
                         renderBitmap.Render(CanvasGrid);
 
 

@@ -13,6 +13,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using Brushes = System.Windows.Media.Brushes;
+using Path = System.IO.Path;
 using Color = System.Windows.Media.Color;
 using Image = System.Windows.Controls.Image;
 using MessageBox = System.Windows.MessageBox;
