@@ -394,7 +394,7 @@ namespace RaltaRo
             {
                 i--;
 
-                if (Utilities.goToPageIndex >= 0 && Utilities.goToPageIndex < Utilities.pages.Count && Utilities.currentPage is EditTasks)
+                if (Utilities.goToPageIndex >= 0 && Utilities.goToPageIndex < Utilities.pages.Count && Utilities.currentPage == this)
                 {
                     if (indexP != Utilities.goToPageIndex)
                     {
@@ -416,7 +416,7 @@ namespace RaltaRo
                         SetPad_btn.Content = RaltaRo.Controller.NoteManagement.GetWorkspaceOfNote(Utilities.currentNotesIndex);
                     }
                 }
-                if (!(Utilities.currentPage is EditTasks))
+                if (Utilities.currentPage != this)
                 {
                     if (i <= 0)
                     {
