@@ -40,38 +40,31 @@ namespace RaltaRo.Controller
         public static List<CalendarEventContext> GetTaskOfDay(DateTime day)
         {
             List<CalendarEventContext> tasks = new();
-            for (int i = 0; i < Utilities.listNotes.Count; i++)
+            foreach (var (i, p, task) in GetAllTasks())
             {
-                NotesContent note = Utilities.listNotes[i];
-                List<PageData> pages = GetTaskPages(note);
-                for (int p = 0; p < pages.Count; p++)
+                if (task.DateTime != default && task.DateTime.Date == day.Date)
                 {
-                    foreach (TaskContent task in DataHandler.LoadTasks(pages[p].File))
+                    NotesContent note = Utilities.listNotes[i];
+                    tasks.Add(new CalendarEventContext()
                     {
-                        if (task.DateTime != default && task.DateTime.Date == day.Date)
+                        EventTitle = task.Task,
+                        Description = task.Description,
+                        Location = task.Location,
+                        DateTimeStart = task.DateTime,
+                        DateTimeEnd = task.DateTime,
+                        DateDayStart = task.DateTime,
+                        DateDayEnd = task.DateTime,
+                        IsTask = true,
+                        OriginalIndex = i,
+                        LinkedNote = new NotesContent()
                         {
-                            tasks.Add(new CalendarEventContext()
-                            {
-                                EventTitle = task.Task,
-                                Description = task.Description,
-                                Location = task.Location,
-                                DateTimeStart = task.DateTime,
-                                DateTimeEnd = task.DateTime,
-                                DateDayStart = task.DateTime,
-                                DateDayEnd = task.DateTime,
-                                IsTask = true,
-                                OriginalIndex = i,
-                                LinkedNote = new NotesContent()
-                                {
-                                    Name = note.Name,
-                                    Type = note.Type,
-                                    TypeIcon = note.TypeIcon,
-                                    NotePad = note.NotePad,
-                                    PageIndex = p
-                                }
-                            });
+                            Name = note.Name,
+                            Type = note.Type,
+                            TypeIcon = note.TypeIcon,
+                            NotePad = note.NotePad,
+                            PageIndex = p
                         }
-                    }
+                    });
                 }
             }
             return tasks;
@@ -84,32 +77,25 @@ namespace RaltaRo.Controller
         public static List<DueTaskContext> GetUndoneTasks()
         {
             List<DueTaskContext> tasks = new();
-            foreach (NotesContent note in Utilities.listNotes)
+            foreach (var (i, p, task) in GetAllTasks())
             {
-                List<PageData> pages = GetTaskPages(note);
-                for (int p = 0; p < pages.Count; p++)
+                if (!task.IsDone)
                 {
-                    foreach (TaskContent task in DataHandler.LoadTasks(pages[p].File))
+                    tasks.Add(new DueTaskContext()
                     {
-                        if (!task.IsDone)
-                        {
-                            tasks.Add(new DueTaskContext()
-                            {
-                                Task = task.Task,
-                                Description = task.Description,
-                                IsDone = task.IsDone,
-                                Priority = task.Priority,
-                                DateTime = task.DateTime,
-                                Location = task.Location,
-                                NoteTypeUC = task.NoteTypeUC,
-                                TreeNoteType = task.TreeNoteType,
-                                TreeNoteName = task.TreeNoteName,
-                                PageIndex = task.PageIndex,
-                                NoteName = note.Name,
-                                GoToPageIndex = p
-                            });
-                        }
-                    }
+                        Task = task.Task,
+                        Description = task.Description,
+                        IsDone = task.IsDone,
+                        Priority = task.Priority,
+                        DateTime = task.DateTime,
+                        Location = task.Location,
+                        NoteTypeUC = task.NoteTypeUC,
+                        TreeNoteType = task.TreeNoteType,
+                        TreeNoteName = task.TreeNoteName,
+                        PageIndex = task.PageIndex,
+                        NoteName = Utilities.listNotes[i].Name,
+                        GoToPageIndex = p
+                    });
                 }
             }
             return tasks;
@@ -150,18 +136,28 @@ namespace RaltaRo.Controller
         }
 
         /// <summary>
-        /// A function returning the pages of a task note, as the task page keeps them in the note's pages.json.
+        /// A function returning every task of every task note, read from the pages the task page keeps in the note's
+        /// pages.json. Notes that are no task notes, and task notes whose folder does not exist, are skipped.
         /// </summary>
-        /// <param name="note">the note.</param>
-        /// <returns>the pages, or none when the note is no task note or its folder does not exist.</returns>
-        private static List<PageData> GetTaskPages(NotesContent note)
+        /// <returns>each task with the index of its note in Utilities.listNotes and the index of its page.</returns>
+        private static IEnumerable<(int note, int page, TaskContent task)> GetAllTasks()
         {
-            string noteFolderPath = DataHandler.path + "/Notivity/App/Notes/" + note.Name + "/";
-            if (note.Type != NoteTypes.Tasks || !Directory.Exists(noteFolderPath))
+            for (int i = 0; i < Utilities.listNotes.Count; i++)
             {
-                return new List<PageData>();
+                string noteFolderPath = DataHandler.path + "/Notivity/App/Notes/" + Utilities.listNotes[i].Name + "/";
+                if (Utilities.listNotes[i].Type != NoteTypes.Tasks || !Directory.Exists(noteFolderPath))
+                {
+                    continue;
+                }
+                List<PageData> pages = PageController.LoadPages(noteFolderPath);
+                for (int p = 0; p < pages.Count; p++)
+                {
+                    foreach (TaskContent task in DataHandler.LoadTasks(pages[p].File))
+                    {
+                        yield return (i, p, task);
+                    }
+                }
             }
-            return PageController.LoadPages(noteFolderPath);
         }
     }
 }
