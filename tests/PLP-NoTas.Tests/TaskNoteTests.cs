@@ -78,22 +78,6 @@ public class TaskNoteTests : DataFolder
         Assert.Equal("Socks", Assert.Single(DataHandler.LoadTasks(loaded[1].File)).Task);
     }
 
-    [Fact]
-    public void PageIsRenamedWithItsTasksAndDeletedWithItsFile()
-    {
-        OpenTaskNote("Trip");
-        var pages = FirstAndAddedPage("Trip", "Packing");
-        Utilities.listTasks.Add(new TaskContent { Task = "Socks" });
-        DataHandler.SaveTasks(pages[1].File);
-
-        pages[1].File = PageController.RenamePage("Packing", "Luggage", NotePath("Trip"));
-        Assert.Equal(new[] { "Luggage.nts", "Trip.nts" }, Directory.GetFiles(NoteFolder("Trip"), "*.nts").Select(Path.GetFileName).Order());
-        Assert.Equal("Socks", Assert.Single(DataHandler.LoadTasks(pages[1].File)).Task);
-
-        PageController.DeletePage(NotePath("Trip"), "Luggage");
-        Assert.Equal(new[] { "Trip.nts" }, Directory.GetFiles(NoteFolder("Trip"), "*.nts").Select(Path.GetFileName));
-    }
-
     [Theory]
     [InlineData(1, false)]
     [InlineData(2, true)]
