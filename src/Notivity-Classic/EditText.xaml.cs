@@ -45,11 +45,12 @@ namespace RaltaRo
         /// <summary>
         /// Renders Markdown into a WebView2, in the style the settings give.
         /// </summary>
+        private static readonly MarkdownPipeline pipeline = new MarkdownPipelineBuilder().UseAdvancedExtensions().UseColorCode().Build();
+
         public static async void ShowMarkdown(WebView2 view, string markdown)
         {
             await view.EnsureCoreWebView2Async();
 
-            var pipeline = new MarkdownPipelineBuilder().UseAdvancedExtensions().UseColorCode().Build();
             string result = Markdig.Markdown.ToHtml(markdown, pipeline);
             string md_html = "<!DOCTYPE html><html><head>" +
                     "<style>" + MarkDownStyles.CSS() + "</style>" +
