@@ -39,7 +39,7 @@ public partial class MainWindow : Window
 
 	private int noteIndex = -1;
 
-	private bool upPressed, downPressed, leftPressed, rightPressed, hPressed, wPressed, pPressed, sPressed;
+	private bool upPressed, downPressed, leftPressed, rightPressed, hPressed, wPressed, pPressed, sPressed, iPressed;
 
 	private List<SearchbarContent> tabList = new List<SearchbarContent>();
 	public MainWindow()
@@ -834,6 +834,10 @@ public partial class MainWindow : Window
 		{
 			sPressed = false;
 		}
+		else if (Keyboard.IsKeyUp(Key.I) && iPressed)
+		{
+			iPressed = false;
+		}
 
 		if (Keyboard.IsKeyDown(Key.LeftCtrl) && !Keyboard.IsKeyDown(Key.LeftShift) && !Keyboard.IsKeyDown(Key.LWin) && !Keyboard.IsKeyDown(Key.LeftAlt) && Keyboard.IsKeyDown(Key.F))
 		{
@@ -864,15 +868,16 @@ public partial class MainWindow : Window
 			wPressed = true;
 		}
 
-		if (Keyboard.IsKeyDown(Key.LeftCtrl) && !Keyboard.IsKeyDown(Key.LeftShift) && !Keyboard.IsKeyDown(Key.LWin) && !Keyboard.IsKeyDown(Key.LeftAlt) && Keyboard.IsKeyDown(Key.N) && NewNoteinWS_Btn.Visibility == Visibility.Visible)
+		if (Keyboard.IsKeyDown(Key.LeftCtrl) && !Keyboard.IsKeyDown(Key.LeftShift) && !Keyboard.IsKeyDown(Key.LWin) && !Keyboard.IsKeyDown(Key.LeftAlt) && Keyboard.IsKeyDown(Key.N) && NewNoteinWS_Btn.Visibility == Visibility.Visible && currentNotesIndex >= 0)
 		{
 			AddNoteWindow.Visibility = Visibility.Visible;
 			isDialogOpen = true;
 			TB_DialogTitle.Text = "Add note to " + listNotes[currentNotesIndex].NotePad;
 		}
 
-		if (Keyboard.IsKeyDown(Key.LeftCtrl) && Keyboard.IsKeyDown(Key.LeftShift) && !Keyboard.IsKeyDown(Key.LWin) && !Keyboard.IsKeyDown(Key.LeftAlt) && Keyboard.IsKeyDown(Key.I) && import_btn.Visibility == Visibility.Visible)
+		if (Keyboard.IsKeyDown(Key.LeftCtrl) && Keyboard.IsKeyDown(Key.LeftShift) && !Keyboard.IsKeyDown(Key.LWin) && !Keyboard.IsKeyDown(Key.LeftAlt) && Keyboard.IsKeyDown(Key.I) && import_btn.Visibility == Visibility.Visible && currentNotesIndex >= 0 && !iPressed)
 		{
+			iPressed = true;
 			Import();
 		}
 
@@ -1155,6 +1160,7 @@ public partial class MainWindow : Window
 
 	private void TitleSearchBar_GotFocus(object sender, RoutedEventArgs e)
 	{
+		TitleSearchBar_TextChanged(sender, null);
 		if (IsMenuDropAlignmentOff == "0")
 		{
 			SearchResults_PopUp.HorizontalOffset = 0;

@@ -452,6 +452,9 @@ namespace RaltaRo
                     {
                         File.Move(Path.Combine(noteFolder, oldName + ".md"), Path.Combine(noteFolder, name + ".md"));
                     }
+
+                    Save();
+                    Utilities.currentNotesIndex++;
                 }
             }
         }

@@ -472,6 +472,9 @@ namespace RaltaRo
                 TBK_View.Text = "\uf009";
                 IsGridView = true;
             }
+
+            Settings.Default.IsGridView = !IsGridView;
+            Settings.Default.Save();
         }
 
         /// <summary>

@@ -93,6 +93,8 @@ public class DataHandlerTests : DataFolder
         var note = Utilities.listNotes[0];
         Assert.Equal(("Trip", expected, "Work"), (note.Name, note.Type.ToString(), note.NotePad));
         Assert.True(File.Exists(Path.Combine(NoteFolder("Trip"), "Trip.nts")));
+        Assert.Equal("Open", Utilities.listNotes[Utilities.currentNotesIndex].Name);
+        Assert.Contains("Trip", File.ReadAllText(Path.Combine(App, "notes.json")));
     }
 
     [Fact]
