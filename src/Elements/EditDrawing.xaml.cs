@@ -120,7 +120,7 @@ namespace RaltaRo
 
                     PageController.SavePages(Utilities.pages, noteFolderPath);
 
-
+                    preIndex = -1;
                     LB_Pages.ItemsSource = null;
                     LB_Pages.ItemsSource = Utilities.pages;
                     LB_Pages.SelectedIndex = 0;
@@ -197,7 +197,7 @@ namespace RaltaRo
             if (Utilities.audioDevices.Count > 0)
             {
                 string folderPath = noteFolderPath + @"Files/";
-                string fileName = $"voice_{DateTime.Now.ToShortDateString().Replace(".", "")}_{DateTime.Now.Hour}{DateTime.Now.Minute}{DateTime.Now.Second}.wav";
+                string fileName = $"voice_{DateTime.Now.ToString("ddMMyyyy")}_{DateTime.Now.Hour}{DateTime.Now.Minute}{DateTime.Now.Second}.wav";
                 filePath = Path.Combine(folderPath, fileName);
                 r = new Recorder(RaltaRo.Properties.Settings.Default.SoundInputDeviceID, folderPath, fileName);
                 r.StartRecording();

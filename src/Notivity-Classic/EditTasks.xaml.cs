@@ -394,16 +394,13 @@ namespace RaltaRo
             {
                 i--;
 
-                if (Utilities.goToPageIndex >= 0 && Utilities.goToPageIndex < Utilities.pages.Count && Utilities.currentPage == this)
+                if (Utilities.currentPage == this && Utilities.goToPageIndex >= 0)
                 {
-                    if (indexP != Utilities.goToPageIndex)
+                    if (Utilities.goToPageIndex < Utilities.pages.Count)
                     {
                         indexP = Utilities.goToPageIndex;
                         ChangePage(indexP);
                     }
-                }
-                else
-                {
                     Utilities.goToPageIndex = -1;
                 }
 

@@ -529,16 +529,13 @@ namespace RaltaRo
                 count--;
 
                 #region Check if goToPageIndex can be applied
-                if (Utilities.goToPageIndex >= 0 && Utilities.goToPageIndex < Utilities.pages.Count && Utilities.currentPage == this)
+                if (Utilities.currentPage == this && Utilities.goToPageIndex >= 0)
                 {
-                    if (indexP != Utilities.goToPageIndex) 
+                    if (Utilities.goToPageIndex < Utilities.pages.Count)
                     {
                         indexP = Utilities.goToPageIndex;
                         ChangePage(indexP);
                     }
-                }
-                else
-                {
                     Utilities.goToPageIndex = -1;
                 }
                 #endregion

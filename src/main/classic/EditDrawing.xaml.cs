@@ -275,6 +275,7 @@ namespace RaltaRo
                     for (int i = 0; i < Utilities.pages.Count; i++)
                     {
                         LB_Pages.SelectedIndex = i;
+                        CanvasGrid.UpdateLayout();
                         string filePath = DataHandler.path + "/Notivity/App/Cache/" + Utilities.pages[i].Name + ".png";
 
                     
