@@ -514,11 +514,10 @@ namespace RaltaRo
             int number = 1;
             foreach (var item in Utilities.listNotes)
             {
-                if (item.Name.Contains("Import"))
+                if (item.Name.StartsWith(basicImportName) && int.TryParse(item.Name.Substring(basicImportName.Length), out int taken) && taken >= number)
                 {
-                    number = int.Parse(item.Name.Substring(basicImportName.Length));
+                    number = taken;
                     number++;
-                    break;
                 }
             }
             name = basicImportName = basicImportName + number.ToString();
@@ -529,7 +528,7 @@ namespace RaltaRo
             }
             else
             {
-            return basicImportName + (Utilities.listNotes.Count).ToString()+1.ToString();
+            return basicImportName + (Utilities.listNotes.Count + 1).ToString();
             }
         }
         public static bool CheckNameAvailable(string name)

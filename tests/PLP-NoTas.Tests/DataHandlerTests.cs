@@ -117,6 +117,14 @@ public class DataHandlerTests : DataFolder
     }
 
     [Fact]
+    public void ImportNameFollowsTheHighestImportNumber()
+    {
+        foreach (var name in new[] { "Import", "Import1", "Import2", "My Import" })
+            Utilities.listNotes.Add(Note(name, NoteTypes.Text, "Work"));
+        Assert.Equal("Import3", DataHandler.CheckName());
+    }
+
+    [Fact]
     public void NewNoteNameIsNotTaken()
     {
         string first = Utilities.CheckName();
