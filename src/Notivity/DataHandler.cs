@@ -14,7 +14,7 @@ namespace RaltaRo
 {
     internal class DataHandler
     {
-        public static string path = "C://Users/"+Environment.UserName+"/Documents";
+        public static string path = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
 
 
         public static void Create()
@@ -580,23 +580,25 @@ namespace RaltaRo
         }
         public static void ImportOlderFiles(string sourceDir, string destDir)
         {
-            if (Directory.Exists(destDir+"\\App"))
-            {
-                Directory.Delete(destDir+"\\App", true);
-            }
-            if (Directory.Exists(destDir + "\\BackUps"))
-            {
-                Directory.Delete(destDir + "\\BackUps", true);
-            }
             try
             {
+                if (!Directory.Exists(sourceDir))
+                    throw new DirectoryNotFoundException($"Source directory not found: {sourceDir}");
+                if (Directory.Exists(destDir+"\\App"))
+                {
+                    Directory.Delete(destDir+"\\App", true);
+                }
+                if (Directory.Exists(destDir + "\\BackUps"))
+                {
+                    Directory.Delete(destDir + "\\BackUps", true);
+                }
                 CopyDirectory(sourceDir, destDir, true);
+                Utilities.Restart();
             }
             catch (Exception ex)
             {
                 new TellBox(ex.Message, "Error").ShowDialog();
             }
-            Utilities.Restart();
         }
         
     }
