@@ -269,8 +269,8 @@ public partial class MainWindow : Window
 				if (tb.ShowDialog() == true)
 				{
 
-					string path = @"C:\Users\" + Environment.UserName + @"\Documents\PLP-NoTas";
-					string path2 = @"C:\Users\" + Environment.UserName + @"\Documents\Notivity";
+					string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "PLP-NoTas");
+					string path2 = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "Notivity");
 
 					if (Directory.Exists(path) && Directory.Exists(path2))
 					{
@@ -513,7 +513,7 @@ public partial class MainWindow : Window
 
 	public static void UpdateTitle(string title)
 	{
-		Application.Current.Resources["WindowTitle"] = string.Format(title);
+		Application.Current.Resources["WindowTitle"] = title;
 	}
 
 	private void ToggleNoteManaging(int button)
@@ -760,13 +760,21 @@ public partial class MainWindow : Window
 	private void KillOtherAppWindows()
 	{
 		Process[] processes = Process.GetProcesses();
+		string appName = Process.GetCurrentProcess().ProcessName;
 		foreach (var proc in processes)
 		{
-			if (proc.ProcessName.ToLower().Contains("notivity"))
+			if (proc.ProcessName == appName)
 			{
 				if (proc.Id != Environment.ProcessId)
 				{
-					proc.Kill();
+					try
+					{
+						proc.Kill();
+					}
+					catch (Exception ex)
+					{
+						Console.WriteLine(ex.Message);
+					}
 				}
 			}
 		}
@@ -1356,7 +1364,7 @@ public partial class MainWindow : Window
 
 	private void CB_AutoStart_SelectionChanged(object sender, SelectionChangedEventArgs e)
 	{
-		RegistryKey key = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run", true);
+		using RegistryKey key = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run", true);
 		if (CB_AutoStart.SelectedIndex == 0)
 		{
 			if (key.GetValue("Notivity") == null)
@@ -1490,7 +1498,7 @@ public partial class MainWindow : Window
 
 			string oldName = listNotes[currentNotesIndex].NotePad;
 
-			int workSpaceIndex = 0;
+			int workSpaceIndex = -1;
 
 			for (int i = 0; i < listNotePads.Count; i++)
 			{
@@ -1500,6 +1508,9 @@ public partial class MainWindow : Window
 					break;
 				}
 			}
+
+			if (workSpaceIndex < 0)
+				return;
 
 			if (canUse)
 			{
@@ -1625,7 +1636,7 @@ public partial class MainWindow : Window
 		{
 			if (File.Exists(TB_WSImage.Text.Trim()))
 			{
-				int workSpaceIndex = 0;
+				int workSpaceIndex = -1;
 
 				for (int i = 0; i < listNotePads.Count; i++)
 				{
@@ -1635,6 +1646,9 @@ public partial class MainWindow : Window
 						break;
 					}
 				}
+
+				if (workSpaceIndex < 0)
+					return;
 
 				listNotePads[workSpaceIndex].Image = TB_WSImage.Text.Trim();
 				DataHandler.Save();
