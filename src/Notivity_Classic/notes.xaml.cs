@@ -20,6 +20,7 @@ namespace RaltaRo
     public partial class Notes : Page
     {
         private bool IsGridView = true;
+        private bool d6Pressed, d7Pressed;
         private List<NB_Content> sortedList = new List<NB_Content>();
 
         /// <summary>
@@ -179,7 +180,7 @@ namespace RaltaRo
                     {
                         Console.WriteLine("PM");
 
-                        if (currentHour >= 13 && currentHour <= 16)
+                        if (currentHour >= 12 && currentHour <= 16)
                         {
                             TB_Welcome.Text = "Hello " + Environment.UserName;
                         }
@@ -285,6 +286,8 @@ namespace RaltaRo
                 LB_Notes.ItemsSource = null;
                 LB_Notes.ItemsSource = sortedList;
             }
+
+            SortNotes();
         }
 
         /// <summary>
@@ -897,7 +900,7 @@ namespace RaltaRo
                 !Keyboard.IsKeyDown(Key.T) &&
                 !Keyboard.IsKeyDown(Key.F) &&
                 !Keyboard.IsKeyDown(Key.X) &&
-                Keyboard.IsKeyDown(Key.D6))
+                Keyboard.IsKeyDown(Key.D6) && !d6Pressed)
             {
                 AddWorkspace();
             }
@@ -906,7 +909,7 @@ namespace RaltaRo
                      Keyboard.IsKeyDown(Key.T) &&
                      !Keyboard.IsKeyDown(Key.F) &&
                      !Keyboard.IsKeyDown(Key.X) &&
-                     Keyboard.IsKeyDown(Key.D6))
+                     Keyboard.IsKeyDown(Key.D6) && !d6Pressed)
             {
                 DialogWorkspace();
             }
@@ -916,10 +919,14 @@ namespace RaltaRo
                 !Keyboard.IsKeyDown(Key.T) &&
                 !Keyboard.IsKeyDown(Key.F) &&
                 !Keyboard.IsKeyDown(Key.X) &&
-                Keyboard.IsKeyDown(Key.D7))
+                Keyboard.IsKeyDown(Key.D7) && !d7Pressed)
             {
                 OpenLast();
             }
+
+            // Each press acts once, not on every tick while the keys are held
+            d6Pressed = Keyboard.IsKeyDown(Key.D6);
+            d7Pressed = Keyboard.IsKeyDown(Key.D7);
         }
 
         private void rbWorkspaces_Click(object sender, RoutedEventArgs e)
