@@ -100,6 +100,7 @@ namespace RaltaRo.Controller
                 if (linkedNote.Type != NoteTypes.None && linkedNote.Type != NoteTypes.Website && linkedNote.Type != NoteTypes.File &&
                     NoteManagement.GetNoteIndexById(linkedNote.Id) < 0 && NoteManagement.GetLinkedNoteIndex(linkedNote) >= 0)
                 {
+                    linkedNote.Id = Utilities.listNotes[NoteManagement.GetLinkedNoteIndex(linkedNote)].Id;
                     note = true;
                 }
             }

@@ -171,7 +171,7 @@ namespace RaltaRo.Controller
                     foreach (TaskContent task in tasks) { task.Id = Guid.NewGuid(); }
                     DataHandler.SaveTasks(file, tasks);
                 }
-                catch (Exception ex) { Console.WriteLine(ex.Message); }
+                catch (Exception ex) { Console.WriteLine(ex.Message); throw; }
             }
         }
     }
