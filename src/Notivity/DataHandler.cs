@@ -14,7 +14,7 @@ namespace RaltaRo
 {
     internal class DataHandler
     {
-        public static string path = "C://Users/"+Environment.UserName+"/Documents";
+        public static string path = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
 
 
         public static void Create()
@@ -514,11 +514,10 @@ namespace RaltaRo
             int number = 1;
             foreach (var item in Utilities.listNotes)
             {
-                if (item.Name.Contains("Import"))
+                if (item.Name.StartsWith(basicImportName) && int.TryParse(item.Name.Substring(basicImportName.Length), out int taken) && taken >= number)
                 {
-                    number = int.Parse(item.Name.Substring(basicImportName.Length));
+                    number = taken;
                     number++;
-                    break;
                 }
             }
             name = basicImportName = basicImportName + number.ToString();
@@ -529,7 +528,7 @@ namespace RaltaRo
             }
             else
             {
-            return basicImportName + (Utilities.listNotes.Count).ToString()+1.ToString();
+            return basicImportName + (Utilities.listNotes.Count + 1).ToString();
             }
         }
         public static bool CheckNameAvailable(string name)
@@ -581,23 +580,25 @@ namespace RaltaRo
         }
         public static void ImportOlderFiles(string sourceDir, string destDir)
         {
-            if (Directory.Exists(destDir+"\\App"))
-            {
-                Directory.Delete(destDir+"\\App", true);
-            }
-            if (Directory.Exists(destDir + "\\BackUps"))
-            {
-                Directory.Delete(destDir + "\\BackUps", true);
-            }
             try
             {
+                if (!Directory.Exists(sourceDir))
+                    throw new DirectoryNotFoundException($"Source directory not found: {sourceDir}");
+                if (Directory.Exists(destDir+"\\App"))
+                {
+                    Directory.Delete(destDir+"\\App", true);
+                }
+                if (Directory.Exists(destDir + "\\BackUps"))
+                {
+                    Directory.Delete(destDir + "\\BackUps", true);
+                }
                 CopyDirectory(sourceDir, destDir, true);
+                Utilities.Restart();
             }
             catch (Exception ex)
             {
                 new TellBox(ex.Message, "Error").ShowDialog();
             }
-            Utilities.Restart();
         }
         
     }
