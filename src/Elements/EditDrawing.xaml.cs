@@ -197,10 +197,18 @@ namespace RaltaRo
             if (Utilities.audioDevices.Count > 0)
             {
                 string folderPath = noteFolderPath + @"Files/";
-                string fileName = $"voice_{DateTime.Now.ToString("ddMMyyyy")}_{DateTime.Now.Hour}{DateTime.Now.Minute}{DateTime.Now.Second}.wav";
+                string fileName = $"voice_{DateTime.Now.ToString("ddMMyyyy")}_{DateTime.Now.ToString("HHmmss")}.wav";
                 filePath = Path.Combine(folderPath, fileName);
                 r = new Recorder(RaltaRo.Properties.Settings.Default.SoundInputDeviceID, folderPath, fileName);
-                r.StartRecording();
+                try
+                {
+                    r.StartRecording();
+                }
+                catch (Exception ex)
+                {
+                    new TellBox(ex.Message, "Error").ShowDialog();
+                    Recorder_Btn.IsChecked = false;
+                }
             }
             else
             {

@@ -43,7 +43,18 @@ namespace RaltaRo.Controller
             catch { }
 
             // Aufnahme starten
-            sourceStream.StartRecording();
+            try
+            {
+                sourceStream.StartRecording();
+            }
+            catch
+            {
+                waveWriter.Dispose();
+                waveWriter = null;
+                sourceStream.Dispose();
+                sourceStream = null;
+                throw;
+            }
             isRecording = true;
         }
 
