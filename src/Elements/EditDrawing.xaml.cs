@@ -408,7 +408,7 @@ namespace RaltaRo
                 {
                     if (undo[undo.Count - 1].Type == UndoRedoType.Element)
                     {
-                        ink.Children.RemoveAt(undo[undo.Count - 1].Index);
+                        ink.Children.Remove(undo[undo.Count - 1].UIElement);
                         redo.Add(new UndoRedoContext()
                         {
                             IsRemove = false,
@@ -433,12 +433,13 @@ namespace RaltaRo
                 {
                     if (undo[undo.Count - 1].Type == UndoRedoType.Element)
                     {
-                        ink.Children.Add(CloneElement(undo[undo.Count - 1].UIElement));
+                        UIElement element = CloneElement(undo[undo.Count - 1].UIElement);
+                        ink.Children.Add(element);
                         redo.Add(new UndoRedoContext()
                         {
                             IsRemove = true,
                             Type = UndoRedoType.Element,
-                            UIElement = CloneElement(undo[undo.Count - 1].UIElement),
+                            UIElement = element,
                             Index = ink.Children.Count - 1
                         });
                         undo.RemoveAt(undo.Count - 1);
@@ -466,7 +467,7 @@ namespace RaltaRo
                 {
                     if (redo[redo.Count - 1].Type == UndoRedoType.Element)
                     {
-                        ink.Children.RemoveAt(redo[redo.Count - 1].Index);
+                        ink.Children.Remove(redo[redo.Count - 1].UIElement);
                         undo.Add(new UndoRedoContext()
                         {
                             IsRemove = false,
@@ -491,12 +492,13 @@ namespace RaltaRo
                 {
                     if (redo[redo.Count - 1].Type == UndoRedoType.Element)
                     {
-                        ink.Children.Add(CloneElement(redo[redo.Count - 1].UIElement));
+                        UIElement element = CloneElement(redo[redo.Count - 1].UIElement);
+                        ink.Children.Add(element);
                         undo.Add(new UndoRedoContext()
                         {
                             IsRemove = true,
                             Type = UndoRedoType.Element,
-                            UIElement = CloneElement(redo[redo.Count - 1].UIElement),
+                            UIElement = element,
                             Index = ink.Children.Count - 1
                         });
                         redo.RemoveAt(redo.Count - 1);
@@ -559,7 +561,7 @@ namespace RaltaRo
             undo.Add(new UndoRedoContext()
             {
                 IsRemove = true,
-                UIElement = CloneElement(element),
+                UIElement = element,
                 Type = UndoRedoType.Element,
                 Index = ink.Children.Count - 1
             });
