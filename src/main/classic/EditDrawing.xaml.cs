@@ -165,9 +165,10 @@ namespace RaltaRo
 
                 var pngImage = new PngBitmapEncoder();
                 pngImage.Frames.Add(BitmapFrame.Create(renderBitmapBg));
-                Stream fileStream = File.Create(path);
-                pngImage.Save(fileStream);
-                fileStream.Close();
+                using (Stream fileStream = File.Create(path))
+                {
+                    pngImage.Save(fileStream);
+                }
 
                 Utilities.listNotes[Utilities.currentNotesIndex].ImagePath = path;
             }
@@ -354,7 +355,7 @@ namespace RaltaRo
         private void inkCanvas_Drop(object sender, DragEventArgs e)
         {
             string[] filePaths = e.Data.GetData(DataFormats.FileDrop) as string[];
-            if (filePaths.Length >= 1)
+            if (filePaths != null && filePaths.Length >= 1)
             {
                 foreach (string filePath in filePaths)
                 {
@@ -394,7 +395,7 @@ namespace RaltaRo
            
 
 
-            string newName = $"{noteFolderPath}Files/media{System.DateTime.Now.ToShortDateString().Replace(".", "")}{System.DateTime.Now.Hour}{System.DateTime.Now.Minute}{System.DateTime.Now.Second}{System.DateTime.Now.Millisecond}{System.DateTime.Now.Microsecond}{System.DateTime.Now.Nanosecond}{System.IO.Path.GetExtension(filePath)}";
+            string newName = $"{noteFolderPath}Files/media{System.DateTime.Now.ToShortDateString().Replace(".", "")}{System.DateTime.Now.ToString("HHmmssfffffff")}{System.IO.Path.GetExtension(filePath)}";
 
             if (FileManagement.CopyFile(filePath, newName))
             {
@@ -531,7 +532,7 @@ namespace RaltaRo
 
             mediaElement.LoadedBehavior = MediaState.Manual;
             Button playBtn = new Button();
-            foreach (UIElement item in ink.GetSelectedElements())
+            foreach (UIElement item in new UIElement[] { mediaElement.Parent as UIElement })
             {
                 if (item is Grid)
                 {
@@ -564,8 +565,9 @@ namespace RaltaRo
         {
             Button pausePlayBtn = new Button();
             MediaElement mediaElement = new MediaElement();
+            IEnumerable<UIElement> grids = (sender as Button).Parent is Grid clicked ? new UIElement[] { clicked } : ink.GetSelectedElements();
 
-            foreach (UIElement item in ink.GetSelectedElements())
+            foreach (UIElement item in grids)
             {
                 if (item is Grid)
                 {
@@ -615,7 +617,7 @@ namespace RaltaRo
         {
             Color newColor = Color.FromArgb((byte)slider_A.Value, (byte)slider_R.Value, (byte)slider_G.Value, (byte)slider_B.Value);
 
-            colors.Add(new ColorListProps { Color = newColor, Text = $"R: {slider_A.Value}; G: {slider_R.Value}; B: {slider_G.Value}; A: {slider_B.Value}" });
+            colors.Add(new ColorListProps { Color = newColor, Text = $"R: {slider_R.Value}; G: {slider_G.Value}; B: {slider_B.Value}; A: {slider_A.Value}" });
             LB_Colors.SelectedIndex = 0;
             LB_Colors.ItemsSource = null;
             LB_Colors.ItemsSource = colors;
