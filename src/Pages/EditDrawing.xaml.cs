@@ -674,7 +674,7 @@ namespace RaltaRo
             asCount--;
             if (asCount == 0)
             {
-                asCount = 300000;
+                asCount = 30000;
                 SaveInkCanvas(Utilities.pages[LB_Pages.SelectedIndex].File);
                 DataHandler.Save();
                 DataHandler.SaveColors(colors);

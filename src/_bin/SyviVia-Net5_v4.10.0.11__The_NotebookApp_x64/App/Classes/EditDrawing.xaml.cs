@@ -69,7 +69,7 @@ namespace RaltaRo
 
         private int indexP = -1;
 
-        private int asCount = 300000;
+        private int asCount = 30000;
 
         bool allowLeft = true;
         bool allowRight = true;
@@ -81,6 +81,8 @@ namespace RaltaRo
         int preIndex = -1;
 
         string filePath = "";
+
+        string unreadFile = ""; //a page file that could not be loaded; it is not saved over
 
         #endregion
 
@@ -488,16 +490,18 @@ namespace RaltaRo
 
         private void SaveInkCanvas(string filename)
         {
+            if (filename == unreadFile)
+                return;
             try
             {
-                using (FileStream fs = File.Open(filename, FileMode.Create))
-                {
-                    System.Windows.Markup.XamlWriter.Save(ink, fs);
-                }
+                string xaml = System.Windows.Markup.XamlWriter.Save(ink);
+                File.WriteAllText(filename + ".tmp", xaml);
+                File.Move(filename + ".tmp", filename, true);
             }
             catch (Exception e)
             {
                 Console.WriteLine(e.Message);
+                new TellBox("The page could not be saved:\r\n" + e.Message, "Error").ShowDialog();
             }
         }
 
@@ -518,6 +522,7 @@ namespace RaltaRo
                             loadedCanvas.Strokes.Clear();
                             //Copy Elements
                             loadedCanvas.Children.Cast<UIElement>().ToList().ForEach(p => ink.Children.Add(this.CloneElement(p)));
+                            unreadFile = "";
 
                         }
                     }
@@ -525,6 +530,11 @@ namespace RaltaRo
                     {
                         Console.WriteLine(e.Message);
                         Loading.Hide();
+                        if (unreadFile != filename)
+                        {
+                            unreadFile = filename;
+                            new TellBox("The page could not be loaded, so it is not saved over:\r\n" + e.Message, "Error").ShowDialog();
+                        }
                     }
                 }
                 Loading.Hide();
@@ -533,6 +543,11 @@ namespace RaltaRo
             {
                 Console.WriteLine(e.Message);
                 Loading.Hide();
+                if (unreadFile != filename)
+                {
+                    unreadFile = filename;
+                    new TellBox("The page could not be loaded, so it is not saved over:\r\n" + e.Message, "Error").ShowDialog();
+                }
             }
         }
 
