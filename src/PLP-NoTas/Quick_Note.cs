@@ -84,7 +84,10 @@ namespace RaltaRo
                     }
                 }
 
-                MediaProgress.Maximum = me.NaturalDuration.TimeSpan.TotalSeconds;
+                if (me.NaturalDuration.HasTimeSpan)
+                {
+                    MediaProgress.Maximum = me.NaturalDuration.TimeSpan.TotalSeconds;
+                }
                 MediaProgress.Value = me.Position.TotalSeconds;
                 MediaVolume.Value = me.Volume * 100;
                 if (me.IsMuted)
@@ -244,7 +247,14 @@ namespace RaltaRo
         private void TableAdd_Btn_Click(object sender, RoutedEventArgs e)
         {
             table_popup.IsOpen = false;
-            AddTableToRichTextBox(int.Parse(TB_Rows.Text), int.Parse(TB_Cols.Text));
+            if (int.TryParse(TB_Rows.Text, out int rows) && int.TryParse(TB_Cols.Text, out int cols))
+            {
+                AddTableToRichTextBox(rows, cols);
+            }
+            else
+            {
+                new TellBox("Only numbers", "Error").ShowDialog();
+            }
             TB_Cols.Text = "";
             TB_Rows.Text = "";
         }
@@ -576,7 +586,14 @@ namespace RaltaRo
                 {
                     if (btn.Type == NoteTypes.Website)
                     {
-                        Process.Start(new ProcessStartInfo(btn.NoteName) { UseShellExecute = true });
+                        try
+                        {
+                            Process.Start(new ProcessStartInfo(btn.NoteName) { UseShellExecute = true });
+                        }
+                        catch (Exception ex)
+                        {
+                            new TellBox (ex.Message??"", "Error").ShowDialog();
+                        }
                     }
                     else if (btn.Type == NoteTypes.File)
                     {

@@ -26,7 +26,7 @@ namespace RaltaRo
         //Other
         private void DeleteMI_Click(object sender, RoutedEventArgs e)
         {
-            if(colors.Count > 1)
+            if(colors.Count > 1 && LB_Colors.SelectedIndex >= 0)
             {
                 colors.RemoveAt(LB_Colors.SelectedIndex);
                 LB_Colors.ItemsSource = null;
