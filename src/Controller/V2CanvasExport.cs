@@ -295,8 +295,8 @@ internal static class V2CanvasExport
                     }
                     if (double.IsNaN(width) || double.IsNaN(height))
                     {
-                        width = image.Source is BitmapSource bitmap ? bitmap.Width : 200;
-                        height = image.Source is BitmapSource bitmap2 ? bitmap2.Height : 200;
+                        width = double.IsNaN(width) ? (image.Source is BitmapSource bitmap ? bitmap.Width : 200) : width;
+                        height = double.IsNaN(height) ? (image.Source is BitmapSource bitmap2 ? bitmap2.Height : 200) : height;
                     }
                     return Element("image", id, x, y, width, height, rotation,
                         ("file", (object)file));
