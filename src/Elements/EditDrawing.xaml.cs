@@ -433,8 +433,11 @@ namespace RaltaRo
                 {
                     if (undo[undo.Count - 1].Type == UndoRedoType.Element)
                     {
-                        UIElement element = CloneElement(undo[undo.Count - 1].UIElement);
-                        ink.Children.Add(element);
+                        UIElement element = undo[undo.Count - 1].UIElement;
+                        if (!ink.Children.Contains(element))
+                        {
+                            ink.Children.Add(element);
+                        }
                         redo.Add(new UndoRedoContext()
                         {
                             IsRemove = true,
@@ -472,7 +475,7 @@ namespace RaltaRo
                         {
                             IsRemove = false,
                             Type = UndoRedoType.Element,
-                            UIElement = CloneElement(redo[redo.Count - 1].UIElement),
+                            UIElement = redo[redo.Count - 1].UIElement,
                         });
                         redo.RemoveAt(redo.Count - 1);
                     }
@@ -492,8 +495,11 @@ namespace RaltaRo
                 {
                     if (redo[redo.Count - 1].Type == UndoRedoType.Element)
                     {
-                        UIElement element = CloneElement(redo[redo.Count - 1].UIElement);
-                        ink.Children.Add(element);
+                        UIElement element = redo[redo.Count - 1].UIElement;
+                        if (!ink.Children.Contains(element))
+                        {
+                            ink.Children.Add(element);
+                        }
                         undo.Add(new UndoRedoContext()
                         {
                             IsRemove = true,
@@ -536,7 +542,7 @@ namespace RaltaRo
                 undo.Add(new UndoRedoContext()
                 {
                     IsRemove = false,
-                    UIElement = CloneElement(e),
+                    UIElement = e,
                     Type = UndoRedoType.Element
                 });
 
