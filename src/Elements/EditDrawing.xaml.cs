@@ -197,10 +197,18 @@ namespace RaltaRo
             if (Utilities.audioDevices.Count > 0)
             {
                 string folderPath = noteFolderPath + @"Files/";
-                string fileName = $"voice_{DateTime.Now.ToString("ddMMyyyy")}_{DateTime.Now.Hour}{DateTime.Now.Minute}{DateTime.Now.Second}.wav";
+                string fileName = $"voice_{DateTime.Now.ToString("ddMMyyyy")}_{DateTime.Now.ToString("HHmmss")}.wav";
                 filePath = Path.Combine(folderPath, fileName);
                 r = new Recorder(RaltaRo.Properties.Settings.Default.SoundInputDeviceID, folderPath, fileName);
-                r.StartRecording();
+                try
+                {
+                    r.StartRecording();
+                }
+                catch (Exception ex)
+                {
+                    new TellBox(ex.Message, "Error").ShowDialog();
+                    Recorder_Btn.IsChecked = false;
+                }
             }
             else
             {
@@ -400,7 +408,7 @@ namespace RaltaRo
                 {
                     if (undo[undo.Count - 1].Type == UndoRedoType.Element)
                     {
-                        ink.Children.RemoveAt(undo[undo.Count - 1].Index);
+                        ink.Children.Remove(undo[undo.Count - 1].UIElement);
                         redo.Add(new UndoRedoContext()
                         {
                             IsRemove = false,
@@ -425,12 +433,16 @@ namespace RaltaRo
                 {
                     if (undo[undo.Count - 1].Type == UndoRedoType.Element)
                     {
-                        ink.Children.Add(CloneElement(undo[undo.Count - 1].UIElement));
+                        UIElement element = undo[undo.Count - 1].UIElement;
+                        if (!ink.Children.Contains(element))
+                        {
+                            ink.Children.Add(element);
+                        }
                         redo.Add(new UndoRedoContext()
                         {
                             IsRemove = true,
                             Type = UndoRedoType.Element,
-                            UIElement = CloneElement(undo[undo.Count - 1].UIElement),
+                            UIElement = element,
                             Index = ink.Children.Count - 1
                         });
                         undo.RemoveAt(undo.Count - 1);
@@ -458,12 +470,12 @@ namespace RaltaRo
                 {
                     if (redo[redo.Count - 1].Type == UndoRedoType.Element)
                     {
-                        ink.Children.RemoveAt(redo[redo.Count - 1].Index);
+                        ink.Children.Remove(redo[redo.Count - 1].UIElement);
                         undo.Add(new UndoRedoContext()
                         {
                             IsRemove = false,
                             Type = UndoRedoType.Element,
-                            UIElement = CloneElement(redo[redo.Count - 1].UIElement),
+                            UIElement = redo[redo.Count - 1].UIElement,
                         });
                         redo.RemoveAt(redo.Count - 1);
                     }
@@ -483,12 +495,16 @@ namespace RaltaRo
                 {
                     if (redo[redo.Count - 1].Type == UndoRedoType.Element)
                     {
-                        ink.Children.Add(CloneElement(redo[redo.Count - 1].UIElement));
+                        UIElement element = redo[redo.Count - 1].UIElement;
+                        if (!ink.Children.Contains(element))
+                        {
+                            ink.Children.Add(element);
+                        }
                         undo.Add(new UndoRedoContext()
                         {
                             IsRemove = true,
                             Type = UndoRedoType.Element,
-                            UIElement = CloneElement(redo[redo.Count - 1].UIElement),
+                            UIElement = element,
                             Index = ink.Children.Count - 1
                         });
                         redo.RemoveAt(redo.Count - 1);
@@ -526,7 +542,7 @@ namespace RaltaRo
                 undo.Add(new UndoRedoContext()
                 {
                     IsRemove = false,
-                    UIElement = CloneElement(e),
+                    UIElement = e,
                     Type = UndoRedoType.Element
                 });
 
@@ -551,7 +567,7 @@ namespace RaltaRo
             undo.Add(new UndoRedoContext()
             {
                 IsRemove = true,
-                UIElement = CloneElement(element),
+                UIElement = element,
                 Type = UndoRedoType.Element,
                 Index = ink.Children.Count - 1
             });
