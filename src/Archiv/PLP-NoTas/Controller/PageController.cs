@@ -108,6 +108,10 @@ namespace RaltaRo.Controller
             catch (Exception e)
             {
                 Console.WriteLine(e.Message);
+                if (File.Exists(newpath + ".nts") && !File.Exists(oldpath + ".nts"))
+                {
+                    File.Move(newpath + ".nts", oldpath + ".nts");
+                }
                 return oldpath + ".nts";
             }
         }
