@@ -318,18 +318,19 @@ namespace RaltaRo
         private void CHB_Done_Click(object sender, RoutedEventArgs e)
         {
             var checkbox = sender as CheckBox;
+            int index = Utilities.listTasks.IndexOf(checkbox.DataContext as TaskContent);
             if (checkbox.IsChecked == true)
             {
-                Utilities.listTasks[LB_Tasks.SelectedIndex].IsDone = true;
-                Utilities.listTasks[LB_Tasks.SelectedIndex].Priority = 0;
+                Utilities.listTasks[index].IsDone = true;
+                Utilities.listTasks[index].Priority = 0;
                 Save();
             }
             else
             {
                 if (Utilities.listTasks.Count >= 1)
                 {
-                    Utilities.listTasks[LB_Tasks.SelectedIndex].IsDone = false;
-                    Utilities.listTasks[LB_Tasks.SelectedIndex].Priority = 1;
+                    Utilities.listTasks[index].IsDone = false;
+                    Utilities.listTasks[index].Priority = 1;
                 }
                 Save();
             }
@@ -344,9 +345,10 @@ namespace RaltaRo
 
         private void Click_Btn_Click(object sender, RoutedEventArgs e)
         {
-            if (LB_Tasks.SelectedIndex >= 0)
+            int index = Utilities.listTasks.IndexOf((sender as Button).DataContext as TaskContent);
+            if (index >= 0)
             {
-                TaskDetailWin TDWE = new TaskDetailWin(Utilities.listTasks[LB_Tasks.SelectedIndex].Task + " - Details", Utilities.pages[LB_Pages.SelectedIndex].File, LB_Tasks.SelectedIndex);
+                TaskDetailWin TDWE = new TaskDetailWin(Utilities.listTasks[index].Task + " - Details", Utilities.pages[LB_Pages.SelectedIndex].File, index);
                 TDWE.Closed += TDWE_Closed;
                 TDWE.ShowDialog();
             }
@@ -439,8 +441,8 @@ namespace RaltaRo
 
         private void LinkedNote_Btn_Click(object sender, RoutedEventArgs e)
         {
-            selectedIndex = LB_Tasks.SelectedIndex;
-            if (Utilities.listTasks[LB_Tasks.SelectedIndex].TreeNoteType == NoteTypes.None)
+            selectedIndex = Utilities.listTasks.IndexOf((sender as Button).DataContext as TaskContent);
+            if (Utilities.listTasks[selectedIndex].TreeNoteType == NoteTypes.None)
             {
                 SetupLink.Visibility = Visibility.Visible;
 
