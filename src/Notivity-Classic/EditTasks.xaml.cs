@@ -497,7 +497,14 @@ namespace RaltaRo
                 {
                     if (Utilities.listTasks[selectedIndex].TreeNoteType == NoteTypes.Website)
                     {
-                        Process.Start(new ProcessStartInfo(Utilities.listTasks[selectedIndex].TreeNoteName) { UseShellExecute = true });
+                        try
+                        {
+                            Process.Start(new ProcessStartInfo(Utilities.listTasks[selectedIndex].TreeNoteName) { UseShellExecute = true });
+                        }
+                        catch (Exception ex)
+                        {
+                            new TellBox(ex.Message ?? "", "Error").ShowDialog();
+                        }
                     }
                     else if (Utilities.listTasks[selectedIndex].TreeNoteType == NoteTypes.File)
                     {
