@@ -138,7 +138,7 @@ namespace RaltaRo
         void Save()
         {
             DataHandler.SaveTasks(Utilities.pages[LB_Pages.SelectedIndex].File);
-            TakeCover(DataHandler.path + "/Notivity/App/Thumbnails/" + TB_Name.Text + ".png");
+            TakeCover(DataHandler.path + "/Notivity/App/Thumbnails/" + Utilities.listNotes[Utilities.currentNotesIndex].Name + ".png");
             DataHandler.Save();
         }
 
@@ -150,9 +150,10 @@ namespace RaltaRo
                 render.Render(TasksGrid);
                 PngBitmapEncoder encoder = new PngBitmapEncoder();
                 encoder.Frames.Add(BitmapFrame.Create(render));
-                FileStream fstream = System.IO.File.Create(path);
-                encoder.Save(fstream);
-                fstream.Dispose();
+                using (FileStream fstream = System.IO.File.Create(path))
+                {
+                    encoder.Save(fstream);
+                }
                 Utilities.listNotes[Utilities.currentNotesIndex].ImagePath = path ?? "";
             }
             catch (Exception e)
@@ -238,7 +239,7 @@ namespace RaltaRo
                     DataHandler.RenameNotes(Utilities.listNotes[Utilities.currentNotesIndex].Name, TB_Name.Text.Trim());
                     Utilities.listNotes[Utilities.currentNotesIndex].Name = TB_Name.Text.Trim();
                     this.noteFolderPath = DataHandler.path + "/Notivity/App/Notes/" + Utilities.listNotes[Utilities.currentNotesIndex].Name + "/";
-                    MainWindow.UpdateTitle("Notivity - " + Utilities.listNotes[Utilities.currentNotesIndex].NotePad + " / " + Utilities.listNotes[Utilities.currentNotesIndex].Name + " (" + Utilities.listNotes[Utilities.currentNotesIndex].Type.ToString() + ")");
+                    MainWindow.UpdateTitle("Notivity Classic - " + Utilities.listNotes[Utilities.currentNotesIndex].NotePad + " / " + Utilities.listNotes[Utilities.currentNotesIndex].Name + " (" + Utilities.listNotes[Utilities.currentNotesIndex].Type.ToString() + ")");
 
                     foreach (var p in Utilities.pages)
                     {
