@@ -336,6 +336,7 @@ namespace RaltaRo
                         {
                             TellBox dialog = new($"Error while linking \"{Utilities.listNotes[Utilities.currentNotesIndex].Name}\" with \"{Utilities.listNotes[CB_ChooseLinkedNote.SelectedIndex - 1].Name}\"", "Error");
                             dialog.ShowDialog();
+                            return;
                         }
                     }
                     else
@@ -360,6 +361,7 @@ namespace RaltaRo
                         typeIcon = "plus";
                         TellBox dialog = new("Make sure that you have entered a valid web url, starting with http(s)://.", "Error");
                         dialog.ShowDialog();
+                        return;
                     }
                 }
                 else if (TC_LinkS.SelectedIndex == 2)
@@ -377,6 +379,7 @@ namespace RaltaRo
                         typeIcon = "plus";
                         TellBox dialog = new("Make sure that you have specified a valid file path.", "Error");
                         dialog.ShowDialog();
+                        return;
                     }
                 }
                 else
@@ -406,7 +409,16 @@ namespace RaltaRo
                         Utilities.listTasks[0].DateTime = datetime;
                     }
                     catch (Exception ex)
-                    { Console.WriteLine(ex.Message); }
+                    {
+                        Console.WriteLine(ex.Message);
+                        if ((DP_Date.Text + TB_Time.Text).Trim() != "")
+                        {
+                            Utilities.listTasks.RemoveAt(0);
+                            TellBox dialog = new("Make sure that you have entered a valid date and time.", "Error");
+                            dialog.ShowDialog();
+                            return;
+                        }
+                    }
 
                     DataHandler.SaveTasks(note);
                     this.Close();
@@ -422,7 +434,16 @@ namespace RaltaRo
                         Utilities.listTasks[index].DateTime = datetime;
                     }
                     catch (Exception ex)
-                    { Console.WriteLine(ex.Message); }
+                    {
+                        Console.WriteLine(ex.Message);
+                        if ((DP_Date.Text + TB_Time.Text).Trim() != "")
+                        {
+                            TellBox dialog = new("Make sure that you have entered a valid date and time.", "Error");
+                            dialog.ShowDialog();
+                            return;
+                        }
+                        Utilities.listTasks[index].DateTime = default;
+                    }
 
                     Utilities.listTasks[index].Task = TB_Task.Text;
                     Utilities.listTasks[index].Description = TB_Des.Text;
@@ -554,7 +575,7 @@ namespace RaltaRo
         {
             var box = sender as TextBox;
 
-            if (box.Text.Length == 2 && !box.Text.Contains(':'))
+            if (box.Text.Length == 2 && !box.Text.Contains(':') && e.Changes.Any(c => c.AddedLength > 0))
             {
                 box.Text += ":";
                 box.CaretIndex = 3;
