@@ -491,7 +491,7 @@ namespace RaltaRo
         {
             AddNoteWindow.Visibility = Visibility.Collapsed;
 
-            string newNoteName = TB_Task.Text + " - " + Utilities.CheckName();
+            string newNoteName = string.Concat(TB_Task.Text.Split(System.IO.Path.GetInvalidFileNameChars())) + " - " + Utilities.CheckName();
             Utilities.listNotes.Insert(0, new NotesContent()
             {
                 Name = newNoteName,
@@ -512,7 +512,7 @@ namespace RaltaRo
         {
             AddNoteWindow.Visibility = Visibility.Collapsed;
 
-            string newNoteName = TB_Task.Text + " - " + Utilities.CheckName();
+            string newNoteName = string.Concat(TB_Task.Text.Split(System.IO.Path.GetInvalidFileNameChars())) + " - " + Utilities.CheckName();
             Utilities.listNotes.Insert(0, new NotesContent()
             {
                 Name = newNoteName,
@@ -533,7 +533,7 @@ namespace RaltaRo
         {
             AddNoteWindow.Visibility = Visibility.Collapsed;
 
-            string newNoteName = TB_Task.Text + " - " + Utilities.CheckName();
+            string newNoteName = string.Concat(TB_Task.Text.Split(System.IO.Path.GetInvalidFileNameChars())) + " - " + Utilities.CheckName();
             Utilities.listNotes.Insert(0, new NotesContent()
             {
                 Name = newNoteName,
