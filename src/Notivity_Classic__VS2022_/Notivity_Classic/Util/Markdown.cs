@@ -3,6 +3,8 @@ public class MarkDownStyles
   public static string CSS() //default H1 Colors (Black and White)
   {
     RaltaRo.Properties.Settings settings = RaltaRo.Properties.Settings.Default;
+    if (settings.Theme != 2) // the custom theme keeps its heading colours
+      ResetHeadingColors(settings.Theme);
 
     string defaultCSS = $"body {{ background: white; color: black; font-family: '{settings.MDFontFamily}', serif; Padding: 5px 20px 0 20px;}} " +
             $"h1 {{ color: {settings.ColorH1}; }}" +
@@ -53,15 +55,12 @@ public class MarkDownStyles
     switch (settings.Theme)
     {
       case 0: // Classic
-        ResetHeadingColors(0);
         return defaultCSS;
       case 1: // Dark
-        ResetHeadingColors(1);
         return darkCSS;
       case 2: // Custom
         return customCSS;
       default:
-        ResetHeadingColors(3);
         return darkCSS;
     }
   }
