@@ -42,6 +42,10 @@ namespace RaltaRo
 
             foreach (UIElement child in InternalChildren)
             {
+                // A child the app collapsed stays collapsed; the panel itself only hides.
+                if (child.Visibility == Visibility.Collapsed)
+                    continue;
+
                 // Half a pixel of tolerance absorbs layout rounding.
                 double h = child.DesiredSize.Height;
 
