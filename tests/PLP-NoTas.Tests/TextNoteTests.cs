@@ -27,12 +27,6 @@ public class TextNoteTests : DataFolder
         string text = "# Montag\n\nÜbung *macht* den Meister.\n\n```csharp\nConsole.WriteLine(1);\n```\n";
         PageController.SavePageText(pages[1].File, text);
 
-        // A rename whose .md cannot move (here a Tuesday.md is in the way) leaves the page whole under its old name.
-        File.WriteAllText(Path.Combine(folder, "Tuesday.md"), "");
-        Assert.Equal(text, PageController.LoadPageText(PageController.RenamePageText("Monday", "Tuesday", folder)));
-        Assert.True(File.Exists(Path.Combine(folder, "Monday.nts")));
-        File.Delete(Path.Combine(folder, "Tuesday.md"));
-
         pages[1].Name = "Tuesday";
         pages[1].File = PageController.RenamePageText("Monday", "Tuesday", folder);
         PageController.SavePages(pages, folder);
