@@ -442,7 +442,6 @@ namespace RaltaRo
                             dialog.ShowDialog();
                             return;
                         }
-                        Utilities.listTasks[index].DateTime = default;
                     }
 
                     Utilities.listTasks[index].Task = TB_Task.Text;
