@@ -138,7 +138,7 @@ namespace RaltaRo
         void Save()
         {
             DataHandler.SaveTasks(Utilities.pages[LB_Pages.SelectedIndex].File);
-            TakeCover(DataHandler.path + "/Notivity/App/Thumbnails/" + TB_Name.Text + ".png");
+            TakeCover(DataHandler.path + "/Notivity/App/Thumbnails/" + Utilities.listNotes[Utilities.currentNotesIndex].Name + ".png");
             DataHandler.Save();
         }
 
@@ -150,9 +150,10 @@ namespace RaltaRo
                 render.Render(TasksGrid);
                 PngBitmapEncoder encoder = new PngBitmapEncoder();
                 encoder.Frames.Add(BitmapFrame.Create(render));
-                FileStream fstream = System.IO.File.Create(path);
-                encoder.Save(fstream);
-                fstream.Dispose();
+                using (FileStream fstream = System.IO.File.Create(path))
+                {
+                    encoder.Save(fstream);
+                }
                 Utilities.listNotes[Utilities.currentNotesIndex].ImagePath = path ?? "";
             }
             catch (Exception e)
@@ -238,7 +239,7 @@ namespace RaltaRo
                     DataHandler.RenameNotes(Utilities.listNotes[Utilities.currentNotesIndex].Name, TB_Name.Text.Trim());
                     Utilities.listNotes[Utilities.currentNotesIndex].Name = TB_Name.Text.Trim();
                     this.noteFolderPath = DataHandler.path + "/Notivity/App/Notes/" + Utilities.listNotes[Utilities.currentNotesIndex].Name + "/";
-                    MainWindow.UpdateTitle("Notivity - " + Utilities.listNotes[Utilities.currentNotesIndex].NotePad + " / " + Utilities.listNotes[Utilities.currentNotesIndex].Name + " (" + Utilities.listNotes[Utilities.currentNotesIndex].Type.ToString() + ")");
+                    MainWindow.UpdateTitle("Notivity Classic - " + Utilities.listNotes[Utilities.currentNotesIndex].NotePad + " / " + Utilities.listNotes[Utilities.currentNotesIndex].Name + " (" + Utilities.listNotes[Utilities.currentNotesIndex].Type.ToString() + ")");
 
                     foreach (var p in Utilities.pages)
                     {
@@ -318,18 +319,19 @@ namespace RaltaRo
         private void CHB_Done_Click(object sender, RoutedEventArgs e)
         {
             var checkbox = sender as CheckBox;
+            int index = Utilities.listTasks.IndexOf(checkbox.DataContext as TaskContent);
             if (checkbox.IsChecked == true)
             {
-                Utilities.listTasks[LB_Tasks.SelectedIndex].IsDone = true;
-                Utilities.listTasks[LB_Tasks.SelectedIndex].Priority = 0;
+                Utilities.listTasks[index].IsDone = true;
+                Utilities.listTasks[index].Priority = 0;
                 Save();
             }
             else
             {
                 if (Utilities.listTasks.Count >= 1)
                 {
-                    Utilities.listTasks[LB_Tasks.SelectedIndex].IsDone = false;
-                    Utilities.listTasks[LB_Tasks.SelectedIndex].Priority = 1;
+                    Utilities.listTasks[index].IsDone = false;
+                    Utilities.listTasks[index].Priority = 1;
                 }
                 Save();
             }
@@ -344,9 +346,10 @@ namespace RaltaRo
 
         private void Click_Btn_Click(object sender, RoutedEventArgs e)
         {
-            if (LB_Tasks.SelectedIndex >= 0)
+            int index = Utilities.listTasks.IndexOf((sender as Button).DataContext as TaskContent);
+            if (index >= 0)
             {
-                TaskDetailWin TDWE = new TaskDetailWin(Utilities.listTasks[LB_Tasks.SelectedIndex].Task + " - Details", Utilities.pages[LB_Pages.SelectedIndex].File, LB_Tasks.SelectedIndex);
+                TaskDetailWin TDWE = new TaskDetailWin(Utilities.listTasks[index].Task + " - Details", Utilities.pages[LB_Pages.SelectedIndex].File, index);
                 TDWE.Closed += TDWE_Closed;
                 TDWE.ShowDialog();
             }
@@ -439,8 +442,8 @@ namespace RaltaRo
 
         private void LinkedNote_Btn_Click(object sender, RoutedEventArgs e)
         {
-            selectedIndex = LB_Tasks.SelectedIndex;
-            if (Utilities.listTasks[LB_Tasks.SelectedIndex].TreeNoteType == NoteTypes.None)
+            selectedIndex = Utilities.listTasks.IndexOf((sender as Button).DataContext as TaskContent);
+            if (Utilities.listTasks[selectedIndex].TreeNoteType == NoteTypes.None)
             {
                 SetupLink.Visibility = Visibility.Visible;
 
@@ -495,7 +498,14 @@ namespace RaltaRo
                 {
                     if (Utilities.listTasks[selectedIndex].TreeNoteType == NoteTypes.Website)
                     {
-                        Process.Start(new ProcessStartInfo(Utilities.listTasks[selectedIndex].TreeNoteName) { UseShellExecute = true });
+                        try
+                        {
+                            Process.Start(new ProcessStartInfo(Utilities.listTasks[selectedIndex].TreeNoteName) { UseShellExecute = true });
+                        }
+                        catch (Exception ex)
+                        {
+                            new TellBox(ex.Message ?? "", "Error").ShowDialog();
+                        }
                     }
                     else if (Utilities.listTasks[selectedIndex].TreeNoteType == NoteTypes.File)
                     {
