@@ -79,7 +79,7 @@ namespace RaltaRo
                     {
                         Console.WriteLine("PM");
 
-                        if (timenow >= 13 && timenow <= 16)
+                        if (timenow >= 12 && timenow <= 16)
                         {
                             TB_Welcome.Text = "Hello " + Environment.UserName;
                         }
@@ -173,7 +173,7 @@ namespace RaltaRo
         {
             foreach (CalendarEventContext item in Utilities.calendarEvents)
             {
-                if (CheckDateIsInFuture(item.DateDayStart) == 1)
+                if (CheckDateIsInFuture(item.DateDayEnd) == 1)
                 {
                     events.Add(new CalendarEventDashboardContext()
                     {
@@ -437,11 +437,18 @@ namespace RaltaRo
                 {
                     if (context.LinkedNote.Type == NoteTypes.Website)
                     {
-                        ProcessStartInfo psi = new ProcessStartInfo(context.LinkedNote.Name)
+                        try
                         {
-                            UseShellExecute = true
-                        };
-                        Process.Start(psi);
+                            ProcessStartInfo psi = new ProcessStartInfo(context.LinkedNote.Name)
+                            {
+                                UseShellExecute = true
+                            };
+                            Process.Start(psi);
+                        }
+                        catch (Exception e)
+                        {
+                            new TellBox(e.Message ?? "", "Error").ShowDialog();
+                        }
                     }
                     else if (context.LinkedNote.Type == NoteTypes.File)
                     {

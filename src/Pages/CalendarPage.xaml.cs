@@ -57,6 +57,7 @@ namespace RaltaRo
             dayName5.Text = DoW[5].ToString();
             dayName6.Text = DoW[6].ToString();
             int dayIndex = -1;
+            todayIndex = -1;
             dayList.Clear();
             CalendarThemeColors calendarThemeColors = Themes.GetCalendarThemeColors();
             for (int i = -offset; i < 42 - offset; i++)
@@ -376,7 +377,7 @@ namespace RaltaRo
                 {
                     try
                     {
-                        endTime = DateTime.Parse(VonDate.Text + " " + BisTime.Text);
+                        endTime = DateTime.Parse(BisDate.Text + " " + BisTime.Text);
                     }
                     catch (Exception ex)
                     {
@@ -480,6 +481,10 @@ namespace RaltaRo
 
         private void editEventBtn_Click(object sender, RoutedEventArgs e)
         {
+            if (lbEvents.SelectedIndex < 0)
+            {
+                return;
+            }
             addEventDialog.Visibility = Visibility.Visible;
             isEdit = true;
             editIndex = calendarEvents[lbEvents.SelectedIndex].OriginalIndex;
@@ -506,16 +511,19 @@ namespace RaltaRo
             if (context.LinkedNote.Type == NoteTypes.File)
             {
                 TB_FileLink.Text = context.LinkedNote.Name;
+                TC_LinkS.SelectedIndex = 2;
             }
             else if (context.LinkedNote.Type == NoteTypes.Website)
             {
                 TB_WebLink.Text = context.LinkedNote.Name;
+                TC_LinkS.SelectedIndex = 1;
             }
             else if (context.LinkedNote.Type == NoteTypes.Tasks
                 || context.LinkedNote.Type == NoteTypes.Text
                 || context.LinkedNote.Type == NoteTypes.Draw)
             {
                 CB_ChooseLinkedNote.Text = context.LinkedNote.Name;
+                TC_LinkS.SelectedIndex = 0;
             }
             lbEvents.UnselectAll();
         }
@@ -575,7 +583,10 @@ namespace RaltaRo
 
         private void goToBtn_Click(object sender, RoutedEventArgs e)
         {
-            GoToLink(calendarEvents[lbEvents.SelectedIndex]);
+            if (lbEvents.SelectedIndex >= 0)
+            {
+                GoToLink(calendarEvents[lbEvents.SelectedIndex]);
+            }
         }
 
         private void GoToLink(CalendarEventContext context)
@@ -640,7 +651,12 @@ namespace RaltaRo
                 {
                     if (context.LinkedNote.Type == NoteTypes.Website)
                     {
-                        _ = Process.Start(new ProcessStartInfo(context.LinkedNote.Name) { UseShellExecute = true });
+                        try
+                        {
+                            _ = Process.Start(new ProcessStartInfo(context.LinkedNote.Name) { UseShellExecute = true });
+                        }
+                        catch (Exception ex)
+                        { _ = new TellBox(ex.Message ?? "", "Error").ShowDialog(); }
                     }
                     else if (context.LinkedNote.Type == NoteTypes.File)
                     {
