@@ -745,7 +745,7 @@ namespace RaltaRo
         {
             if (sender is TextBox textBox)
             {
-                if (textBox.Text.Length == 2 && !textBox.Text.Contains(':'))
+                if (textBox.Text.Length == 2 && !textBox.Text.Contains(':') && e.Changes.Any(c => c.AddedLength > 0))
                 {
                     textBox.Text += ":";
                     textBox.CaretIndex = 3;
