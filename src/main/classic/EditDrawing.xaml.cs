@@ -140,7 +140,7 @@ namespace RaltaRo
                 
                     DeleteEmptyRTB();
 
-                TakeCover(DataHandler.path + "/Notivity/App/Thumbnails/" + TB_Name.Text + ".png");
+                TakeCover(DataHandler.path + "/Notivity/App/Thumbnails/" + Utilities.listNotes[Utilities.currentNotesIndex].Name + ".png");
                 DataHandler.SaveColors(colors);
                 DataHandler.Save();
                 Console.WriteLine("Saved Draw");
