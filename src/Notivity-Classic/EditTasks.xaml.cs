@@ -26,6 +26,7 @@ namespace RaltaRo
     {
         int selectedIndex = 0;
         bool isEdit = false;
+        bool allowAddTask = true;
 
         private string noteFolderPath = "";
 
@@ -429,9 +430,14 @@ namespace RaltaRo
 
         private void Keys()
         {
-            if (Keyboard.IsKeyDown(Key.LeftCtrl) && !Keyboard.IsKeyDown(Key.LeftShift) && !Keyboard.IsKeyDown(Key.LWin) && !Keyboard.IsKeyDown(Key.LeftAlt) && Keyboard.IsKeyDown(Key.T))
+            if (Keyboard.IsKeyDown(Key.LeftCtrl) && !Keyboard.IsKeyDown(Key.LeftShift) && !Keyboard.IsKeyDown(Key.LWin) && !Keyboard.IsKeyDown(Key.LeftAlt) && Keyboard.IsKeyDown(Key.T) && allowAddTask)
             {
+                allowAddTask = false;
                 AddTask();
+            }
+            if (Keyboard.IsKeyUp(Key.T) && !allowAddTask)
+            {
+                allowAddTask = true;
             }
             if (Keyboard.IsKeyDown(Key.LeftCtrl) && Keyboard.IsKeyDown(Key.LeftShift) && !Keyboard.IsKeyDown(Key.LWin) && !Keyboard.IsKeyDown(Key.LeftAlt) && Keyboard.IsKeyDown(Key.D))
             {

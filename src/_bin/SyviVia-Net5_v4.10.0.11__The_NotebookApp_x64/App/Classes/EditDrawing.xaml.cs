@@ -74,6 +74,7 @@ namespace RaltaRo
         bool allowLeft = true;
         bool allowRight = true;
         bool allowRecord = true;
+        bool allowSave = true, allowClear = true, allowExport = true;
         bool isEdit = false;
 
         RichTextBox RTB_EMNone = new RichTextBox()!;
