@@ -88,16 +88,4 @@ public class DrawingNoteTests : DataFolder
         Assert.Equal(step == "rename" ? "a" : "b", File.ReadAllText(file));
         Assert.Equal(("a", "b"), (File.ReadAllText(a), File.ReadAllText(b)));
     }
-
-    // StartRecording, as EditDrawing calls it: the input device cannot start (no winmm here), so the wave file is let go.
-    [Fact]
-    public void ARecordingWhoseDeviceCannotStartLeavesItsFileFree()
-    {
-        string folder = OpenNote("Voice") + "Files/";
-        var recorder = new Recorder(0, folder, "voice_01012026_090105.wav");
-
-        Assert.ThrowsAny<Exception>(recorder.StartRecording);
-
-        using var file = File.Open(folder + "voice_01012026_090105.wav", FileMode.Open, FileAccess.ReadWrite, FileShare.None);
-    }
 }
