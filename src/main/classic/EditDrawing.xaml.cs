@@ -395,7 +395,7 @@ namespace RaltaRo
            
 
 
-            string newName = $"{noteFolderPath}Files/media{System.DateTime.Now.ToShortDateString().Replace(".", "")}{System.DateTime.Now.ToString("HHmmssfffffff")}{System.IO.Path.GetExtension(filePath)}";
+            string newName = $"{noteFolderPath}Files/media{System.DateTime.Now.ToString("ddMMyyyy")}{System.DateTime.Now.ToString("HHmmssfffffff")}{System.IO.Path.GetExtension(filePath)}";
 
             if (FileManagement.CopyFile(filePath, newName))
             {
