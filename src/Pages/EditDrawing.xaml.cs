@@ -1,20 +1,26 @@
+using Microsoft.Win32;
+using Ookii.Dialogs.Wpf;
+using RaltaRo.Controller;
+using RaltaRo.ListContent;
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
-using System.Windows.Media.Animation;
-using Microsoft.Win32;
 using System.Windows.Shapes;
-using Ookii.Dialogs.Wpf;
-using System.IO.Compression;
-using System.IO;
-using System.Windows.Media.Imaging;
-using System.Windows.Ink;
-using RaltaRo.Controller;
+using Brushes = System.Windows.Media.Brushes;
+using Path = System.IO.Path;
+using Color = System.Windows.Media.Color;
+using Image = System.Windows.Controls.Image;
+using MessageBox = System.Windows.MessageBox;
+using RadioButton = System.Windows.Controls.RadioButton;
+using UserControl = System.Windows.Controls.UserControl;
+
+#pragma warning disable CS8618, CS8600, CS8602, CS8618, CS8622, CS8602, CS8629, CS1998
 
 namespace RaltaRo
 {
@@ -23,663 +29,528 @@ namespace RaltaRo
     /// </summary>
     public partial class EditDrawing : Page
     {
-        //Other
-        private void DeleteMI_Click(object sender, RoutedEventArgs e)
+        #region Variable Area
+
+        private UIElementCollection? copyPasteElem;
+
+        private System.Windows.Ink.DrawingAttributes da = new();
+        private List<ListContent.ColorListProps> colors = new();
+        private List<ListContent.StrokeStrength> strengths = new();
+        private List<ListContent.UndoRedoContext> undo = new();
+        private List<ListContent.UndoRedoContext> redo = new();
+
+
+        string backgroundMode = "0";
+        string bgColor = "";
+        string noteFolderPath = "";
+
+        public List<double> Size { get; set; } = new List<double>
         {
-            if(colors.Count > 1 && LB_Colors.SelectedIndex >= 0)
+            8, 9, 10, 11, 12, 13, 14, 16, 18, 20, 22, 24, 26, 28, 32, 36, 48, 72, 96
+        };
+
+        private Controller.Recorder? r;
+
+        string shapeType = "Rectangle";
+
+        bool allowShapes = false;
+        bool isDragging = false;
+        System.Windows.Point startPoint;
+        Shape shape;
+        double offset;
+
+        
+
+        InkCanvasEditingMode icem = InkCanvasEditingMode.Ink;
+
+        #endregion
+
+        #region Variable Area for Notetaking-feature
+
+        private int indexP = -1;
+
+        private int asCount = 30000;
+
+        bool allowLeft = true;
+        bool allowRight = true;
+        bool allowRecord = true;
+        bool allowSave = true, allowClear = true, allowExport = true;
+        bool isEdit = false;
+
+        RichTextBox RTB_EMNone = new RichTextBox()!;
+
+        int preIndex = -1;
+
+        string filePath = "";
+
+        string unreadFile = ""; //a page file that could not be loaded; it is not saved over
+
+        #endregion
+
+        public EditDrawing()
+        {
+            Loading.Show();
+            InitializeComponent();
+
+            copyPasteElem = new UIElementCollection(ink, ink);
+
+            noteFolderPath = DataHandler.path + "/Notivity/App/Notes/" + Utilities.listNotes[Utilities.currentNotesIndex].Name + "/";
+
+            NoteManagement.CreateWorkspaceFolders(noteFolderPath, "Files");
+            Properties.Settings.Default.LastOpenNoteIndex = Utilities.currentNotesIndex;
+            //Check if the note is the last edited note of the nototebook and save it.
+            for (int a = 0; a < Utilities.listNotePads.Count; a++)
             {
-                colors.RemoveAt(LB_Colors.SelectedIndex);
-                LB_Colors.ItemsSource = null;
-                LB_Colors.ItemsSource = colors;
-                CB_ShapeBorder.ItemsSource = null;
-                CB_ShapeBorder.ItemsSource = colors;
-                CB_ShapeFill.ItemsSource = null;
-                CB_ShapeFill.ItemsSource = colors;
-                LB_Colors.SelectedIndex = colors.Count - 1;
-            }
-        }
-
-        private void TB_Hex_TextChanged(object sender, TextChangedEventArgs e)
-        {
-            try
-            {
-                Color c = (Color)ColorConverter.ConvertFromString(TB_Hex.Text);
-                slider_A.Value = c.A; slider_B.Value = c.B; slider_G.Value = c.G; slider_R.Value = c.R;
-            }
-            catch(Exception exc) { Console.WriteLine(exc.Message); }
-        }
-
-        private void SZoom_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
-        {
-            double Display = S_Zoom.Value * 100;
-            TB_zoom.Text = ((int)Display).ToString() +"%";
-        }
-
-        #region Shapes
-        private void Shapes_Btn_Click(object sender, RoutedEventArgs e)
-        {
-            popup1.IsOpen = true;
-        }
-
-        private void Rectangle_Btn_Click(object sender, RoutedEventArgs e)
-        {
-            popup1.IsOpen = false;
-            shapeType = "Rectangle";
-            icem = ink.EditingMode;
-            ink.EditingMode = InkCanvasEditingMode.None;
-            allowShapes = true;
-        }
-
-        private void Ellipse_Btn_Click(object sender, RoutedEventArgs e)
-        {
-            popup1.IsOpen = false;
-            shapeType = "Ellipse";
-            icem = ink.EditingMode;
-            ink.EditingMode = InkCanvasEditingMode.None;
-            allowShapes = true;
-        }
-
-        private void Line_Btn_Click(object sender, RoutedEventArgs e)
-        {
-            popup1.IsOpen = false;
-            shapeType = "Line";
-            icem = ink.EditingMode;
-            ink.EditingMode = InkCanvasEditingMode.None;
-            allowShapes = true;
-        }
-
-        private void Canvas_MouseDown(object sender, MouseButtonEventArgs e)
-        {
-            if (e.LeftButton == MouseButtonState.Pressed && ink.EditingMode == InkCanvasEditingMode.None && shapeType != "" && allowShapes) 
+                if (Utilities.listNotePads[a].Name == Utilities.listNotes[Utilities.currentNotesIndex].NotePad)
                 {
-                    isDragging = true;
-                startPoint = e.GetPosition(ink);
-
-                Point current = e.GetPosition(ink);
-                Console.WriteLine($"X: {current.X}, Y: {current.Y}");
-
-                Color border, fill;
-                try { border = colors[CB_ShapeBorder.SelectedIndex].Color;
-                     fill = colors[CB_ShapeFill.SelectedIndex].Color;
-                    }
-                catch(Exception exc) { Console.WriteLine(exc.Message);
-                                       border = Colors.Black;
-                                       fill = Colors.Transparent;
-                                     }
-
-                if (shapeType == "Rectangle")
-                    {
-                        shape = new Rectangle
-                        {
-                            Stroke = new SolidColorBrush(border),
-                            StrokeThickness = Math.Min(da.Height, da.Width),
-                            Fill = new SolidColorBrush(fill)
-                        };
-                    }
-                    else if (shapeType == "Ellipse")
-                    {
-                        shape = new Ellipse
-                        {
-                            Stroke = new SolidColorBrush(border),
-                            StrokeThickness = Math.Min(da.Height, da.Width),
-                            Fill = new SolidColorBrush(fill)
-                        };
-                    }
-                    else if (shapeType == "Line")
-                    {
-                        shape = new System.Windows.Shapes.Line
-                        {
-                            Stroke = new SolidColorBrush(border),
-                            StrokeThickness = Math.Min(da.Height, da.Width),
-                        X1 = 0,
-                        Y1 = 0,
-                        X2 = 0,
-                        Y2 = 0
-                        };
-                    }
-
-                if (shapeType == "Line")
-                {
-                    ink.Children.Add(shape);
-                    InkCanvas.SetLeft(shape, current.X);
-                    InkCanvas.SetTop(shape, current.Y);
-                }
-                else
-                {
-                    ink.Children.Add(shape);
-                    InkCanvas.SetLeft(shape, current.X);
-                    InkCanvas.SetTop(shape, current.Y);
-                    Console.WriteLine($"X: {current.X}, Y: {current.Y}");
+                    Utilities.listNotePads[a].LastEditedNote = Utilities.currentNotesIndex;
+                    break;
                 }
             }
-        }
 
-        private void Canvas_MouseMove(object sender, System.Windows.Input.MouseEventArgs e)
-        {
-            if (isDragging && ink.EditingMode == InkCanvasEditingMode.None)
+            MainWindow.UpdateTitle("Notivity Classic - " + Utilities.listNotes[Utilities.currentNotesIndex].NotePad + " / " + Utilities.listNotes[Utilities.currentNotesIndex].Name + " (" + Utilities.listNotes[Utilities.currentNotesIndex].Type + ")");
+            colors = DataHandler.LoadColors();
+            strengths = DataHandler.LoadStrengths();
+            TB_Name.Text = Utilities.listNotes[Utilities.currentNotesIndex].Name;
+            SetPad_btn.Content = NoteManagement.GetWorkspaceOfNote(Utilities.currentNotesIndex);
+            Utilities.listNotes[Utilities.currentNotesIndex].TypeIcon = "\xF5AE";
+
+            LB_Colors.ItemsSource = colors;
+            CB_ShapeFill.ItemsSource = colors;
+            CB_ShapeBorder.ItemsSource = colors;
+
+            LB_Colors.SelectedIndex = 12;
+
+            CB_StrokeThickness.ItemsSource = strengths;
+            CB_StrokeThickness.SelectedIndex = 0;
+            da.Height = strengths[CB_StrokeThickness.SelectedIndex].Height;
+            da.Width = strengths[CB_StrokeThickness.SelectedIndex].Width;
+            Pen();
+
+            SetupPages();
+
+            #region Drawing Props Start-up
+
+            da.Color = Colors.Black;
+            da.IgnorePressure = false;
+            da.IsHighlighter = false;
+            da.Width = 5;
+            da.Height = 5;
+            ApplyProps();
+            #endregion
+
+
+            #region Color Picker setup
+            box_R.Text = "0";
+            box_G.Text = "0";
+            box_B.Text = "0";
+            box_A.Text = "255";
+            #endregion
+
+
+            if (Utilities.IsMenuDropAlignmentOff == "0")
             {
-                Point current = e.GetPosition(ink);
-                double newX = Math.Abs(current.X - startPoint.X);
-                double newY = Math.Abs(current.Y - startPoint.Y);
-                double x = Math.Min(startPoint.X, current.X);
-                double y = Math.Min(startPoint.Y, current.Y);
-
-                if (shapeType == "Line")
-                {
-                    double lastPointX = current.X - startPoint.X;
-                    double lastPointY = current.Y - startPoint.Y;
-
-                    ((Line)shape).X2 = lastPointX;
-                    ((Line)shape).Y2 = lastPointY;
-                    return;
-                }
-                else
-                {
-                    shape.Width = newX;
-                    shape.Height = newY;
-                    InkCanvas.SetLeft(shape, x);
-                    InkCanvas.SetTop(shape, y);
-                }
+                popup1.HorizontalOffset = 0;
+                dialog_popup.HorizontalOffset = 0;
+                table_popup.HorizontalOffset = 0;
+                rtb_color_popup.HorizontalOffset = 0;
             }
-        }
-
-        private void Canvas_MouseUp(object sender, MouseButtonEventArgs e)
-        {
-            if (e.LeftButton == MouseButtonState.Released && ink.EditingMode == InkCanvasEditingMode.None && allowShapes)
+            else
             {
-                isDragging = false;
-                allowShapes = false;
-                ink.EditingMode = icem;
+                popup1.HorizontalOffset = 100;
+                dialog_popup.HorizontalOffset = 190;
+                table_popup.HorizontalOffset = 180;
+                rtb_color_popup.HorizontalOffset = 160;
             }
-        }
-        #endregion Shapes
 
-        #region Canvas Controls
-        private void Clear_Btn_Click(object sender, RoutedEventArgs e)
-        {
-            Clear();
+            S_Zoom.Value = 1;
+
+            //Loading font sizes
+            cmbFontFamilyIg.ItemsSource = Fonts.SystemFontFamilies.OrderBy(f => f.Source);
+            cmbFontSizeIg.ItemsSource = new List<double>() { 8, 9, 10, 11, 12, 13, 14, 16, 18, 20, 22, 24, 26, 28, 32, 36, 48, 72, 96 };
+
+            MediaSpeed.SelectedIndex = 3; //Selecting 1.00X in MediaSpeedAdjusting
+
+            Timer();
         }
 
-        private void Clear()
+        private string Pages()
         {
-            if (new TellBox("Do you want to clear the canvas?", "Clear Canvas", Visibility.Visible, 0).ShowDialog() == true)
+            string s = "";
+
+            foreach (var p in Utilities.pages)
             {
-                ink.Children.Clear();
-                ink.Strokes.Clear();
+                s = s + p.Name + "\n";
             }
+
+            return s;
         }
 
-        private void Clear_Btn_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+
+        private void SetupPages()
         {
+            redo.Clear();
+            undo.Clear();
+            Console.WriteLine($"\n{Utilities.pages.Count}\n{Pages()}{Utilities.listNotes[Utilities.currentNotesIndex].Name}\n");
+            Utilities.pages.Clear();
+            Utilities.pages = PageController.LoadPages(noteFolderPath);
+
+
+            
+
             ink.Children.Clear();
             ink.Strokes.Clear();
+
+            Console.WriteLine($"\n{Utilities.pages.Count}\n{Pages()}{Utilities.listNotes[Utilities.currentNotesIndex].Name}\n");
+
+            if (Utilities.listNotes[Utilities.currentNotesIndex].PageIndex < 0 || Utilities.listNotes[Utilities.currentNotesIndex].PageIndex >= Utilities.pages.Count)
+            { Utilities.listNotes[Utilities.currentNotesIndex].PageIndex = 0; }
+
+            var index = Utilities.listNotes[Utilities.currentNotesIndex].PageIndex;
+            if (Utilities.pages.Count >= 1 && index < Utilities.pages.Count)
+            {
+                LB_Pages.ItemsSource = Utilities.pages;
+                LB_Pages.SelectedIndex = index;
+                LoadInkCanvas(Utilities.pages[index].File!);
+            }
+            else
+            {
+                var page1 = PageController.GetFirstPage(noteFolderPath);
+                Utilities.pages.Add
+                    (
+                        new PageData()
+                        {
+                            Name = page1.Name,
+                            Date = page1.Date,
+                            File = page1.File
+                        }
+                    );
+                LB_Pages.ItemsSource = Utilities.pages;
+                LB_Pages.SelectedIndex = 0;
+                LoadInkCanvas(Utilities.pages[0].File!);
+                PageController.SavePages(Utilities.pages, noteFolderPath);
+            }
+
         }
 
-        #endregion Canvas Controls
 
-        #region RichTextBox Functionality
-        private void RTB_ct_SelectionChanged(object sender, RoutedEventArgs e)
+        #region Canvas Background Drawing
+
+        #endregion
+
+        #region Drawing Stuff
+        private void ApplyProps()
         {
-            if (sender is RichTextBox richTextBox)
+            this.ink.DefaultDrawingAttributes = da;
+        }
+
+        #endregion
+
+        private void SetPad_btn_Click(object sender, RoutedEventArgs e)
+        {
+            LB_listPads.Items.Clear();
+            foreach (var p in Utilities.listNotePads)
             {
-                StackPanel? stackPanelStyle = ((richTextBox.ContextMenu.Items[0] as StackPanel).Children[0] as StackPanel);
-                StackPanel? stackPanelContstyle = (richTextBox.ContextMenu.Items[1] as StackPanel);
+                LB_listPads.Items.Add(p.Name);
+            }
+            dialog_popup.IsOpen = true;
+        }
 
-                ComboBox? comboBoxFonts = stackPanelStyle.Children[0] as ComboBox,
-                            comboBoxSize = stackPanelStyle.Children[1] as ComboBox;
-
-                ToggleButton? toggleButtonBold = stackPanelContstyle.Children[0] as ToggleButton,
-                                toggleButtonItalic = stackPanelContstyle.Children[1] as ToggleButton,
-                                toggleButtonUnderline = stackPanelContstyle.Children[2] as ToggleButton;
-
-                object temp = richTextBox.Selection.GetPropertyValue(TextElement.FontWeightProperty);
-                toggleButtonBold.IsChecked = (temp != DependencyProperty.UnsetValue) && (temp.Equals(FontWeights.Bold));
-                Bold_Btn.IsChecked = (temp != DependencyProperty.UnsetValue) && (temp.Equals(FontWeights.Bold));
-
-                temp = richTextBox.Selection.GetPropertyValue(TextElement.FontStyleProperty);
-                toggleButtonItalic.IsChecked = (temp != DependencyProperty.UnsetValue) && (temp.Equals(FontStyles.Italic));
-                Italic_Btn.IsChecked = (temp != DependencyProperty.UnsetValue) && (temp.Equals(FontStyles.Italic));
-
-                temp = richTextBox.Selection.GetPropertyValue(Inline.TextDecorationsProperty);
-                toggleButtonUnderline.IsChecked = (temp != DependencyProperty.UnsetValue) && (temp.Equals(TextDecorations.Underline));
-                Underline_Btn.IsChecked = (temp != DependencyProperty.UnsetValue) && (temp.Equals(TextDecorations.Underline));
-
-                temp = richTextBox.Selection.GetPropertyValue(TextElement.FontFamilyProperty);
-                comboBoxFonts.SelectedItem = temp;
-                cmbFontFamilyIg.SelectedItem = temp;
-
-                temp = richTextBox.Selection.GetPropertyValue(TextElement.FontSizeProperty);
-                comboBoxSize.Text = temp.ToString();
-                cmbFontSizeIg.Text = temp.ToString();
+        private void LB_listPads_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (LB_listPads.SelectedIndex >= 0)
+            {
+                Utilities.listNotes[Utilities.currentNotesIndex].NotePad = LB_listPads.Items[LB_listPads.SelectedIndex].ToString();
+                dialog_popup.IsOpen = false;
+                SetPad_btn.Content = Utilities.listNotes[Utilities.currentNotesIndex].NotePad;
+                DataHandler.Save();
+            }
+        }
+        private void TB_Name_KeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.Key == Key.Enter)
+            {
+                ink.Focus();
             }
         }
 
-        private void cmbFontFamily_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void TB_Name_LostFocus(object sender, RoutedEventArgs e)
         {
-            ComboBox comboBoxFonts = (sender as ComboBox);
-            if (comboBoxFonts.SelectedItem != null)
+            TextBox TB = sender as TextBox;
+            if (!String.IsNullOrEmpty(TB.Text) && !TB.Text.Contains("\"") && !TB.Text.Contains(" ") && !TB.Text.Contains("/") && !TB.Text.Contains("\\") && !TB.Text.Contains(":") && !TB.Text.Contains("*") && !TB.Text.Contains("?") && !TB.Text.Contains("<") && !TB.Text.Contains(">") && !TB.Text.Contains("|"))
             {
-                RichTextBox rtbSelectedElement = new RichTextBox();
-                foreach (UIElement control in ink.GetSelectedElements())
+                bool flag = true;
+                foreach (var m in Utilities.listNotes)
                 {
-                    if (control is RichTextBox)
-                    {
-                        rtbSelectedElement = (control as RichTextBox);
-                        break;
-                    }
+                    if (m.Name == TB_Name.Text.Trim()) { flag = false; break; }
                 }
 
-                rtbSelectedElement.Selection.ApplyPropertyValue(TextElement.FontFamilyProperty, comboBoxFonts.SelectedItem);
-                Console.WriteLine("Output1");
+                if (flag)
+                {
+                    DataHandler.RenameNotes(Utilities.listNotes[Utilities.currentNotesIndex].Name, TB_Name.Text.Trim());
+
+                    Utilities.listNotes[Utilities.currentNotesIndex].Name = TB_Name.Text.Trim();
+
+                    noteFolderPath = DataHandler.path + "/Notivity/App/Notes/" + Utilities.listNotes[Utilities.currentNotesIndex].Name + "/";
+
+                    MainWindow.UpdateTitle("Notivity Classic - " + Utilities.listNotes[Utilities.currentNotesIndex].NotePad + " / " + Utilities.listNotes[Utilities.currentNotesIndex].Name + " (" + Utilities.listNotes[Utilities.currentNotesIndex].Type + ")");
+
+                    foreach (var p in Utilities.pages)
+                    {
+                        p.File = noteFolderPath + "/" + Path.GetFileName(p.File);
+                    }
+                    PageController.SavePages(Utilities.pages, noteFolderPath);
+
+
+                    DataHandler.Save();
+                }
+                else
+                {
+                    TB_Name.Text = Utilities.listNotes[Utilities.currentNotesIndex].Name;
+                    if (TB.Name == "TB_Name" && TB.Text != Utilities.listNotes[Utilities.currentNotesIndex].Name)
+                    {
+                        TellBox tb = new TellBox("This name is already taken", "Error");
+                        tb.ShowDialog();
+                    }
+                }
+            }
+            else
+            {
+                TB_Name.Text = Utilities.listNotes[Utilities.currentNotesIndex].Name;
+                TellBox tb = new TellBox("The following characters are not allowed:\r\nSpace \" / \\ : * ? < > |", "Error");
+                tb.ShowDialog();
             }
         }
 
-        private void cmbFontSize_TextChanged(object sender, TextChangedEventArgs e)
+
+        private void Delete_Btn_Click(object sender, RoutedEventArgs e)
         {
-            ComboBox comboBoxSize = (sender as ComboBox);
-            try
+            TellBox tb = new TellBox
+                (
+                    "Are you sure you want to delete this note?\r\nThis cannot be undone!\r\nDo you want to continue?",
+                    "Delete " + Utilities.listNotes[Utilities.currentNotesIndex].Name,
+                    Visibility.Visible,
+                    2,
+                    Utilities.currentNotesIndex
+                );
+            if (tb.ShowDialog() == true)
             {
-                RichTextBox rtbSelectedElement = new RichTextBox();
-                foreach (UIElement control in ink.GetSelectedElements())
+                // What to do if the delete process was accepted
+                string notePad = Utilities.listNotes[Utilities.currentNotesIndex].NotePad;
+                DataHandler.DeleteNoteFolderFile(Utilities.listNotes[Utilities.currentNotesIndex].Name);
+                Utilities.listNotes.RemoveAt(Utilities.currentNotesIndex);
+                if (NoteManagement.GetCountofCurrentWorkspace(notePad) == 0)
                 {
-                    if (control is RichTextBox)
-                    {
-                        rtbSelectedElement = (control as RichTextBox);
-                    }
+                    DeleteController.DeleteWorkspace(notePad);
                 }
+                DataHandler.Save();
 
-                rtbSelectedElement.Selection.ApplyPropertyValue(TextElement.FontSizeProperty, comboBoxSize.Text);
-                Console.WriteLine("Output2");
-            }catch(Exception exc) { Console.WriteLine(exc.Message); }
+                Utilities.currentNotesIndex = -1;
+
+                this.NavigationService.Navigate(new Uri("Notes.xaml", UriKind.RelativeOrAbsolute));
+            }
         }
 
-        private void cmbFontFamilyMI_Loaded(object sender, RoutedEventArgs e)
+        #region Input Selection Buttons
+        private void strokeErase_btn_Click(object sender, RoutedEventArgs e)
         {
-            (sender as ComboBox).ItemsSource = Fonts.SystemFontFamilies.OrderBy(f => f.Source);
+            StrokeErase();
         }
 
-        private void cmbFontSizeMI_Loaded(object sender, RoutedEventArgs e)
+        private void StrokeErase()
         {
-            (sender as ComboBox).ItemsSource = Size;
+            ink.EditingMode = InkCanvasEditingMode.EraseByStroke;
+            WidthHeigth_Grid.Visibility = Visibility.Collapsed;
+            Color_Highlighter_Grid.Visibility = Visibility.Collapsed;
+            Selecter_Media_Grid.Visibility = Visibility.Collapsed;
+            strokeErase_btn.IsChecked = true;
+            strokeErase_btnMI.IsChecked = true;
+        }
+
+        private void erase_btn_Click(object sender, RoutedEventArgs e)
+        {
+            Erase();
+        }
+
+        private void Erase()
+        {
+            ink.EditingMode = InkCanvasEditingMode.EraseByPoint;
+            WidthHeigth_Grid.Visibility = Visibility.Visible;
+            Color_Highlighter_Grid.Visibility = Visibility.Collapsed;
+            Selecter_Media_Grid.Visibility = Visibility.Collapsed;
+            erase_btn.IsChecked = true;
+            erase_btnMI.IsChecked = true;
+        }
+
+        private void pen_btn_Click(object sender, RoutedEventArgs e)
+        {
+            Pen();
+        }
+
+        private void Pen()
+        {
+            ink.EditingMode = InkCanvasEditingMode.Ink;
+            WidthHeigth_Grid.Visibility = Visibility.Visible;
+            Color_Highlighter_Grid.Visibility = Visibility.Visible;
+            Selecter_Media_Grid.Visibility = Visibility.Collapsed;
+            pen_btn.IsChecked = true;
+            pen_btnMI.IsChecked = true;
+        }
+
+        private void select_btn_Click(object sender, RoutedEventArgs e)
+        {
+            Select();
+        }
+
+        private void Select()
+        {
+            ink.EditingMode = InkCanvasEditingMode.Select;
+            WidthHeigth_Grid.Visibility = Visibility.Collapsed;
+            Color_Highlighter_Grid.Visibility = Visibility.Collapsed;
+            Selecter_Media_Grid.Visibility = Visibility.Visible;
+            select_btn.IsChecked = true;
+            selectMI_btn.IsChecked = true;
+        }
+
+        #endregion
+
+        #region Pen Props Stuff
+
+        private void CBHL_PenProps_Click(object sender, RoutedEventArgs e)
+        {
+            if (((CheckBox)sender).IsChecked == true)
+            {
+                da.IsHighlighter = true;
+            }
+            else
+            {
+                da.IsHighlighter = false;
+            }
+            return;
+        }
+
+        private void CBIP_PenProps_Click(object sender, RoutedEventArgs e)
+        {
+            if (((CheckBox)sender).IsChecked == true)
+            {
+                da.IgnorePressure = true;
+            }
+            else
+            {
+                da.IgnorePressure = false;
+            }
+            return;
+        }
+
+        private void CBSR_PenProps_Click(object sender, RoutedEventArgs e)
+        {
+            if (((CheckBox)sender).IsChecked == true)
+            {
+                da.FitToCurve = true;
+            }
+            else
+            {
+                da.FitToCurve = false;
+            }
+            return;
+        }
+
+
+        private void LB_Colors_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (LB_Colors.SelectedIndex >= 0)
+            {
+                da.Color = colors[LB_Colors.SelectedIndex].Color;
+            }
+        }
+
+        private void CB_Thickness_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (CB_StrokeThickness.SelectedIndex >= 0)
+            {
+                da.Height = strengths[CB_StrokeThickness.SelectedIndex].Height;
+                da.Width = strengths[CB_StrokeThickness.SelectedIndex].Width;
+            }
         }
         #endregion
 
-        #region Background
-
-        private void cBackground_SizeChanged(object sender, SizeChangedEventArgs e)
+        private void colorAdd_Btn_Click(object sender, RoutedEventArgs e)
         {
-            SetBackground();
-            Console.WriteLine("Test SizeChanged");
+            color_popup.IsOpen = true;
         }
 
-        private void SetBackground()
+        private void Save_Btn_Click(object sender, RoutedEventArgs e)
         {
-            if(cBackground != null)
+            SaveButton();
+        }
+
+        private void SaveButton()
+        {
+            SaveInkCanvas(Utilities.pages[LB_Pages.SelectedIndex].File!);
+        }
+
+        private void SaveInkCanvas(string filename)
+        {
+            if (filename == unreadFile)
+                return;
+            try
             {
-                cBackground.Children.Clear();
-                cBackground.Background = Brushes.White;
-                TB_ImagePath.Text = "";
-                Brush color = Brushes.DarkGray;
-                if (!string.IsNullOrEmpty(bgColor))
-                {
-                    Color cw = (Color)ColorConverter.ConvertFromString(bgColor);
-                    cBackground.Background = new SolidColorBrush(cw);
-                    if ((cw.R + cw.G + cw.B) < 383)
-                        color = new SolidColorBrush(Color.FromRgb(185, 185, 185));
+                string xaml = System.Windows.Markup.XamlWriter.Save(ink);
+                File.WriteAllText(filename + ".tmp", xaml);
+                File.Move(filename + ".tmp", filename, true);
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e.Message);
+                new TellBox("The page could not be saved:\r\n" + e.Message, "Error").ShowDialog();
+            }
+        }
 
-                    for (int i = 0; i < colors.Count; i++)
-                    { if (colors[i].Color == cw) { CB_BGColor.SelectedIndex = i; break; }}
-                }
-
-                if (backgroundMode == "0")
-                { CB_Background.SelectedIndex = 0; return; }
-                
-                else if (backgroundMode == "1")
-                {
-                    for (int i = 20; i < cBackground.ActualHeight; i += 20)
-                    {
-                        Line l = new Line();
-                        l.X1 = 0;
-                        l.X2 = cBackground.ActualWidth;
-                        l.Stroke = color;
-                        l.StrokeThickness = 2;
-                        cBackground.Children.Add(l);
-                        Canvas.SetTop(l, i);
-                        Console.WriteLine($"vertical {i}");
-                    }
-
-                    for (int i = 20; i < cBackground.ActualWidth; i += 20)
-                    {
-                        Line l = new Line();
-                        l.Y1 = 0;
-                        l.Y2 = cBackground.ActualHeight;
-                        l.Stroke = color;
-                        l.StrokeThickness = 2;
-                        cBackground.Children.Add(l);
-                        Canvas.SetLeft(l, i);
-                        Console.WriteLine($"horizontal {i}");
-                    }
-                    CB_Background.SelectedIndex = 1;
-                    return;
-
-                }else if (backgroundMode == "2")
-                {
-                    for (int i = 50; i < cBackground.ActualHeight; i += 50)
-                    {
-                        Line l = new Line();
-                        l.X1 = 20;
-                        l.X2 = cBackground.ActualWidth - 20;
-                        l.Stroke = color;
-                        l.StrokeThickness = 2;
-                        cBackground.Children.Add(l);
-                        Canvas.SetTop(l, i);
-                        Console.WriteLine($"vertical {i}");
-                    }
-                    CB_Background.SelectedIndex = 2;
-                    return;
-
-                }else if (backgroundMode.Length >= 2)
+        private void LoadInkCanvas(string filename)
+        {
+            try
+            {
+                using (FileStream fs = File.OpenRead(filename))
                 {
                     try
                     {
-                        ImageBrush wallpaper = new ImageBrush(new BitmapImage(new Uri(backgroundMode, UriKind.RelativeOrAbsolute)));
-                        wallpaper.Stretch = Stretch.UniformToFill;
-                        wallpaper.AlignmentX = AlignmentX.Center;
-                        wallpaper.AlignmentY = AlignmentY.Center;
-                        cBackground.Background = wallpaper;
-                        CB_Background.SelectedIndex = 3;
-                        TB_ImagePath.Text = backgroundMode;
-                    }catch(Exception exc) { Console.WriteLine(exc.Message); }
-                }
-            }
-        }
-
-        private void WriteConfig()
-        {
-            try
-            {
-                Utilities.pages[LB_Pages.SelectedIndex].Config.BackgroundMode = backgroundMode;
-                Utilities.pages[LB_Pages.SelectedIndex].Config.BgColor = bgColor;
-                PageController.SavePages(Utilities.pages, noteFolderPath);
-            }
-            catch(Exception e) { Console.WriteLine(e.Message); }
-        }
-
-        private void ReadConfig()
-        {
-            try
-            {
-                backgroundMode = Utilities.pages[LB_Pages.SelectedIndex].Config.BackgroundMode;
-                bgColor = Utilities.pages[LB_Pages.SelectedIndex].Config.BgColor;
-                SetBackground();
-            }
-            catch (Exception e) { Console.WriteLine(e.Message); }
-        }
-
-        #endregion Background
-
-        #region Config
-
-        private void Config_Btn_Click(object sender, RoutedEventArgs e)
-        {
-            OpenConfig();
-        }
-
-        private void OpenConfig()
-        {
-            if (ConfigPopUp.ActualWidth <= 0)
-            {
-                CB_BGColor.ItemsSource = null;
-                CB_BGColor.ItemsSource = colors;
-                (FindResource("MenuT300") as BeginStoryboard).Storyboard.Begin();
-            }
-        }
-
-        private void CB_Background_SelectionChanged(object sender, SelectionChangedEventArgs e)
-        {
-            if (CB_Background.SelectedIndex == 0)
-            {
-                backgroundMode = "0"; WriteConfig(); SetBackground();
-                SP_Image.Visibility = Visibility.Collapsed;
-            }
-            else if (CB_Background.SelectedIndex == 1)
-            {
-                backgroundMode = "1"; WriteConfig(); SetBackground();
-                SP_Image.Visibility = Visibility.Collapsed;
-            }
-            else if (CB_Background.SelectedIndex == 2)
-            {
-                backgroundMode = "2"; WriteConfig(); SetBackground();
-                SP_Image.Visibility = Visibility.Collapsed;
-            }
-            else if (CB_Background.SelectedIndex == 3)
-            {
-                SP_Image.Visibility = Visibility.Visible;
-            }
-        }
-
-        private void BrowseImage_Btn_Click(object sender, RoutedEventArgs e)
-        {
-            OpenFileDialog fileDialog = new OpenFileDialog();
-            fileDialog.Filter = "PNG|*.png|JPG|*.jpg;*.jpeg|GIF|*.gif|Bitmap|*.bmp|WEBP|*.webp|ICO|*.ico|All files|*.*";
-            if (fileDialog.ShowDialog() == true)
-            {
-                TB_ImagePath.Text = fileDialog.FileName;
-                backgroundMode = TB_ImagePath.Text;
-                WriteConfig();
-                SetBackground();
-            }
-        }
-
-        private void TB_BGColor_SelectionChanged(object sender, SelectionChangedEventArgs e)
-        {
-            if (CB_BGColor.SelectedIndex >= 0)
-            {
-                bgColor = Themes.ToHex(colors[CB_BGColor.SelectedIndex].Color);
-                WriteConfig();
-                SetBackground();
-            }
-        }
-
-        private void ink_GotFocus(object sender, RoutedEventArgs e)
-        {
-            if (ConfigPopUp.ActualWidth > 0)
-            {
-                (FindResource("MenuT0") as BeginStoryboard).Storyboard.Begin();
-            }
-        }
-        #endregion Config
-
-        //Misc
-        private void SendLinks()
-        {
-            Utilities.linksInThisNote.Clear();
-            try
-            {
-                foreach (var obj in ink.Children)
-                {
-                    if (obj is Button)
-                    {
-                        Button btn = obj as Button;
-                        if (btn != null && btn.Content is StackPanel)
+                        var loadedCanvas = System.Windows.Markup.XamlReader.Load(fs) as InkCanvas;
+                        loadedCanvas.Name = "ink" + loadedCanvas.Children.Count.ToString() + (1).ToString();
+                        if (loadedCanvas != null)
                         {
-                            StackPanel stackPanel = btn.Content as StackPanel;
-                            TextBlock textBlockTitle = stackPanel.Children[0] as TextBlock;
-                            TextBlock textBlockIcon = stackPanel.Children[1] as TextBlock;
+                            ink.Children.Clear();
+                            ink.Strokes = loadedCanvas.Strokes.Clone();
+                            loadedCanvas.Strokes.Clear();
+                            //Copy Elements
+                            loadedCanvas.Children.Cast<UIElement>().ToList().ForEach(p => ink.Children.Add(this.CloneElement(p)));
+                            unreadFile = "";
 
-                            Utilities.linksInThisNote.Add(new ListContent.LinkSidebarContext()
-                            {
-                                IconUC = textBlockIcon.Text,
-                                Name = textBlockTitle.Text,
-                                Type = (btn as Linking.LinkingButton).Type,
-                                Path = textBlockTitle.Text
-                            });
+                        }
+                    }
+                    catch (Exception e)
+                    {
+                        Console.WriteLine(e.Message);
+                        Loading.Hide();
+                        if (unreadFile != filename)
+                        {
+                            unreadFile = filename;
+                            new TellBox("The page could not be loaded, so it is not saved over:\r\n" + e.Message, "Error").ShowDialog();
                         }
                     }
                 }
+                Loading.Hide();
             }
-            catch (Exception ex) { Console.WriteLine(ex.Message); }
-        }
-
-        private void Timer() {
-            int count = 501;
-            System.Windows.Threading.DispatcherTimer timer = new System.Windows.Threading.DispatcherTimer();
-            timer.Interval = TimeSpan.FromMilliseconds(10);
-            timer.Tick += (s, a) => {
-                count--;
-
-                #region Check if goToPageIndex can be applied
-                if (Utilities.currentPage == this && Utilities.goToPageIndex >= 0)
-                {
-                    if (Utilities.goToPageIndex < Utilities.pages.Count)
-                    {
-                        indexP = Utilities.goToPageIndex;
-                        ChangePage(indexP);
-                    }
-                    Utilities.goToPageIndex = -1;
-                }
-                #endregion
-
-                #region If there was a new strength
-                if (Utilities.newStrength)
-                { NewStrength.Visibility = Visibility.Visible; Utilities.newStrength = false; }
-                #endregion
-
-                if (Utilities.ApplicationIsActivated())
-                {
-                    #region Keys
-                    Keys();
-                    #endregion
-
-                    #region Send Links
-                    if (count % 100 == 0)
-                    {
-                        SendLinks();
-                        SetPad_btn.Content = NoteManagement.GetWorkspaceOfNote(Utilities.currentNotesIndex);
-                    }
-                    #endregion
-                }
-
-                #region Autosave
-                Autosave();
-                #endregion
-
-                #region If User goes in another page
-                if (Utilities.currentPage != this)
-                {
-                    if(count <= 0)
-                    {
-                        timer.Stop();
-                    }
-                }
-                #endregion
-
-                #region Rotation availability
-                if (ink.GetSelectedElements().Count == 1 && !ink.GetSelectedElements()[0].IsFocused )
-                {
-                    if (ink.GetSelectedElements()[0] is RichTextBox || ink.GetSelectedElements()[0] is Image ||
-                        ink.GetSelectedElements()[0] is System.Windows.Shapes.Rectangle || ink.GetSelectedElements()[0] is System.Windows.Shapes.Ellipse)
-                    {
-                        RotateLeft_Btn.IsEnabled = true;
-                        RotateRight_Btn.IsEnabled = true;
-                        RotateLeft2_Btn.IsEnabled = true;
-                        RotateRight2_Btn.IsEnabled = true;
-                    }
-                    else
-                    {
-                        RotateLeft_Btn.IsEnabled = false;
-                        RotateRight_Btn.IsEnabled = false;
-                        RotateLeft2_Btn.IsEnabled = false;
-                        RotateRight2_Btn.IsEnabled = false;
-                    }
-                }
-                else
-                {
-                    RotateLeft_Btn.IsEnabled = false;
-                    RotateRight_Btn.IsEnabled = false;
-                    RotateLeft2_Btn.IsEnabled = false;
-                    RotateRight2_Btn.IsEnabled = false;
-                }
-                #endregion
-
-                #region Button availability
-                if (ink.GetSelectedElements().Count >= 1 || ink.GetSelectedStrokes().Count >= 1)
-                {
-                    ClearSelection_Btn.IsEnabled = true;
-                    ClearSelection2_Btn.IsEnabled = true;
-                }
-                else
-                {
-                    ClearSelection_Btn.IsEnabled = false;
-                    ClearSelection2_Btn.IsEnabled = false;
-                }
-
-                if (ink.GetSelectedElements().Count == 1 && ink.GetSelectedElements()[0] is RichTextBox)
-                {
-                    Property_Btn.IsEnabled = true;
-                }else { Property_Btn.IsEnabled = false; }
-                #endregion
-                
-                #region Media Progress Availability
-                if (ink.GetSelectedElements().Count == 1 && ink.GetSelectedElements()[0] is Grid && !MediaProgress.IsMouseOver)
-                {
-                    MediaElement temp = new MediaElement();
-                    foreach (var obj in ink.GetSelectedElements())
-                    {
-                        if (obj is Grid)
-                        {
-                            foreach (var obj2 in (obj as Grid).Children)
-                            {
-                                if (obj2 is MediaElement)
-                                {
-                                    Console.WriteLine("Media");
-                                    temp = obj2 as MediaElement;
-                                }
-                            }
-                        }
-                    }
-                    MediaProgress.Value = temp.Position.TotalSeconds;
-                }
-                #endregion
-
-                #region Volume Availability
-                if (MediaMute.IsMouseOver || VolumePopUp.IsMouseOver) { VolumePopUp.Visibility = Visibility.Visible; }
-                else { VolumePopUp.Visibility = Visibility.Collapsed; }
-                #endregion
-
-                #region Undo/Redo Availability
-                if (undo.Count <= 0)
-                {
-                    btnUndo.IsEnabled = false;
-                }
-                else
-                {
-                    btnUndo.IsEnabled = true;
-                }
-                if (redo.Count <= 0)
-                {
-                    btnRedo.IsEnabled = false;
-                }
-                else
-                {
-                    btnRedo.IsEnabled = true;
-                }
-                #endregion
-            };
-            timer.Start();
-        }
-
-        private void Autosave()
-        {
-            asCount--;
-            if (asCount == 0)
+            catch (Exception e)
             {
-                asCount = 30000;
-                SaveInkCanvas(Utilities.pages[LB_Pages.SelectedIndex].File);
-                DataHandler.Save();
-                DataHandler.SaveColors(colors);
-                Console.WriteLine("Autosave Draw");
+                Console.WriteLine(e.Message);
+                Loading.Hide();
+                if (unreadFile != filename)
+                {
+                    unreadFile = filename;
+                    new TellBox("The page could not be loaded, so it is not saved over:\r\n" + e.Message, "Error").ShowDialog();
+                }
             }
         }
+
     }
 }
