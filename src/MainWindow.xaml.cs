@@ -13,8 +13,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using RaltaRo.Model;
-using indexxx = RaltaRo.Properties.Settings;
-using static RaltaRo.Properties.Settings;
+using AppSettings = RaltaRo.Properties.Settings;
 using static RaltaRo.Model.Utilities;
 using RaltaRo.Web;
 using RaltaRo.Controller;
@@ -55,21 +54,21 @@ public partial class MainWindow : Window
 		};
 
 		min_btn.Click += (s, e) => { WindowStyle = WindowStyle.SingleBorderWindow; WindowState = WindowState.Minimized; };
-		max_btn.Click += ap;
+		max_btn.Click += max_btn_Click;
 		close_btn.Click += (s, e) => { WindowStyle = WindowStyle.SingleBorderWindow; Close(); };
 
-		if (string.IsNullOrEmpty(indexxx.Default.UserDataLocation))
+		if (string.IsNullOrEmpty(AppSettings.Default.UserDataLocation))
 		{
-			indexxx.Default.UserDataLocation = DataHandler.path;
-			indexxx.Default.Save();
+			AppSettings.Default.UserDataLocation = DataHandler.path;
+			AppSettings.Default.Save();
 		}
 		else
 		{
-			DataHandler.path = indexxx.Default.UserDataLocation;
+			DataHandler.path = AppSettings.Default.UserDataLocation;
 		}
 
-		if (string.IsNullOrEmpty(indexxx.Default.BackUpPath))
-			indexxx.Default.BackUpPath = Path.Combine(DataHandler.path, "Notivity", "BackUps");
+		if (string.IsNullOrEmpty(AppSettings.Default.BackUpPath))
+			AppSettings.Default.BackUpPath = Path.Combine(DataHandler.path, "Notivity", "BackUps");
 
 		DataHandler.Create();
 
@@ -79,36 +78,36 @@ public partial class MainWindow : Window
 
 		UpdateOverview();
 
-		if (indexxx.Default.IsSystemMode)
+		if (AppSettings.Default.IsSystemMode)
 		{
 			if (Utilities.IsDarkModeEnabled() == 0)
 			{
-				indexxx.Default.Theme = 0;
-				indexxx.Default.Save();
+				AppSettings.Default.Theme = 0;
+				AppSettings.Default.Save();
 			}
 			else if (Utilities.IsDarkModeEnabled() == 1)
 			{
-				indexxx.Default.Theme = 1;
-				indexxx.Default.Save();
+				AppSettings.Default.Theme = 1;
+				AppSettings.Default.Save();
 			}
 		}
 		else
 		{
-			if (indexxx.Default.Theme == 2)
+			if (AppSettings.Default.Theme == 2)
 			{
-				Themes.SetTheme(indexxx.Default.ThemeID);
+				Themes.SetTheme(AppSettings.Default.ThemeID);
 			}
 		}
 
 		MainFrame.Content = new Notes();
 		Home_Btn.IsChecked = true;
 
-		if (indexxx.Default.LastNoteIndex >= 0 && indexxx.Default.LastNoteIndex < listNotes.Count)
+		if (AppSettings.Default.LastNoteIndex >= 0 && AppSettings.Default.LastNoteIndex < listNotes.Count)
 		{
 
 			try
 			{
-				currentNotesIndex = indexxx.Default.LastNoteIndex;
+				currentNotesIndex = AppSettings.Default.LastNoteIndex;
 				var type = listNotes[currentNotesIndex].Type;
 				if (type == NoteTypes.Tasks)
 				{
@@ -148,7 +147,7 @@ public partial class MainWindow : Window
 		LB_search.ItemsSource = null;
 		LB_search.ItemsSource = searchList;
 
-		if (indexxx.Default.AutoStart)
+		if (AppSettings.Default.AutoStart)
 		{
 			CB_AutoStart.SelectedIndex = 0;
 		}
@@ -157,7 +156,7 @@ public partial class MainWindow : Window
 			CB_AutoStart.SelectedIndex = 1;
 		}
 
-		switch (indexxx.Default.BU_Frequency)
+		switch (AppSettings.Default.BU_Frequency)
 		{
 			case -1:
 				RB_never.IsChecked = true;
@@ -176,41 +175,41 @@ public partial class MainWindow : Window
 				break;
 		}
 
-		if (indexxx.Default.IsSystemMode)
+		if (AppSettings.Default.IsSystemMode)
 		{
 			CB_Mode.SelectedIndex = 0;
 		}
 		else
 		{
-			if (indexxx.Default.Theme == 0)
+			if (AppSettings.Default.Theme == 0)
 			{
 				CB_Mode.SelectedIndex = 1;
 			}
-			else if (indexxx.Default.Theme == 1)
+			else if (AppSettings.Default.Theme == 1)
 			{
 				CB_Mode.SelectedIndex = 2;
 			}
-			else if (indexxx.Default.Theme == 2)
+			else if (AppSettings.Default.Theme == 2)
 			{
-				CB_Mode.SelectedIndex = indexxx.Default.ThemeID + 3;
+				CB_Mode.SelectedIndex = AppSettings.Default.ThemeID + 3;
 			}
 		}
 
-		if (indexxx.Default.IsWelcome)
+		if (AppSettings.Default.IsWelcome)
 		{
 			SetupDialog.Visibility = Visibility.Visible;
 			isDialogOpen = true;
 		}
 		else
 		{
-			if (indexxx.Default.TipsActivated)
+			if (AppSettings.Default.TipsActivated)
 			{
 				DailyHint dh = new DailyHint();
 				dh.Show();
 			}
 		}
 
-		if (indexxx.Default.SidebarAligntCenter)
+		if (AppSettings.Default.SidebarAligntCenter)
 		{
 			Application.Current.Resources["SidebarAlign"] = VerticalAlignment.Center;
 		}
@@ -230,10 +229,10 @@ public partial class MainWindow : Window
 	{
 		Audio.GetAudioInputDevices();
 
-		if (indexxx.Default.SoundInputDeviceID >= audioDevices.Count)
+		if (AppSettings.Default.SoundInputDeviceID >= audioDevices.Count)
 		{
-			indexxx.Default.SoundInputDeviceID = 0;
-			indexxx.Default.Save();
+			AppSettings.Default.SoundInputDeviceID = 0;
+			AppSettings.Default.Save();
 		}
 	}
 	private void CheckAccentColor()
@@ -258,9 +257,9 @@ public partial class MainWindow : Window
 
 	private void UpdateOverview()
 	{
-		if (indexxx.Default.NewUpdate == showUpdate)
+		if (AppSettings.Default.NewUpdate == showUpdate)
 		{
-			indexxx.Default.NewUpdate = !indexxx.Default.NewUpdate;
+			AppSettings.Default.NewUpdate = !AppSettings.Default.NewUpdate;
 
 			if (Utilities.Version == "v0.9.0")
 			{
@@ -283,7 +282,7 @@ public partial class MainWindow : Window
 				}
 			}
 
-			indexxx.Default.Save();
+			AppSettings.Default.Save();
 
 			Process.Start(new ProcessStartInfo("https://gallavo.net/changelogs?app=Notivity") { UseShellExecute = true });
 		}
@@ -438,7 +437,7 @@ public partial class MainWindow : Window
 		public POINT ptMaxTrackSize;
 	};
 
-	private void ap(object s, RoutedEventArgs e)
+	private void max_btn_Click(object sender, RoutedEventArgs e)
 	{
 		WindowStyle = WindowStyle.SingleBorderWindow;
 
@@ -447,27 +446,27 @@ public partial class MainWindow : Window
 
 	protected override void OnClosed(EventArgs e)
 	{
-		if (indexxx.Default.BU_Frequency > -1)
+		if (AppSettings.Default.BU_Frequency > -1)
 		{
-			if (indexxx.Default.BU_Time > 0)
+			if (AppSettings.Default.BU_Time > 0)
 			{
-				indexxx.Default.BU_Time -= 1;
+				AppSettings.Default.BU_Time -= 1;
 
-				if (indexxx.Default.BU_Time == 0)
+				if (AppSettings.Default.BU_Time == 0)
 				{
-					indexxx.Default.BU_Time = indexxx.Default.BU_Frequency;
+					AppSettings.Default.BU_Time = AppSettings.Default.BU_Frequency;
 					Console.WriteLine("BACKUP!!!");
 					DataHandler.CreateBackUp();
 				}
 
-				indexxx.Default.Save();
+				AppSettings.Default.Save();
 			}
 		}
 
 		base.OnClosed(e);
 
-		indexxx.Default.LastNoteIndex = currentNotesIndex;
-		indexxx.Default.Save();
+		AppSettings.Default.LastNoteIndex = currentNotesIndex;
+		AppSettings.Default.Save();
 
 		Application.Current.Shutdown();
 	}
@@ -537,8 +536,8 @@ public partial class MainWindow : Window
 	private void Home_Btn_Click(object sender, RoutedEventArgs e)
 	{
 		currentNotesIndex = -1;
-		indexxx.Default.LastNoteIndex = currentNotesIndex;
-		indexxx.Default.Save();
+		AppSettings.Default.LastNoteIndex = currentNotesIndex;
+		AppSettings.Default.Save();
 
 		MainFrame.Content = new Notes();
 		CloseChilds();
@@ -549,8 +548,8 @@ public partial class MainWindow : Window
 	private void Planner_Btn_Click(object sender, RoutedEventArgs e)
 	{
 		currentNotesIndex = -1;
-		indexxx.Default.LastNoteIndex = currentNotesIndex;
-		indexxx.Default.Save();
+		AppSettings.Default.LastNoteIndex = currentNotesIndex;
+		AppSettings.Default.Save();
 		MainFrame.Content = new CalendarPage();
 		CloseChilds();
 		Notemanaging.Width = new GridLength(0, GridUnitType.Star);
@@ -584,8 +583,8 @@ public partial class MainWindow : Window
 	private void Settings()
 	{
 		currentNotesIndex = -1;
-		indexxx.Default.LastNoteIndex = currentNotesIndex;
-		indexxx.Default.Save();
+		AppSettings.Default.LastNoteIndex = currentNotesIndex;
+		AppSettings.Default.Save();
 		MainFrame.Content = new Settings();
 		CloseChilds();
 		Notemanaging.Width = new GridLength(0, GridUnitType.Star);
@@ -856,8 +855,8 @@ public partial class MainWindow : Window
 		if (Keyboard.IsKeyDown(Key.LeftCtrl) && !Keyboard.IsKeyDown(Key.LeftShift) && !Keyboard.IsKeyDown(Key.LWin) && !Keyboard.IsKeyDown(Key.LeftAlt) && Keyboard.IsKeyDown(Key.H) && !hPressed)
 		{
 			currentNotesIndex = -1;
-			indexxx.Default.LastNoteIndex = currentNotesIndex;
-			indexxx.Default.Save();
+			AppSettings.Default.LastNoteIndex = currentNotesIndex;
+			AppSettings.Default.Save();
 
 			MainFrame.Content = new Notes();
 			CloseChilds();
@@ -1283,8 +1282,8 @@ public partial class MainWindow : Window
 			SetupDialog.Visibility = Visibility.Hidden;
 			isDialogOpen = false;
 
-			indexxx.Default.IsWelcome = false;
-			indexxx.Default.Save();
+			AppSettings.Default.IsWelcome = false;
+			AppSettings.Default.Save();
 		}
 	}
 	private void ContinueSetup_Btn_Click(object sender, RoutedEventArgs e)
@@ -1338,23 +1337,23 @@ public partial class MainWindow : Window
 			SetupDialog.Visibility = Visibility.Hidden;
 			isDialogOpen = false;
 
-			indexxx.Default.IsWelcome = false;
-			indexxx.Default.Save();
+			AppSettings.Default.IsWelcome = false;
+			AppSettings.Default.Save();
 		}
 	}
 
 	private void SettingsLink_Btn_Click(object sender, RoutedEventArgs e)
 	{
 		currentNotesIndex = -1;
-		indexxx.Default.LastNoteIndex = currentNotesIndex;
+		AppSettings.Default.LastNoteIndex = currentNotesIndex;
 
 		MainFrame.Content = new Settings();
 
 		SetupDialog.Visibility = Visibility.Hidden;
 		isDialogOpen = false;
 
-		indexxx.Default.IsWelcome = false;
-		indexxx.Default.Save();
+		AppSettings.Default.IsWelcome = false;
+		AppSettings.Default.Save();
 	}
 
 	private void CB_Mode_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -1369,7 +1368,7 @@ public partial class MainWindow : Window
 		{
 			if (key.GetValue("Notivity") == null)
 			{
-				indexxx.Default.AutoStart = true;
+				AppSettings.Default.AutoStart = true;
 				string Location = Process.GetCurrentProcess().MainModule.FileName;
 				key.SetValue("Notivity", Location);
 			}
@@ -1378,40 +1377,40 @@ public partial class MainWindow : Window
 		{
 			if (key.GetValue("Notivity") != null)
 			{
-				indexxx.Default.AutoStart = false;
+				AppSettings.Default.AutoStart = false;
 				key.DeleteValue("Notivity", false);
 			}
 		}
 
-		indexxx.Default.Save();
+		AppSettings.Default.Save();
 	}
 
 	private void RB_bu_always_Click(object sender, RoutedEventArgs e)
 	{
-		indexxx.Default.BU_Frequency = 1;
-		indexxx.Default.BU_Time = 1;
-		indexxx.Default.Save();
+		AppSettings.Default.BU_Frequency = 1;
+		AppSettings.Default.BU_Time = 1;
+		AppSettings.Default.Save();
 	}
 
 	private void RB_bu_five_Click(object sender, RoutedEventArgs e)
 	{
-		indexxx.Default.BU_Frequency = 5;
-		indexxx.Default.BU_Time = 5;
-		indexxx.Default.Save();
+		AppSettings.Default.BU_Frequency = 5;
+		AppSettings.Default.BU_Time = 5;
+		AppSettings.Default.Save();
 	}
 
 	private void RB_never_Click(object sender, RoutedEventArgs e)
 	{
-		indexxx.Default.BU_Frequency = -1;
-		indexxx.Default.BU_Time = -1;
-		indexxx.Default.Save();
+		AppSettings.Default.BU_Frequency = -1;
+		AppSettings.Default.BU_Time = -1;
+		AppSettings.Default.Save();
 	}
 
 	private void RB_bu_ten_Click(object sender, RoutedEventArgs e)
 	{
-		indexxx.Default.BU_Frequency = 10;
-		indexxx.Default.BU_Time = 10;
-		indexxx.Default.Save();
+		AppSettings.Default.BU_Frequency = 10;
+		AppSettings.Default.BU_Time = 10;
+		AppSettings.Default.Save();
 	}
 
 	private void LB_NotesinPad_SelectionChanged(object sender, SelectionChangedEventArgs e)
