@@ -815,7 +815,7 @@ public partial class MainWindow : Window
 				noteIndex = currentNotesIndex;
 			}
 
-			NotesInPad_Btn.IsEnabled = currentNotesIndex >= 0 ? true : false;
+			NotesInPad_Btn.IsEnabled = currentNotesIndex >= 0;
 
 			KillOtherAppWindows();
 		};
@@ -1100,7 +1100,7 @@ public partial class MainWindow : Window
 					{
 						if (window.GetType() == typeof(PopOutMarkdown_Win))
 						{
-							(window as PopOutMarkdown_Win).Close();
+							window.Close();
 						}
 					}
 				}
@@ -1442,7 +1442,7 @@ public partial class MainWindow : Window
 				{
 					if (window.GetType() == typeof(PopOutMarkdown_Win))
 					{
-						(window as PopOutMarkdown_Win).Close();
+						window.Close();
 					}
 				}
 			}
