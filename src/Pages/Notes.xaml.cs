@@ -19,7 +19,7 @@ namespace RaltaRo
     /// </summary>
     public partial class Notes : Page
     {
-        private bool IsGridView = true;
+        private bool switchToGridView = true;
         private bool d6Pressed, d7Pressed;
         private List<NB_Content> sortedList = new List<NB_Content>();
 
@@ -45,14 +45,14 @@ namespace RaltaRo
             {
                 LB_Notes.Style = (Style)Application.Current.Resources["LB_horizontal"];
                 LB_Notes.ItemTemplate = (DataTemplate)Resources["GridView_DT"];
-                IsGridView = false;
+                switchToGridView = false;
                 TBK_View.Text = "bars";
             }
             else
             {
                 LB_Notes.Style = (Style)Application.Current.Resources["LB_vertical"];
                 LB_Notes.ItemTemplate = (DataTemplate)Resources["ListView_DT"];
-                IsGridView = true;
+                switchToGridView = true;
                 TBK_View.Text = "\uf009";
             }
 
@@ -63,7 +63,7 @@ namespace RaltaRo
                 noItemsGrid.Visibility = Visibility.Visible;
             }
 
-            TB_Slogan.Text = Utilities.slogan[new Random().Next(0, 5)];
+            TB_Slogan.Text = Utilities.slogan[new Random().Next(0, Utilities.slogan.Length)];
             CB_Sort.SelectedIndex = 0;
 
             DayMessage();
@@ -461,22 +461,22 @@ namespace RaltaRo
         /// </summary>
         private void SwitchView()
         {
-            if (IsGridView)
+            if (switchToGridView)
             {
                 LB_Notes.Style = (Style)Application.Current.Resources["LB_horizontal"];
                 LB_Notes.ItemTemplate = (DataTemplate)Resources["GridView_DT"];
                 TBK_View.Text = "bars";
-                IsGridView = false;
+                switchToGridView = false;
             }
             else
             {
                 LB_Notes.Style = (Style)Application.Current.Resources["LB_vertical"];
                 LB_Notes.ItemTemplate = (DataTemplate)Resources["ListView_DT"];
                 TBK_View.Text = "\uf009";
-                IsGridView = true;
+                switchToGridView = true;
             }
 
-            Settings.Default.IsGridView = !IsGridView;
+            Settings.Default.IsGridView = !switchToGridView;
             Settings.Default.Save();
         }
 
@@ -713,14 +713,14 @@ namespace RaltaRo
                 }
                 else
                 {
-                    bool contentAvailable0 = true;
-                    bool contentAvailable1 = true;
+                    bool workspaceNameFree = true;
+                    bool noteNameFree = true;
 
                     foreach (NB_Content _content in Utilities.listNotePads)
                     {
                         if (_content.Name == TB_WSName.Text)
                         {
-                            contentAvailable0 = false;
+                            workspaceNameFree = false;
                             break;
                         }
                     }
@@ -729,12 +729,12 @@ namespace RaltaRo
                     {
                         if (content.Name == TB_WSNoteName.Text)
                         {
-                            contentAvailable1 = false;
+                            noteNameFree = false;
                             break;
                         }
                     }
 
-                    if (contentAvailable0 && contentAvailable1)
+                    if (workspaceNameFree && noteNameFree)
                     {
                         AddNoteDialog.Visibility = Visibility.Hidden;
 
@@ -747,13 +747,13 @@ namespace RaltaRo
                             LastEditedDate = DateTime.Now
                         });
 
-                        string nname = TB_WSNoteName.Text.Trim();
+                        string noteName = TB_WSNoteName.Text.Trim();
 
                         if (AddTaskNote_Btn.IsChecked == true)
                         {
                             Utilities.listNotes.Insert(0, new NotesContent
                             {
-                                Name = nname,
+                                Name = noteName,
                                 Date = DateTime.Now,
                                 DateString = DateTime.Now.ToShortDateString(),
                                 Type = NoteTypes.Tasks,
@@ -763,7 +763,7 @@ namespace RaltaRo
                                     "pack://application:,,,/PLP-NoTas;component/img/TaskMode.png"
                             });
 
-                            DataHandler.CreateNoteFolderFile(nname, NoteTypes.Tasks);
+                            DataHandler.CreateNoteFolderFile(noteName, NoteTypes.Tasks);
 
                             Utilities.currentNotesIndex = 0;
 
@@ -773,7 +773,7 @@ namespace RaltaRo
                         {
                             Utilities.listNotes.Insert(0, new NotesContent
                             {
-                                Name = nname,
+                                Name = noteName,
                                 Date = DateTime.Now,
                                 DateString = DateTime.Now.ToShortDateString(),
                                 Type = NoteTypes.Text,
@@ -783,7 +783,7 @@ namespace RaltaRo
                                     "pack://application:,,,/PLP-NoTas;component/img/TextMode.png"
                             });
 
-                            DataHandler.CreateNoteFolderFile(nname, NoteTypes.Text);
+                            DataHandler.CreateNoteFolderFile(noteName, NoteTypes.Text);
                             DataHandler.Save();
 
                             Utilities.currentNotesIndex = 0;
@@ -794,7 +794,7 @@ namespace RaltaRo
                         {
                             Utilities.listNotes.Insert(0, new NotesContent
                             {
-                                Name = nname,
+                                Name = noteName,
                                 Date = DateTime.Now,
                                 DateString = DateTime.Now.ToShortDateString(),
                                 Type = NoteTypes.Draw,
@@ -804,7 +804,7 @@ namespace RaltaRo
                                     "pack://application:,,,/PLP-NoTas;component/img/DrawMode.png"
                             });
 
-                            DataHandler.CreateNoteFolderFile(nname, NoteTypes.Draw);
+                            DataHandler.CreateNoteFolderFile(noteName, NoteTypes.Draw);
                             DataHandler.Save();
 
                             Utilities.currentNotesIndex = 0;
@@ -818,18 +818,18 @@ namespace RaltaRo
                         TB_WSNoteName.Text = "";
                         AddDrawNote_Btn.IsChecked = true;
                     }
-                    else if (contentAvailable0 == true && contentAvailable1 == false)
+                    else if (workspaceNameFree == true && noteNameFree == false)
                     {
                         new TellBox("The note name " + TB_WSNoteName.Text.Trim() + " is already taken", "Error").
                             ShowDialog();
                     }
-                    else if (contentAvailable0 == false && contentAvailable1 == true)
+                    else if (workspaceNameFree == false && noteNameFree == true)
                     {
                         new TellBox(
                             "The workspace name " + TB_WSName.Text.Trim() + " is already assigned", "Error").
                             ShowDialog();
                     }
-                    else if (contentAvailable0 == false && contentAvailable1 == false)
+                    else if (workspaceNameFree == false && noteNameFree == false)
                     {
                         new TellBox(
                                 $"The workspace name {TB_WSName.Text.Trim()} and the note name {TB_WSNoteName.Text.Trim()} are already assigned",
