@@ -43,10 +43,10 @@ namespace RaltaRo
                 Directory.CreateDirectory(folderPathNotivityAppCache);
             }
 
-            string folderPathNotivityAppThumburl = Path.Combine(Path.Combine(Path.Combine(path, "Notivity"), "App"), "Thumbnails");
-            if (!Directory.Exists(folderPathNotivityAppThumburl))
+            string folderPathNotivityAppThumbnails = Path.Combine(Path.Combine(Path.Combine(path, "Notivity"), "App"), "Thumbnails");
+            if (!Directory.Exists(folderPathNotivityAppThumbnails))
             {
-                Directory.CreateDirectory(folderPathNotivityAppThumburl);
+                Directory.CreateDirectory(folderPathNotivityAppThumbnails);
             }
 
             string folderPathNotivityBackUps = Path.Combine(Path.Combine(path, "Notivity"), "BackUps");
@@ -65,15 +65,15 @@ namespace RaltaRo
                 File.Create(filePath).Dispose();
             }
 
-            string fileName1 = "notes.json";
-            string filePath1 = Path.Combine(Path.Combine(Path.Combine(path, "Notivity"), "App"), fileName1);
+            string notesFileName = "notes.json";
+            string notesFilePath = Path.Combine(Path.Combine(Path.Combine(path, "Notivity"), "App"), notesFileName);
 
-            if (!File.Exists(filePath1))
+            if (!File.Exists(notesFilePath))
             {
-                File.Create(filePath1).Dispose();
+                File.Create(notesFilePath).Dispose();
             }
 
-            string filePathTask = Path.Combine(Path.Combine(Path.Combine(path, "Notivity"), "App"), fileName1);
+            string filePathTask = Path.Combine(Path.Combine(Path.Combine(path, "Notivity"), "App"), notesFileName);
 
             if (!File.Exists(filePathTask))
             {
@@ -142,14 +142,14 @@ namespace RaltaRo
         }
         public static void RenameNotes(string oldName, string newName)
         {
-            string newFolderName = path + @"/Notivity/App/Notes";
-            string folderName = Path.Combine(Path.Combine(new[] { newFolderName }), oldName);
+            string notesFolder = path + @"/Notivity/App/Notes";
+            string folderName = Path.Combine(notesFolder, oldName);
 
             try
             {
                 if (Directory.Exists(folderName))
                 {
-                    string newFolderPath = Path.Combine(Path.Combine(new[] { newFolderName }), newName);
+                    string newFolderPath = Path.Combine(notesFolder, newName);
                     Directory.Move(folderName, newFolderPath);
                 }
             }
@@ -157,12 +157,12 @@ namespace RaltaRo
         }
         public static void CreateNoteFolderFile(string name, NoteTypes type)
         {
-            string newFolderName = path + @"/Notivity/App/Notes";
+            string notesFolder = path + @"/Notivity/App/Notes";
             switch (type)
             {
                 case NoteTypes.Text:
                     {
-                        string folderName = Path.Combine(Path.Combine(new[] { newFolderName }), name);
+                        string folderName = Path.Combine(notesFolder, name);
                         if (!Directory.Exists(folderName))
                         {
                             Directory.CreateDirectory(folderName);
@@ -187,7 +187,7 @@ namespace RaltaRo
                     }
                 case NoteTypes.Tasks:
                     {
-                        string folderName = Path.Combine(Path.Combine(new[] { newFolderName }), name);
+                        string folderName = Path.Combine(notesFolder, name);
                         if (!Directory.Exists(folderName))
                         {
                             Directory.CreateDirectory(folderName);
@@ -205,7 +205,7 @@ namespace RaltaRo
                     }
                 case NoteTypes.Draw:
                 {
-                    string folderName = Path.Combine(Path.Combine(new[] { newFolderName }), name);
+                    string folderName = Path.Combine(notesFolder, name);
                     if (!Directory.Exists(folderName))
                     {
                         Directory.CreateDirectory(folderName);
@@ -232,8 +232,8 @@ namespace RaltaRo
         }
         public static void DeleteNoteFolderFile(string name)
         {
-            string newFolderName = path + @"/Notivity/App/Notes";
-            string folderName = Path.Combine(Path.Combine(new[] { newFolderName }), name);
+            string notesFolder = path + @"/Notivity/App/Notes";
+            string folderName = Path.Combine(notesFolder, name);
             if (Directory.Exists(folderName))
             {
                 try
@@ -349,10 +349,10 @@ namespace RaltaRo
 
             catch (Exception e) { Console.WriteLine(e.Message); }
         }
-        public static void Import(string destPath)
+        public static void Import(string sourcePath)
         {
             bool containsNote = false;
-            string[] files = Directory.GetFiles(destPath);
+            string[] files = Directory.GetFiles(sourcePath);
             foreach (string file in files)
             {
                 if (Path.GetExtension(file) == ".nts")
@@ -441,9 +441,9 @@ namespace RaltaRo
 
                 if (imported)
                 {
-                    CopyDirectory(destPath, Path.Combine(path + "/Notivity/App/Notes", name), true);
+                    CopyDirectory(sourcePath, Path.Combine(path + "/Notivity/App/Notes", name), true);
 
-                    string noteFolder = Path.Combine(Path.Combine(new[] { path + "/Notivity/App/Notes" }), name);
+                    string noteFolder = Path.Combine(path + "/Notivity/App/Notes", name);
                     if (File.Exists(Path.Combine(noteFolder, oldName + ".nts")))
                     {
                         File.Move(Path.Combine(noteFolder, oldName + ".nts"), Path.Combine(noteFolder, name + ".nts"));
