@@ -44,78 +44,78 @@ public partial class MainWindow
 	{
 		try
 		{
-			int Major1 = int.Parse(Utilities.Version.Substring(1, 1));
-			int Minor1 = int.Parse(Utilities.Version.Substring(3, 1));
-			int Update1 = int.Parse(Utilities.Version.Substring(5, 1));
+			int currentMajor = int.Parse(Utilities.Version.Substring(1, 1));
+			int currentMinor = int.Parse(Utilities.Version.Substring(3, 1));
+			int currentUpdate = int.Parse(Utilities.Version.Substring(5, 1));
 
-			int Major2 = int.Parse(Utilities.ServerDevVersion.Substring(1, 1));
-			int Minor2 = int.Parse(Utilities.ServerDevVersion.Substring(3, 1));
-			int Update2 = int.Parse(Utilities.ServerDevVersion.Substring(5, 1));
+			int devMajor = int.Parse(Utilities.ServerDevVersion.Substring(1, 1));
+			int devMinor = int.Parse(Utilities.ServerDevVersion.Substring(3, 1));
+			int devUpdate = int.Parse(Utilities.ServerDevVersion.Substring(5, 1));
 
-			int Major3 = int.Parse(Utilities.ServerStableVersion.Substring(1, 1));
-			int Minor3 = int.Parse(Utilities.ServerStableVersion.Substring(3, 1));
-			int Update3 = int.Parse(Utilities.ServerStableVersion.Substring(5, 1));
+			int stableMajor = int.Parse(Utilities.ServerStableVersion.Substring(1, 1));
+			int stableMinor = int.Parse(Utilities.ServerStableVersion.Substring(3, 1));
+			int stableUpdate = int.Parse(Utilities.ServerStableVersion.Substring(5, 1));
 
-			int Major4 = int.Parse(Utilities.ServerVersion.Substring(1, 1));
-			int Minor4 = int.Parse(Utilities.ServerVersion.Substring(3, 1));
-			int Update4 = int.Parse(Utilities.ServerVersion.Substring(5, 1));
+			int serverMajor = int.Parse(Utilities.ServerVersion.Substring(1, 1));
+			int serverMinor = int.Parse(Utilities.ServerVersion.Substring(3, 1));
+			int serverUpdate = int.Parse(Utilities.ServerVersion.Substring(5, 1));
 
 			if (channel == 0)
 			{
-				if (Major4 > Major1)
+				if (serverMajor > currentMajor)
 				{
 					return true;
 				}
 
-				if (Major4 == Major1)
+				if (serverMajor == currentMajor)
 				{
-					if (Minor4 > Minor1)
+					if (serverMinor > currentMinor)
 					{
 						return true;
 					}
-					else if (Minor4 == Minor1)
+					else if (serverMinor == currentMinor)
 					{
-						return Update4 > Update1;
+						return serverUpdate > currentUpdate;
 					}
 				}
 				return false;
 			}
 			else if (channel == 1)
 			{
-				if (Major3 > Major1)
+				if (stableMajor > currentMajor)
 				{
 					return true;
 				}
 
-				if (Major3 == Major1)
+				if (stableMajor == currentMajor)
 				{
-					if (Minor3 > Minor1)
+					if (stableMinor > currentMinor)
 					{
 						return true;
 					}
-					else if (Minor3 == Minor1)
+					else if (stableMinor == currentMinor)
 					{
-						return Update3 > Update1;
+						return stableUpdate > currentUpdate;
 					}
 				}
 				return false;
 			}
 			else if (channel == 2)
 			{
-				if (Major2 > Major1)
+				if (devMajor > currentMajor)
 				{
 					return true;
 				}
 
-				if (Major2 == Major1)
+				if (devMajor == currentMajor)
 				{
-					if (Minor2 > Minor1)
+					if (devMinor > currentMinor)
 					{
 						return true;
 					}
-					else if (Minor2 == Minor1)
+					else if (devMinor == currentMinor)
 					{
-						return Update2 > Update1;
+						return devUpdate > currentUpdate;
 					}
 				}
 				return false;
