@@ -2,7 +2,6 @@ using RaltaRo.ListContent;
 using System;
 using System.Linq;
 using System.Runtime.InteropServices;
-using System.Runtime.InteropServices;
 using System.Windows.Interop;
 using System.Windows;
 using System.Windows.Controls;
