@@ -192,9 +192,9 @@ namespace RaltaRo
 
         private int index;
         private bool isEdit = false;
-        private string note = "";
+        private string pageFile = "";
         //Create Add Task Window
-        public TaskDetailWin(string title, string note)
+        public TaskDetailWin(string title, string pageFile)
         {
             InitializeComponent();
 
@@ -218,7 +218,7 @@ namespace RaltaRo
             TB_Title.Text = title;
             this.Title = title;
 
-            this.note = note;
+            this.pageFile = pageFile;
 
             TB_Task.SelectAll();
             TB_Task.Focus();
@@ -231,7 +231,7 @@ namespace RaltaRo
         }
 
         //Create Edit Task Window
-        public TaskDetailWin(string title, string note, int index)
+        public TaskDetailWin(string title, string pageFile, int index)
         {
             InitializeComponent();
 
@@ -255,7 +255,7 @@ namespace RaltaRo
             TB_Title.Text = title;
             this.Title = title;
 
-            this.note = note;
+            this.pageFile = pageFile;
             this.index = index;
             isEdit = true;
 
@@ -419,7 +419,7 @@ namespace RaltaRo
                         }
                     }
 
-                    DataHandler.SaveTasks(note);
+                    DataHandler.SaveTasks(pageFile);
                     this.Close();
                 }
                 else
@@ -454,7 +454,7 @@ namespace RaltaRo
                     Console.WriteLine(bool.Parse(CHB_Done.IsChecked.ToString()) + $" {index}");
                     Console.WriteLine(Utilities.listTasks[index].IsDone);
 
-                    DataHandler.SaveTasks(note);
+                    DataHandler.SaveTasks(pageFile);
                     this.Close();
                 }
 
@@ -464,7 +464,7 @@ namespace RaltaRo
         private void delete_btn_Click(object sender, RoutedEventArgs e)
         {
             Utilities.listTasks.RemoveAt(index);
-            DataHandler.SaveTasks(note);
+            DataHandler.SaveTasks(pageFile);
             Console.WriteLine(Utilities.listTasks.Count.ToString() + " CD");
             this.Close();
         }
