@@ -30,7 +30,6 @@ namespace RaltaRo
 
         private string noteFolderPath = "";
 
-        int indexP = -1;
         int preIndex = -1;
 
         public EditTasks()
@@ -402,8 +401,7 @@ namespace RaltaRo
                 {
                     if (Utilities.goToPageIndex < Utilities.pages.Count)
                     {
-                        indexP = Utilities.goToPageIndex;
-                        ChangePage(indexP);
+                        ChangePage(Utilities.goToPageIndex);
                     }
                     Utilities.goToPageIndex = -1;
                 }
