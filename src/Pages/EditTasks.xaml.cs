@@ -344,7 +344,7 @@ namespace RaltaRo
         {
         }
 
-        private void Click_Btn_Click(object sender, RoutedEventArgs e)
+        private void Task_Btn_Click(object sender, RoutedEventArgs e)
         {
             int index = Utilities.listTasks.IndexOf((sender as Button).DataContext as TaskContent);
             if (index >= 0)
