@@ -294,10 +294,10 @@ namespace RaltaRo
         private void TDWE_Closed(object sender, EventArgs e)
         {
             Console.WriteLine(Utilities.listTasks.Count + " C");
-            bool IsOnTop = false;
+            bool topTaskDone = false;
             if (Utilities.listTasks.Count >= 1)
             {
-                IsOnTop = Utilities.listTasks[0].IsDone;
+                topTaskDone = Utilities.listTasks[0].IsDone;
             }
 
             LB_Tasks.SelectedIndex = 0;
@@ -306,7 +306,7 @@ namespace RaltaRo
 
             if (Utilities.listTasks.Count >= 1)
             {
-                Utilities.listTasks[0].IsDone = IsOnTop;
+                Utilities.listTasks[0].IsDone = topTaskDone;
             }
 
             OrderList();
