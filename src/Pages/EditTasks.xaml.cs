@@ -727,9 +727,9 @@ namespace RaltaRo
                 {
                     if (isEdit)
                     {
-                        var rename = Utilities.pages[LB_Pages.SelectedIndex].Name;
+                        var oldName = Utilities.pages[LB_Pages.SelectedIndex].Name;
                         Utilities.pages[LB_Pages.SelectedIndex].Name = TB_PageName.Text.Trim();
-                        Utilities.pages[LB_Pages.SelectedIndex].File = PageController.RenamePage(rename, TB_PageName.Text, noteFolderPath);
+                        Utilities.pages[LB_Pages.SelectedIndex].File = PageController.RenamePage(oldName, TB_PageName.Text, noteFolderPath);
 
                         int backIndex = LB_Pages.SelectedIndex;
 

@@ -173,9 +173,9 @@ namespace RaltaRo
                 {
                     if (isEdit)
                     {
-                        var rename = Utilities.pages[LB_Pages.SelectedIndex].Name;
+                        var oldName = Utilities.pages[LB_Pages.SelectedIndex].Name;
                         Utilities.pages[LB_Pages.SelectedIndex].Name = name;
-                        Utilities.pages[LB_Pages.SelectedIndex].File = PageController.RenamePageText(rename, name, noteFolderPath);
+                        Utilities.pages[LB_Pages.SelectedIndex].File = PageController.RenamePageText(oldName, name, noteFolderPath);
                         isEdit = false;
                     }
                     else
