@@ -30,7 +30,6 @@ namespace RaltaRo
 
         private string noteFolderPath = "";
 
-        int indexP = -1;
         int preIndex = -1;
 
         public EditTasks()
@@ -295,10 +294,10 @@ namespace RaltaRo
         private void TDWE_Closed(object sender, EventArgs e)
         {
             Console.WriteLine(Utilities.listTasks.Count + " C");
-            bool IsOnTop = false;
+            bool topTaskDone = false;
             if (Utilities.listTasks.Count >= 1)
             {
-                IsOnTop = Utilities.listTasks[0].IsDone;
+                topTaskDone = Utilities.listTasks[0].IsDone;
             }
 
             LB_Tasks.SelectedIndex = 0;
@@ -307,7 +306,7 @@ namespace RaltaRo
 
             if (Utilities.listTasks.Count >= 1)
             {
-                Utilities.listTasks[0].IsDone = IsOnTop;
+                Utilities.listTasks[0].IsDone = topTaskDone;
             }
 
             OrderList();
@@ -345,7 +344,7 @@ namespace RaltaRo
         {
         }
 
-        private void Click_Btn_Click(object sender, RoutedEventArgs e)
+        private void Task_Btn_Click(object sender, RoutedEventArgs e)
         {
             int index = Utilities.listTasks.IndexOf((sender as Button).DataContext as TaskContent);
             if (index >= 0)
@@ -402,8 +401,7 @@ namespace RaltaRo
                 {
                     if (Utilities.goToPageIndex < Utilities.pages.Count)
                     {
-                        indexP = Utilities.goToPageIndex;
-                        ChangePage(indexP);
+                        ChangePage(Utilities.goToPageIndex);
                     }
                     Utilities.goToPageIndex = -1;
                 }
@@ -729,9 +727,9 @@ namespace RaltaRo
                 {
                     if (isEdit)
                     {
-                        var rename = Utilities.pages[LB_Pages.SelectedIndex].Name;
+                        var oldName = Utilities.pages[LB_Pages.SelectedIndex].Name;
                         Utilities.pages[LB_Pages.SelectedIndex].Name = TB_PageName.Text.Trim();
-                        Utilities.pages[LB_Pages.SelectedIndex].File = PageController.RenamePage(rename, TB_PageName.Text, noteFolderPath);
+                        Utilities.pages[LB_Pages.SelectedIndex].File = PageController.RenamePage(oldName, TB_PageName.Text, noteFolderPath);
 
                         int backIndex = LB_Pages.SelectedIndex;
 
