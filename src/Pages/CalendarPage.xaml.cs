@@ -24,7 +24,7 @@ namespace RaltaRo
             InitializeComponent();
             MainWindow.UpdateTitle("Notivity Classic - Planner");
 
-            CLD(DateTime.Now.Year, DateTime.Now.Month);
+            ShowMonth(DateTime.Now.Year, DateTime.Now.Month);
 
             if (!WorkspaceController.TestIfWorkspaceExists("EventNotes"))
             {
@@ -37,7 +37,7 @@ namespace RaltaRo
             }
         }
 
-        private void CLD(int year, int month)
+        private void ShowMonth(int year, int month)
         {
             months = new(year, month);
 
@@ -129,7 +129,7 @@ namespace RaltaRo
         {
             try
             {
-                CLD(months.PreviousMonth.Year, months.PreviousMonth.MonthOfYear);
+                ShowMonth(months.PreviousMonth.Year, months.PreviousMonth.MonthOfYear);
             }
             catch (Exception ex)
             {
@@ -141,7 +141,7 @@ namespace RaltaRo
         {
             try
             {
-                CLD(months.NextMonth.Year, months.NextMonth.MonthOfYear);
+                ShowMonth(months.NextMonth.Year, months.NextMonth.MonthOfYear);
             }
             catch (Exception ex)
             {
@@ -151,7 +151,7 @@ namespace RaltaRo
 
         private void currentMonthBtn_Click(object sender, RoutedEventArgs e)
         {
-            CLD(DateTime.Now.Year, DateTime.Now.Month);
+            ShowMonth(DateTime.Now.Year, DateTime.Now.Month);
         }
 
         private void jumpToMonthBtn_Click(object sender, RoutedEventArgs e)
@@ -172,7 +172,7 @@ namespace RaltaRo
                 int year = Convert.ToInt32(TBYear.Text);
                 if (year > 0 && month > 0 && month <= 12)
                 {
-                    CLD(year, month);
+                    ShowMonth(year, month);
                     jumpToDialog.Visibility = Visibility.Collapsed;
                     TBMonth.Text = string.Empty;
                     TBYear.Text = string.Empty;
@@ -578,7 +578,7 @@ namespace RaltaRo
 
         private void UpdateCalendar()
         {
-            CLD(months.Year, months.MonthOfYear);
+            ShowMonth(months.Year, months.MonthOfYear);
         }
 
         private void goToBtn_Click(object sender, RoutedEventArgs e)
