@@ -14,7 +14,7 @@ namespace RaltaRo
         bool isEdit;
         List<Day> dayList = new();
         List<CalendarEventContext> calendarEvents = new();
-        Month months = new(DateTime.Now.Year, DateTime.Now.Month);
+        Month shownMonth = new(DateTime.Now.Year, DateTime.Now.Month);
         int editIndex = -1;
         int todayIndex = -1;
         bool isOpen = true;
@@ -39,11 +39,11 @@ namespace RaltaRo
 
         private void ShowMonth(int year, int month)
         {
-            months = new(year, month);
+            shownMonth = new(year, month);
 
             //Current YearMonth
-            TB_YearMonth.Text = months.ToString();
-            IEnumerable<DateTime> allinmonth = months.Days;
+            TB_YearMonth.Text = shownMonth.ToString();
+            IEnumerable<DateTime> allinmonth = shownMonth.Days;
 
             DateTime first = allinmonth.First();
             int offset = ((int)first.DayOfWeek + 6) % 7;
@@ -75,7 +75,7 @@ namespace RaltaRo
                     events.Add(item);
                 }
                 events = [.. events.OrderBy(o => o.DateDayEnd)];
-                if (first.AddDays(i).Date.Month == months.MonthOfYear)
+                if (first.AddDays(i).Date.Month == shownMonth.MonthOfYear)
                 {
                     if (first.AddDays(i).Date.ToShortDateString() == DateTime.Now.ToShortDateString())
                     {
@@ -129,7 +129,7 @@ namespace RaltaRo
         {
             try
             {
-                ShowMonth(months.PreviousMonth.Year, months.PreviousMonth.MonthOfYear);
+                ShowMonth(shownMonth.PreviousMonth.Year, shownMonth.PreviousMonth.MonthOfYear);
             }
             catch (Exception ex)
             {
@@ -141,7 +141,7 @@ namespace RaltaRo
         {
             try
             {
-                ShowMonth(months.NextMonth.Year, months.NextMonth.MonthOfYear);
+                ShowMonth(shownMonth.NextMonth.Year, shownMonth.NextMonth.MonthOfYear);
             }
             catch (Exception ex)
             {
@@ -232,7 +232,7 @@ namespace RaltaRo
         {
             addEventDialog.Visibility = Visibility.Visible;
             EventAddText.Text = "Add Event";
-            var (year, month) = months;
+            var (year, month) = shownMonth;
             DateTime defaultDay = new(year, month, 15);
             VonDate.DisplayDate = defaultDay;
             BisDate.DisplayDate = defaultDay;
@@ -578,7 +578,7 @@ namespace RaltaRo
 
         private void UpdateCalendar()
         {
-            ShowMonth(months.Year, months.MonthOfYear);
+            ShowMonth(shownMonth.Year, shownMonth.MonthOfYear);
         }
 
         private void goToBtn_Click(object sender, RoutedEventArgs e)
