@@ -64,13 +64,11 @@ namespace RaltaRo
             {
                 dayIndex++;
                 List<CalendarEventContext> events = CalendarUtilities.GetEventsOfDay(first.AddDays(i));
-                var task = CalendarUtilities.GetTaskOfDay(first.AddDays(i));
-                foreach (CalendarEventContext item in task)
+                foreach (CalendarEventContext item in CalendarUtilities.GetTaskOfDay(first.AddDays(i)))
                 {
                     events.Add(item);
                 }
-                var r_events = CalendarUtilities.GetRepeatedEventsOfDay(first.AddDays(i));
-                foreach (CalendarEventContext item in r_events)
+                foreach (CalendarEventContext item in CalendarUtilities.GetRepeatedEventsOfDay(first.AddDays(i)))
                 {
                     events.Add(item);
                 }
@@ -196,8 +194,7 @@ namespace RaltaRo
                 TimeSpan ts = dayList[LBDays.SelectedIndex].DateTime - currentDay;
                 TB_DaysToDate.Text = $"{ts.Days} Days";
                 TB_CurrentDay.Text = dayList[LBDays.SelectedIndex].DateTime.ToShortDateString();
-                List<CalendarEventContext> events = dayList[LBDays.SelectedIndex].CalendarEvents.OrderBy(o=> o.DateDayEnd).ToList();
-                calendarEvents = events;
+                calendarEvents = dayList[LBDays.SelectedIndex].CalendarEvents.OrderBy(o=> o.DateDayEnd).ToList();
                 lbEvents.ItemsSource = null;
                 lbEvents.ItemsSource = calendarEvents;
                 if (ColumnEvents.Width != new GridLength(350))
