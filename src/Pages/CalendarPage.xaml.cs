@@ -301,8 +301,8 @@ namespace RaltaRo
                     {
                         //Calculate the Days because the overlapping
                         TimeSpan ts = endTime.Date - startTime.Date;
-                        int a = ts.Days;
-                        for (int i = 0; i < a + 1; i++)
+                        int days = ts.Days;
+                        for (int i = 0; i < days + 1; i++)
                         {
                             if (i == 0)
                             {
@@ -321,7 +321,7 @@ namespace RaltaRo
                                     LinkedNote = notesContent
                                 });
                             }
-                            else if (i == a)
+                            else if (i == days)
                             {
                                 TimeSpan sDays = new(endTime.Hour, endTime.Minute, endTime.Second);
                                 Utilities.calendarEvents.Add(new CalendarEventContext()
