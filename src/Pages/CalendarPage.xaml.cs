@@ -262,7 +262,7 @@ namespace RaltaRo
                 && !string.IsNullOrEmpty(VonDate.Text)
                  && !string.IsNullOrEmpty(BisDate.Text))
             {
-                bool isDone = true;
+                bool isParsed = true;
                 DateTime startTime = new();
                 DateTime endTime = new();
                 try
@@ -273,13 +273,13 @@ namespace RaltaRo
                 catch (Exception ex)
                 {
                     Console.WriteLine(ex.Message);
-                    isDone = false;
+                    isParsed = false;
                 }
 
                 bool isSuccess = false;
                 NotesContent notesContent = GetLinkedNote(out isSuccess);
 
-                if (endTime >= startTime && isDone && !isEdit)
+                if (endTime >= startTime && isParsed && !isEdit)
                 {
                     if (startTime.ToShortDateString() == endTime.ToShortDateString())
                     {
@@ -370,7 +370,7 @@ namespace RaltaRo
                     addEventDialog.Visibility = Visibility.Collapsed;
                     UpdateCalendar();
                 }
-                else if (endTime >= startTime && isDone && isEdit && editIndex >= 0 && isSuccess)
+                else if (endTime >= startTime && isParsed && isEdit && editIndex >= 0 && isSuccess)
                 {
                     try
                     {
