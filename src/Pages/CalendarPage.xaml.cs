@@ -276,8 +276,7 @@ namespace RaltaRo
                     isParsed = false;
                 }
 
-                bool isSuccess = false;
-                NotesContent notesContent = GetLinkedNote(out isSuccess);
+                NotesContent notesContent = GetLinkedNote(out bool isSuccess);
 
                 if (endTime >= startTime && isParsed && !isEdit)
                 {
