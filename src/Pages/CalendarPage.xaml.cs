@@ -204,7 +204,7 @@ namespace RaltaRo
             }
         }
 
-        private void CHB_Events_Click(object sender, RoutedEventArgs e)
+        private void eventsBtn_Click(object sender, RoutedEventArgs e)
         {
             isOpen = !isOpen;
             if (isOpen)
