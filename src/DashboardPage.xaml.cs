@@ -301,17 +301,17 @@ namespace RaltaRo
 
         int CheckDateIsInFuture(DateTime taskDate)
         {
-            DateTime volltagsdate = new DateTime(1, 1, 1, 0, 0, 0);
-            DateTime nodateToday = DateTime.Now;
-            if (taskDate == volltagsdate)
+            DateTime noDate = new DateTime(1, 1, 1, 0, 0, 0);
+            DateTime now = DateTime.Now;
+            if (taskDate == noDate)
             {
                 return 0;
             }
-            if (taskDate >= nodateToday)
+            if (taskDate >= now)
             {
                 return 1;
             }
-            if (taskDate < nodateToday)
+            if (taskDate < now)
             {
                 return 2;
             }
