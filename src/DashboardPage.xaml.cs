@@ -264,33 +264,33 @@ namespace RaltaRo
 
         void AddDateItemsToEvents()
         {
-            List<int> taskIndexes = new List<int>();
-            List<DateTime> taskDates = new List<DateTime>();
+            List<int> eventIndexes = new List<int>();
+            List<DateTime> eventDates = new List<DateTime>();
             DateTime oldDate = new DateTime();
-            DateTime dueDate = DateTime.Now;
+            DateTime dayStart = DateTime.Now;
 
             for (int i = 0; i < events.Count; i++)
             {
-                dueDate = events[i].DateDayStart;
-                if (oldDate.ToShortDateString() != dueDate.ToShortDateString())
+                dayStart = events[i].DateDayStart;
+                if (oldDate.ToShortDateString() != dayStart.ToShortDateString())
                 {
-                    oldDate = dueDate;
-                    taskIndexes.Insert(0, i);
-                    taskDates.Insert(0, dueDate);
+                    oldDate = dayStart;
+                    eventIndexes.Insert(0, i);
+                    eventDates.Insert(0, dayStart);
                 }
             }
 
-            for (int i = 0; i < taskIndexes.Count; i++)
+            for (int i = 0; i < eventIndexes.Count; i++)
             {
-                events.Insert(taskIndexes[i],
+                events.Insert(eventIndexes[i],
                     new CalendarEventDashboardContext()
                     {
-                        Description = taskDates[i].ToShortDateString(),
+                        Description = eventDates[i].ToShortDateString(),
                         Style = (Style)System.Windows.Application.Current.Resources["Bar"],
-                        DateDayStart = taskDates[i],
-                        DateDayEnd = taskDates[i],
-                        DateTimeStart = taskDates[i],
-                        DateTimeEnd = taskDates[i],
+                        DateDayStart = eventDates[i],
+                        DateDayEnd = eventDates[i],
+                        DateTimeStart = eventDates[i],
+                        DateTimeEnd = eventDates[i],
                         Height = 55,
                         LocationVisible = System.Windows.Visibility.Collapsed,
                         GridRow = 2,
