@@ -14,7 +14,7 @@ namespace RaltaRo
         bool isEdit;
         List<Day> dayList = new();
         List<CalendarEventContext> calendarEvents = new();
-        Month months = new(DateTime.Now.Year, DateTime.Now.Month);
+        Month shownMonth = new(DateTime.Now.Year, DateTime.Now.Month);
         int editIndex = -1;
         int todayIndex = -1;
         bool isOpen = true;
@@ -24,7 +24,7 @@ namespace RaltaRo
             InitializeComponent();
             MainWindow.UpdateTitle("Notivity Classic - Planner");
 
-            CLD(DateTime.Now.Year, DateTime.Now.Month);
+            ShowMonth(DateTime.Now.Year, DateTime.Now.Month);
 
             if (!WorkspaceController.TestIfWorkspaceExists("EventNotes"))
             {
@@ -37,25 +37,25 @@ namespace RaltaRo
             }
         }
 
-        private void CLD(int year, int month)
+        private void ShowMonth(int year, int month)
         {
-            months = new(year, month);
+            shownMonth = new(year, month);
 
             //Current YearMonth
-            TB_YearMonth.Text = months.ToString();
-            IEnumerable<DateTime> allinmonth = months.Days;
+            TB_YearMonth.Text = shownMonth.ToString();
+            IEnumerable<DateTime> allinmonth = shownMonth.Days;
 
             DateTime first = allinmonth.First();
             int offset = ((int)first.DayOfWeek + 6) % 7;
             string[] DoW = System.Globalization.CultureInfo.CurrentUICulture.DateTimeFormat.DayNames;
             DoW = DoW.Skip(1).Concat(DoW.Take(1)).ToArray();
-            dayName0.Text = DoW[0].ToString();
-            dayName1.Text = DoW[1].ToString();
-            dayName2.Text = DoW[2].ToString();
-            dayName3.Text = DoW[3].ToString();
-            dayName4.Text = DoW[4].ToString();
-            dayName5.Text = DoW[5].ToString();
-            dayName6.Text = DoW[6].ToString();
+            dayName0.Text = DoW[0];
+            dayName1.Text = DoW[1];
+            dayName2.Text = DoW[2];
+            dayName3.Text = DoW[3];
+            dayName4.Text = DoW[4];
+            dayName5.Text = DoW[5];
+            dayName6.Text = DoW[6];
             int dayIndex = -1;
             todayIndex = -1;
             dayList.Clear();
@@ -64,18 +64,16 @@ namespace RaltaRo
             {
                 dayIndex++;
                 List<CalendarEventContext> events = CalendarUtilities.GetEventsOfDay(first.AddDays(i));
-                var task = CalendarUtilities.GetTaskOfDay(first.AddDays(i));
-                foreach (CalendarEventContext item in task)
+                foreach (CalendarEventContext item in CalendarUtilities.GetTaskOfDay(first.AddDays(i)))
                 {
                     events.Add(item);
                 }
-                var r_events = CalendarUtilities.GetRepeatedEventsOfDay(first.AddDays(i));
-                foreach (CalendarEventContext item in r_events)
+                foreach (CalendarEventContext item in CalendarUtilities.GetRepeatedEventsOfDay(first.AddDays(i)))
                 {
                     events.Add(item);
                 }
                 events = [.. events.OrderBy(o => o.DateDayEnd)];
-                if (first.AddDays(i).Date.Month == months.MonthOfYear)
+                if (first.AddDays(i).Date.Month == shownMonth.MonthOfYear)
                 {
                     if (first.AddDays(i).Date.ToShortDateString() == DateTime.Now.ToShortDateString())
                     {
@@ -129,7 +127,7 @@ namespace RaltaRo
         {
             try
             {
-                CLD(months.PreviousMonth.Year, months.PreviousMonth.MonthOfYear);
+                ShowMonth(shownMonth.PreviousMonth.Year, shownMonth.PreviousMonth.MonthOfYear);
             }
             catch (Exception ex)
             {
@@ -141,7 +139,7 @@ namespace RaltaRo
         {
             try
             {
-                CLD(months.NextMonth.Year, months.NextMonth.MonthOfYear);
+                ShowMonth(shownMonth.NextMonth.Year, shownMonth.NextMonth.MonthOfYear);
             }
             catch (Exception ex)
             {
@@ -151,7 +149,7 @@ namespace RaltaRo
 
         private void currentMonthBtn_Click(object sender, RoutedEventArgs e)
         {
-            CLD(DateTime.Now.Year, DateTime.Now.Month);
+            ShowMonth(DateTime.Now.Year, DateTime.Now.Month);
         }
 
         private void jumpToMonthBtn_Click(object sender, RoutedEventArgs e)
@@ -172,7 +170,7 @@ namespace RaltaRo
                 int year = Convert.ToInt32(TBYear.Text);
                 if (year > 0 && month > 0 && month <= 12)
                 {
-                    CLD(year, month);
+                    ShowMonth(year, month);
                     jumpToDialog.Visibility = Visibility.Collapsed;
                     TBMonth.Text = string.Empty;
                     TBYear.Text = string.Empty;
@@ -196,8 +194,7 @@ namespace RaltaRo
                 TimeSpan ts = dayList[LBDays.SelectedIndex].DateTime - currentDay;
                 TB_DaysToDate.Text = $"{ts.Days} Days";
                 TB_CurrentDay.Text = dayList[LBDays.SelectedIndex].DateTime.ToShortDateString();
-                List<CalendarEventContext> events = dayList[LBDays.SelectedIndex].CalendarEvents.OrderBy(o=> o.DateDayEnd).ToList();
-                calendarEvents = events;
+                calendarEvents = dayList[LBDays.SelectedIndex].CalendarEvents.OrderBy(o=> o.DateDayEnd).ToList();
                 lbEvents.ItemsSource = null;
                 lbEvents.ItemsSource = calendarEvents;
                 if (ColumnEvents.Width != new GridLength(350))
@@ -207,7 +204,7 @@ namespace RaltaRo
             }
         }
 
-        private void CHB_Events_Click(object sender, RoutedEventArgs e)
+        private void eventsBtn_Click(object sender, RoutedEventArgs e)
         {
             isOpen = !isOpen;
             if (isOpen)
@@ -232,7 +229,7 @@ namespace RaltaRo
         {
             addEventDialog.Visibility = Visibility.Visible;
             EventAddText.Text = "Add Event";
-            var (year, month) = months;
+            var (year, month) = shownMonth;
             DateTime defaultDay = new(year, month, 15);
             VonDate.DisplayDate = defaultDay;
             BisDate.DisplayDate = defaultDay;
@@ -265,7 +262,7 @@ namespace RaltaRo
                 && !string.IsNullOrEmpty(VonDate.Text)
                  && !string.IsNullOrEmpty(BisDate.Text))
             {
-                bool isDone = true;
+                bool isParsed = true;
                 DateTime startTime = new();
                 DateTime endTime = new();
                 try
@@ -276,13 +273,12 @@ namespace RaltaRo
                 catch (Exception ex)
                 {
                     Console.WriteLine(ex.Message);
-                    isDone = false;
+                    isParsed = false;
                 }
 
-                bool isSuccess = false;
-                NotesContent notesContent = GetLinkedNote(out isSuccess);
+                NotesContent notesContent = GetLinkedNote(out bool isSuccess);
 
-                if (endTime >= startTime && isDone && !isEdit)
+                if (endTime >= startTime && isParsed && !isEdit)
                 {
                     if (startTime.ToShortDateString() == endTime.ToShortDateString())
                     {
@@ -304,8 +300,8 @@ namespace RaltaRo
                     {
                         //Calculate the Days because the overlapping
                         TimeSpan ts = endTime.Date - startTime.Date;
-                        int a = ts.Days;
-                        for (int i = 0; i < a + 1; i++)
+                        int days = ts.Days;
+                        for (int i = 0; i < days + 1; i++)
                         {
                             if (i == 0)
                             {
@@ -324,7 +320,7 @@ namespace RaltaRo
                                     LinkedNote = notesContent
                                 });
                             }
-                            else if (i == a)
+                            else if (i == days)
                             {
                                 TimeSpan sDays = new(endTime.Hour, endTime.Minute, endTime.Second);
                                 Utilities.calendarEvents.Add(new CalendarEventContext()
@@ -373,7 +369,7 @@ namespace RaltaRo
                     addEventDialog.Visibility = Visibility.Collapsed;
                     UpdateCalendar();
                 }
-                else if (endTime >= startTime && isDone && isEdit && editIndex >= 0 && isSuccess)
+                else if (endTime >= startTime && isParsed && isEdit && editIndex >= 0 && isSuccess)
                 {
                     try
                     {
@@ -578,7 +574,7 @@ namespace RaltaRo
 
         private void UpdateCalendar()
         {
-            CLD(months.Year, months.MonthOfYear);
+            ShowMonth(shownMonth.Year, shownMonth.MonthOfYear);
         }
 
         private void goToBtn_Click(object sender, RoutedEventArgs e)
