@@ -4,14 +4,14 @@ using System.IO;
 
 namespace RaltaRo.Controller
 {
-    internal class Recorder(int inputDeviceIndex, string filePath, string fileName)
+    internal class Recorder(int inputDeviceIndex, string folderPath, string fileName)
     {
         #region Fields
 
         private WaveIn sourceStream;
         private WaveFileWriter waveWriter;
 
-        private readonly string FilePath = filePath;
+        private readonly string FolderPath = folderPath;
         private readonly string FileName = fileName;
         private readonly int InputDeviceIndex = inputDeviceIndex;
 
@@ -30,10 +30,10 @@ namespace RaltaRo.Controller
 
             sourceStream.DataAvailable += SourceStreamDataAvailable;
 
-            if (!Directory.Exists(FilePath))
-                Directory.CreateDirectory(FilePath);
+            if (!Directory.Exists(FolderPath))
+                Directory.CreateDirectory(FolderPath);
 
-            waveWriter = new(Path.Combine(FilePath, FileName), sourceStream.WaveFormat);
+            waveWriter = new(Path.Combine(FolderPath, FileName), sourceStream.WaveFormat);
 
             // Einmaliges Laden der Default-Gain-Einstellung (zur Laufzeit änderbar)
             try
