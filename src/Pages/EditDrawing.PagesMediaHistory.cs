@@ -199,10 +199,10 @@ namespace RaltaRo
                 string folderPath = noteFolderPath + @"Files/";
                 string fileName = $"voice_{DateTime.Now.ToString("ddMMyyyy")}_{DateTime.Now.ToString("HHmmss")}.wav";
                 filePath = Path.Combine(folderPath, fileName);
-                r = new Recorder(RaltaRo.Properties.Settings.Default.SoundInputDeviceID, folderPath, fileName);
+                recorder = new Recorder(RaltaRo.Properties.Settings.Default.SoundInputDeviceID, folderPath, fileName);
                 try
                 {
-                    r.StartRecording();
+                    recorder.StartRecording();
                 }
                 catch (Exception ex)
                 {
@@ -220,9 +220,9 @@ namespace RaltaRo
 
         void StopRecording()
         {
-            if (Utilities.audioDevices.Count > 0 && r.isRecording == true)
+            if (Utilities.audioDevices.Count > 0 && recorder.isRecording == true)
             {
-                r.StopRecording();
+                recorder.StopRecording();
                 
                 ink.Children.Add(CreateElementFromFile(filePath));
             }

@@ -49,7 +49,7 @@ namespace RaltaRo
             8, 9, 10, 11, 12, 13, 14, 16, 18, 20, 22, 24, 26, 28, 32, 36, 48, 72, 96
         };
 
-        private Controller.Recorder? r;
+        private Controller.Recorder? recorder;
 
         string shapeType = "Rectangle";
 
