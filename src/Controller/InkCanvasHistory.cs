@@ -277,11 +277,11 @@ namespace RaltaRo.Controller
         private void RecordTransform()
         {
             var change = new InkCanvasHistory.TransformChange();
-            foreach (var (item1, item2) in strokesBeforeTransform)
-                change.Strokes.Add((item1, item2, item1.StylusPoints.Clone()));
+            foreach (var (stroke, pointsBefore) in strokesBeforeTransform)
+                change.Strokes.Add((stroke, pointsBefore, stroke.StylusPoints.Clone()));
 
-            foreach (var (item3, item4) in elementsBeforeTransform)
-                change.Elements.Add((item3, item4, InkCanvasHistory.ElementBounds.Of(item3)));
+            foreach (var (element, boundsBefore) in elementsBeforeTransform)
+                change.Elements.Add((element, boundsBefore, InkCanvasHistory.ElementBounds.Of(element)));
 
             strokesBeforeTransform = new System.Collections.Generic.List<System.ValueTuple<System.Windows.Ink.Stroke, System.Windows.Input.StylusPointCollection>>();
             elementsBeforeTransform = new System.Collections.Generic.List<System.ValueTuple<System.Windows.UIElement, InkCanvasHistory.ElementBounds>>();
