@@ -190,37 +190,37 @@ namespace RaltaRo
                 }
             }
         }
-        Point GetUIElementWidth(UIElement ui)
+        Point GetUIElementSize(UIElement ui)
         {
             if(ui is RichTextBox)
             {
-                var RICH = ui as RichTextBox;
-                return new Point(RICH.Width, RICH.Height);
+                var richTextBox = ui as RichTextBox;
+                return new Point(richTextBox.Width, richTextBox.Height);
             }
             else if (ui is Grid)
             {
-                var Grid1 = ui as Grid;
-                return new Point(Grid1.Width, Grid1.Height);
+                var grid = ui as Grid;
+                return new Point(grid.Width, grid.Height);
             }
             else if (ui is Ellipse)
             {
-                var Grid1 = ui as Ellipse;
-                return new Point(Grid1.Width, Grid1.Height);
+                var ellipse = ui as Ellipse;
+                return new Point(ellipse.Width, ellipse.Height);
             }
             else if (ui is System.Windows.Shapes.Rectangle)
             {
-                var Grid1 = ui as System.Windows.Shapes.Rectangle;
-                return new Point(Grid1.Width, Grid1.Height); 
+                var rectangle = ui as System.Windows.Shapes.Rectangle;
+                return new Point(rectangle.Width, rectangle.Height); 
             }
             else if (ui is System.Windows.Shapes.Line)
             {
-                var Grid1 = ui as System.Windows.Shapes.Line;
-                return new Point(Grid1.Width, Grid1.Height);
+                var line = ui as System.Windows.Shapes.Line;
+                return new Point(line.Width, line.Height);
             }
             else if (ui is Image)
             {
-                var Grid1 = ui as Image;
-                return new Point(Grid1.Width, Grid1.Height);
+                var image = ui as Image;
+                return new Point(image.Width, image.Height);
             }
             return new Point();
         }
@@ -248,9 +248,9 @@ namespace RaltaRo
                     Point HighestFinal = new Point(0, 0);
                     foreach (UIElement elem in Stokes)
                     {
-                        if (HighestUIElement.Y < (InkCanvas.GetTop(elem) + GetUIElementWidth(elem).Y))
+                        if (HighestUIElement.Y < (InkCanvas.GetTop(elem) + GetUIElementSize(elem).Y))
                         {
-                            HighestUIElement.Y = InkCanvas.GetTop(elem) + GetUIElementWidth(elem).Y; ;
+                            HighestUIElement.Y = InkCanvas.GetTop(elem) + GetUIElementSize(elem).Y; ;
                         }
                     }
                     foreach(Stroke s1 in s)
@@ -299,9 +299,9 @@ namespace RaltaRo
                     Point HighestFinal = new Point(0, 0);
                     foreach (UIElement elem in Stokes)
                     {
-                        if (HighestUIElement.X < (InkCanvas.GetLeft(elem) + GetUIElementWidth(elem).X))
+                        if (HighestUIElement.X < (InkCanvas.GetLeft(elem) + GetUIElementSize(elem).X))
                         {
-                            HighestUIElement.X = InkCanvas.GetLeft(elem) + GetUIElementWidth(elem).X;
+                            HighestUIElement.X = InkCanvas.GetLeft(elem) + GetUIElementSize(elem).X;
                         }
                     }
                     foreach (Stroke s1 in s)
