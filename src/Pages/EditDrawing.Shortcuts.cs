@@ -241,26 +241,26 @@ namespace RaltaRo
             {
                 if (e.Delta > 0)
                 {
-                    var Stokes = ink.Children;
-                    StrokeCollection s = ink.Strokes;
+                    var elements = ink.Children;
+                    StrokeCollection strokes = ink.Strokes;
                     Point HighestUIElement = new Point(0, 0);
                     Point HighestStroke = new Point(0, 0);
                     Point HighestFinal = new Point(0, 0);
-                    foreach (UIElement elem in Stokes)
+                    foreach (UIElement elem in elements)
                     {
                         if (HighestUIElement.Y < (InkCanvas.GetTop(elem) + GetUIElementSize(elem).Y))
                         {
                             HighestUIElement.Y = InkCanvas.GetTop(elem) + GetUIElementSize(elem).Y; ;
                         }
                     }
-                    foreach(Stroke s1 in s)
+                    foreach(Stroke stroke in strokes)
                     {
                         Point highest = new Point(0, 0);
-                        foreach (var st in s1.StylusPoints)
+                        foreach (var point in stroke.StylusPoints)
                         {
-                            if(highest.Y < st.Y)
+                            if(highest.Y < point.Y)
                             {
-                                highest = (Point)st;
+                                highest = (Point)point;
                             }
                         }
                         if(HighestStroke.Y < highest.Y)
@@ -292,26 +292,26 @@ namespace RaltaRo
                 Console.WriteLine("TestWidth " + ink.Width.ToString());
                 if (e.Delta > 0)
                 {
-                    var Stokes = ink.Children;
-                    StrokeCollection s = ink.Strokes;
+                    var elements = ink.Children;
+                    StrokeCollection strokes = ink.Strokes;
                     Point HighestUIElement = new Point(0, 0);
                     Point HighestStroke = new Point(0, 0);
                     Point HighestFinal = new Point(0, 0);
-                    foreach (UIElement elem in Stokes)
+                    foreach (UIElement elem in elements)
                     {
                         if (HighestUIElement.X < (InkCanvas.GetLeft(elem) + GetUIElementSize(elem).X))
                         {
                             HighestUIElement.X = InkCanvas.GetLeft(elem) + GetUIElementSize(elem).X;
                         }
                     }
-                    foreach (Stroke s1 in s)
+                    foreach (Stroke stroke in strokes)
                     {
                         Point highest = new Point(0, 0);
-                        foreach (var st in s1.StylusPoints)
+                        foreach (var point in stroke.StylusPoints)
                         {
-                            if (highest.X < st.X)
+                            if (highest.X < point.X)
                             {
-                                highest = (Point)st;
+                                highest = (Point)point;
                             }
                         }
                         if (HighestStroke.X < highest.X)
