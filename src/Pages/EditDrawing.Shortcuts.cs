@@ -138,15 +138,15 @@ namespace RaltaRo
                 }
                 if (ink.GetSelectedElements()[0] is System.Windows.Controls.RichTextBox)
                 {
-                    var tt = ink.GetSelectedElements()[0] as System.Windows.Controls.RichTextBox;
-                    if (tt != null)
+                    var textBox = ink.GetSelectedElements()[0] as System.Windows.Controls.RichTextBox;
+                    if (textBox != null)
                     {
-                        double AngleRight = 0;
-                        if ((tt.RenderTransform as RotateTransform) is RotateTransform rr)
+                        double angle = 0;
+                        if ((textBox.RenderTransform as RotateTransform) is RotateTransform rotation)
                         {
-                            AngleRight = rr.Angle;
+                            angle = rotation.Angle;
                         }
-                        tt.RenderTransform = new RotateTransform(AngleRight + val, tt.Width / 2, tt.Height / 2);
+                        textBox.RenderTransform = new RotateTransform(angle + val, textBox.Width / 2, textBox.Height / 2);
                     }
                 }
                 else if (ink.GetSelectedElements()[0] is Image)
@@ -154,12 +154,12 @@ namespace RaltaRo
                     var im = ink.GetSelectedElements()[0] as System.Windows.Controls.Image;
                     if (im != null)
                     {
-                        double AngleRight = 0;
-                        if ((im.RenderTransform as RotateTransform) is RotateTransform rr)
+                        double angle = 0;
+                        if ((im.RenderTransform as RotateTransform) is RotateTransform rotation)
                         {
-                            AngleRight = rr.Angle;
+                            angle = rotation.Angle;
                         }
-                        im.RenderTransform = new RotateTransform(AngleRight + val, im.Width / 2, im.Height / 2);
+                        im.RenderTransform = new RotateTransform(angle + val, im.Width / 2, im.Height / 2);
                     }
                 }
                 else if (ink.GetSelectedElements()[0] is System.Windows.Shapes.Rectangle)
@@ -167,12 +167,12 @@ namespace RaltaRo
                     var Rect = ink.GetSelectedElements()[0] as System.Windows.Shapes.Rectangle;
                     if (Rect != null)
                     {
-                        double AngleRight = 0;
-                        if ((Rect.RenderTransform as RotateTransform) is RotateTransform rr)
+                        double angle = 0;
+                        if ((Rect.RenderTransform as RotateTransform) is RotateTransform rotation)
                         {
-                            AngleRight = rr.Angle;
+                            angle = rotation.Angle;
                         }
-                        Rect.RenderTransform = new RotateTransform(AngleRight + val, Rect.Width / 2, Rect.Height / 2);
+                        Rect.RenderTransform = new RotateTransform(angle + val, Rect.Width / 2, Rect.Height / 2);
                     }
                 }
                 else if (ink.GetSelectedElements()[0] is System.Windows.Shapes.Ellipse)
@@ -180,12 +180,12 @@ namespace RaltaRo
                     var Ellip = ink.GetSelectedElements()[0] as System.Windows.Shapes.Ellipse;
                     if (Ellip != null)
                     {
-                        double AngleRight = 0;
-                        if ((Ellip.RenderTransform as RotateTransform) is RotateTransform rr)
+                        double angle = 0;
+                        if ((Ellip.RenderTransform as RotateTransform) is RotateTransform rotation)
                         {
-                            AngleRight = rr.Angle;
+                            angle = rotation.Angle;
                         }
-                        Ellip.RenderTransform = new RotateTransform(AngleRight + val, Ellip.Width / 2, Ellip.Height / 2);
+                        Ellip.RenderTransform = new RotateTransform(angle + val, Ellip.Width / 2, Ellip.Height / 2);
                     }
                 }
             }
@@ -354,15 +354,15 @@ namespace RaltaRo
             {
                 if (ink.GetSelectedElements()[0] is System.Windows.Controls.RichTextBox)
                 {
-                    var tt = ink.GetSelectedElements()[0] as System.Windows.Controls.RichTextBox;
-                    if (tt != null)
+                    var textBox = ink.GetSelectedElements()[0] as System.Windows.Controls.RichTextBox;
+                    if (textBox != null)
                     {
-                        double AngleRight = 0;
-                        if((tt.RenderTransform as RotateTransform) is RotateTransform rr)
+                        double angle = 0;
+                        if((textBox.RenderTransform as RotateTransform) is RotateTransform rotation)
                         {
-                            AngleRight = rr.Angle;
+                            angle = rotation.Angle;
                         }
-                        tt.RenderTransform = new RotateTransform(AngleRight + val, tt.Width / 2, tt.Height / 2);
+                        textBox.RenderTransform = new RotateTransform(angle + val, textBox.Width / 2, textBox.Height / 2);
                     }
                 }
                 else if (ink.GetSelectedElements()[0] is Image)
@@ -370,12 +370,12 @@ namespace RaltaRo
                     var Imge = ink.GetSelectedElements()[0] as System.Windows.Controls.Image;
                     if (Imge != null)
                     {
-                        double AngleRight = 0;
-                        if ((Imge.RenderTransform as RotateTransform) is RotateTransform rr)
+                        double angle = 0;
+                        if ((Imge.RenderTransform as RotateTransform) is RotateTransform rotation)
                         {
-                            AngleRight = rr.Angle;
+                            angle = rotation.Angle;
                         }
-                        Imge.RenderTransform = new RotateTransform(AngleRight + val, Imge.Width / 2, Imge.Height / 2);
+                        Imge.RenderTransform = new RotateTransform(angle + val, Imge.Width / 2, Imge.Height / 2);
                     }
                 }
                 else if (ink.GetSelectedElements()[0] is System.Windows.Shapes.Rectangle)
@@ -383,12 +383,12 @@ namespace RaltaRo
                     var Rect = ink.GetSelectedElements()[0] as System.Windows.Shapes.Rectangle;
                     if (Rect != null)
                     {
-                        double AngleRight = 0;
-                        if ((Rect.RenderTransform as RotateTransform) is RotateTransform rr)
+                        double angle = 0;
+                        if ((Rect.RenderTransform as RotateTransform) is RotateTransform rotation)
                         {
-                            AngleRight = rr.Angle;
+                            angle = rotation.Angle;
                         }
-                        Rect.RenderTransform = new RotateTransform(AngleRight + val, Rect.Width / 2, Rect.Height / 2);
+                        Rect.RenderTransform = new RotateTransform(angle + val, Rect.Width / 2, Rect.Height / 2);
                     }
                 }
                 else if (ink.GetSelectedElements()[0] is System.Windows.Shapes.Ellipse)
@@ -396,12 +396,12 @@ namespace RaltaRo
                     var Ellip = ink.GetSelectedElements()[0] as System.Windows.Shapes.Ellipse;
                     if (Ellip != null)
                     {
-                        double AngleRight = 0;
-                        if ((Ellip.RenderTransform as RotateTransform) is RotateTransform rr)
+                        double angle = 0;
+                        if ((Ellip.RenderTransform as RotateTransform) is RotateTransform rotation)
                         {
-                            AngleRight = rr.Angle;
+                            angle = rotation.Angle;
                         }
-                        Ellip.RenderTransform = new RotateTransform(AngleRight + val, Ellip.Width / 2, Ellip.Height / 2);
+                        Ellip.RenderTransform = new RotateTransform(angle + val, Ellip.Width / 2, Ellip.Height / 2);
                     }
                 }
             }
@@ -413,15 +413,15 @@ namespace RaltaRo
             {
                 if (ink.GetSelectedElements()[0] is System.Windows.Controls.RichTextBox)
                 {
-                    var tt = ink.GetSelectedElements()[0] as System.Windows.Controls.RichTextBox;
-                    if (tt != null)
+                    var textBox = ink.GetSelectedElements()[0] as System.Windows.Controls.RichTextBox;
+                    if (textBox != null)
                     {
-                        double AngleRight = 0;
-                        if ((tt.RenderTransform as RotateTransform) is RotateTransform rr)
+                        double angle = 0;
+                        if ((textBox.RenderTransform as RotateTransform) is RotateTransform rotation)
                         {
-                            AngleRight = rr.Angle;
+                            angle = rotation.Angle;
                         }
-                        tt.RenderTransform = new RotateTransform(AngleRight + val, tt.Width / 2, tt.Height / 2);
+                        textBox.RenderTransform = new RotateTransform(angle + val, textBox.Width / 2, textBox.Height / 2);
                     }
                 }
                 else if (ink.GetSelectedElements()[0] is Image)
@@ -429,12 +429,12 @@ namespace RaltaRo
                     var Imge = ink.GetSelectedElements()[0] as System.Windows.Controls.Image;
                     if (Imge != null)
                     {
-                        double AngleRight = 0;
-                        if ((Imge.RenderTransform as RotateTransform) is RotateTransform rr)
+                        double angle = 0;
+                        if ((Imge.RenderTransform as RotateTransform) is RotateTransform rotation)
                         {
-                            AngleRight = rr.Angle;
+                            angle = rotation.Angle;
                         }
-                        Imge.RenderTransform = new RotateTransform(AngleRight + val, Imge.Width / 2, Imge.Height / 2);
+                        Imge.RenderTransform = new RotateTransform(angle + val, Imge.Width / 2, Imge.Height / 2);
                     }
                 }
                 else if (ink.GetSelectedElements()[0] is System.Windows.Shapes.Rectangle)
@@ -442,12 +442,12 @@ namespace RaltaRo
                     var Rect = ink.GetSelectedElements()[0] as System.Windows.Shapes.Rectangle;
                     if (Rect != null)
                     {
-                        double AngleRight = 0;
-                        if ((Rect.RenderTransform as RotateTransform) is RotateTransform rr)
+                        double angle = 0;
+                        if ((Rect.RenderTransform as RotateTransform) is RotateTransform rotation)
                         {
-                            AngleRight = rr.Angle;
+                            angle = rotation.Angle;
                         }
-                        Rect.RenderTransform = new RotateTransform(AngleRight + val, Rect.Width / 2, Rect.Height / 2);
+                        Rect.RenderTransform = new RotateTransform(angle + val, Rect.Width / 2, Rect.Height / 2);
                     }
                 }
                 else if (ink.GetSelectedElements()[0] is System.Windows.Shapes.Ellipse)
@@ -455,12 +455,12 @@ namespace RaltaRo
                     var Ellip = ink.GetSelectedElements()[0] as System.Windows.Shapes.Ellipse;
                     if (Ellip != null)
                     {
-                        double AngleRight = 0;
-                        if ((Ellip.RenderTransform as RotateTransform) is RotateTransform rr)
+                        double angle = 0;
+                        if ((Ellip.RenderTransform as RotateTransform) is RotateTransform rotation)
                         {
-                            AngleRight = rr.Angle;
+                            angle = rotation.Angle;
                         }
-                        Ellip.RenderTransform = new RotateTransform(AngleRight + val, Ellip.Width / 2, Ellip.Height / 2);
+                        Ellip.RenderTransform = new RotateTransform(angle + val, Ellip.Width / 2, Ellip.Height / 2);
                     }
                 }
             }
