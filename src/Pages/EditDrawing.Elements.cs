@@ -316,7 +316,7 @@ namespace RaltaRo
                         XImage xImage = XImage.FromFile(bitmapList[i].filePath);
 
 
-                        xgr.DrawImage(xImage, 0, 0, (double)bitmapList[i].Width, (double)bitmapList[i].Height);
+                        xgr.DrawImage(xImage, 0, 0, bitmapList[i].Width, bitmapList[i].Height);
 
                     }
 
@@ -384,8 +384,7 @@ namespace RaltaRo
         {
             object helperObject = typeof(MediaElement).GetField("_helper", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(myMedia);
             FieldInfo stateField = helperObject.GetType().GetField("_currentState", BindingFlags.NonPublic | BindingFlags.Instance);
-            MediaState state = (MediaState)stateField.GetValue(helperObject);
-            return state;
+            return (MediaState)stateField.GetValue(helperObject);
         }
         private UIElement CreateElementFromFile(string filePath)
         {
