@@ -436,7 +436,7 @@ namespace RaltaRo
                     MediaElement media = new MediaElement { Source = new Uri(filePath) , MinWidth=100, MinHeight = 60 };
                     media.UnloadedBehavior = MediaState.Stop;
 
-                    Button playBtn2 = new Button()
+                    Button videoPlayBtn = new Button()
                     {
                         Content = "\uF04C",
                         FontFamily = (FontFamily)Application.Current.Resources["FAsolid"],
@@ -453,9 +453,9 @@ namespace RaltaRo
                     media.Volume = 200;
                     media.LoadedBehavior = MediaState.Manual;
                     media.Play();
-                    playBtn2.Click += PlayBtnClicked;
+                    videoPlayBtn.Click += PlayBtnClicked;
                     grid.Children.Add(media);
-                    grid.Children.Add(playBtn2);
+                    grid.Children.Add(videoPlayBtn);
                     return grid;
 
                 case ".mp3":
@@ -475,7 +475,7 @@ namespace RaltaRo
                         UnloadedBehavior = MediaState.Stop,
                     };
 
-                    Button audioPlayPause2Btn2 = new Button()
+                    Button audioPlayBtn = new Button()
                     {
                         Content = "\uF04C",
                         FontFamily = (FontFamily)Application.Current.Resources["FAsolid"],
@@ -495,7 +495,7 @@ namespace RaltaRo
                     aMedia.LoadedBehavior = MediaState.Manual;
                     aMedia.Play();
                     aMedia.Stop();
-                    audioPlayPause2Btn2.Click += PlayBtnClicked;
+                    audioPlayBtn.Click += PlayBtnClicked;
 
                     TextBlock noteLabel = new TextBlock()
                     {
@@ -510,7 +510,7 @@ namespace RaltaRo
 
                     audioGrid.Children.Add(aMedia);
                     audioGrid.Children.Add(noteLabel);
-                    audioGrid.Children.Add(audioPlayPause2Btn2);
+                    audioGrid.Children.Add(audioPlayBtn);
 
                     return audioGrid;
 
