@@ -161,7 +161,7 @@ namespace RaltaRo
             else if ((RichText_Grid.Visibility == Visibility.Visible) && (ink.EditingMode == InkCanvasEditingMode.None))
             {
                 ComboBox cmb = sender as ComboBox;
-                RichTextBox rtb = RTB_EMNone as RichTextBox;
+                RichTextBox rtb = RTB_EMNone;
                 try
                 {
                     rtb.Selection.ApplyPropertyValue(TextElement.FontSizeProperty, cmb.Text);
@@ -189,7 +189,7 @@ namespace RaltaRo
             else if ((RichText_Grid.Visibility == Visibility.Visible) && (ink.EditingMode == InkCanvasEditingMode.None))
             {
                 ComboBox cmb = sender as ComboBox;
-                RichTextBox rtb = RTB_EMNone as RichTextBox;
+                RichTextBox rtb = RTB_EMNone;
                 if (cmb.SelectedItem != null)
                 {
                     rtb.Selection.ApplyPropertyValue(TextElement.FontFamilyProperty, cmb.SelectedItem);
@@ -231,7 +231,7 @@ namespace RaltaRo
             }
             else if ((RichText_Grid.Visibility == Visibility.Visible) && (ink.EditingMode == InkCanvasEditingMode.None))
             {
-                RichTextBox rtb = RTB_EMNone as RichTextBox;
+                RichTextBox rtb = RTB_EMNone;
                 if (colors.Count > 0 && LB_c.SelectedIndex >= 0)
                 {
                     var brush = new SolidColorBrush(colors[LB_c.SelectedIndex].Color);
@@ -268,7 +268,7 @@ namespace RaltaRo
             }
             else if ((RichText_Grid.Visibility == Visibility.Visible) && (ink.EditingMode == InkCanvasEditingMode.None))
             {
-                rtb = RTB_EMNone as RichTextBox;
+                rtb = RTB_EMNone;
             }
 
             // Erstellen Sie ein neues Table-Objekt
@@ -303,7 +303,7 @@ namespace RaltaRo
                     tableCell.Style = (Style)Resources["TableCell"];
 
                     tableCell.BorderThickness = new Thickness(1);
-                    tableCell.BorderBrush = (Brush)Brushes.Black;
+                    tableCell.BorderBrush = Brushes.Black;
 
                     // Fügen Sie die Tabellenzelle der Zeile hinzu
                     tableRow.Cells.Add(tableCell);
