@@ -547,18 +547,18 @@ namespace RaltaRo
                 LinkingButton btn = sender as LinkingButton;
                 if (btn.Type != NoteTypes.Website && btn.Type != NoteTypes.File)
                 {
-                    int hindex = -1;
+                    int noteIndex = -1;
                     for (int i = 0; i < Utilities.listNotes.Count; i++)
                     {
                         if (btn.NoteName == Utilities.listNotes[i].Name)
                         {
-                            hindex = i;
+                            noteIndex = i;
                             break;
                         }
                     }
-                    if (hindex >= 0)
+                    if (noteIndex >= 0)
                     {
-                        Utilities.currentNotesIndex = hindex;
+                        Utilities.currentNotesIndex = noteIndex;
 
                         Utilities.listNotes[Utilities.currentNotesIndex].PageIndex = btn.PageIndex;
 
