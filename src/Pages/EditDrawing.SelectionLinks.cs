@@ -75,7 +75,7 @@ namespace RaltaRo
                         Grid g = element as Grid;
                         foreach (var item in g.Children)
                         {
-                            if (item is MediaElement me_)
+                            if (item is MediaElement)
                             {
                                 Console.WriteLine("Media");
                                 me = item as MediaElement;
