@@ -77,7 +77,7 @@ namespace RaltaRo
         bool allowSave = true, allowClear = true, allowExport = true;
         bool isEdit = false;
 
-        RichTextBox RTB_EMNone = new RichTextBox()!;
+        RichTextBox RTB_EMNone = new RichTextBox();
 
         int preIndex = -1;
 
