@@ -174,7 +174,7 @@ namespace RaltaRo
             Timer();
         }
 
-        private string Pages()
+        private string PageNames()
         {
             string s = "";
 
@@ -191,7 +191,7 @@ namespace RaltaRo
         {
             redo.Clear();
             undo.Clear();
-            Console.WriteLine($"\n{Utilities.pages.Count}\n{Pages()}{Utilities.listNotes[Utilities.currentNotesIndex].Name}\n");
+            Console.WriteLine($"\n{Utilities.pages.Count}\n{PageNames()}{Utilities.listNotes[Utilities.currentNotesIndex].Name}\n");
             Utilities.pages.Clear();
             Utilities.pages = PageController.LoadPages(noteFolderPath);
 
@@ -201,7 +201,7 @@ namespace RaltaRo
             ink.Children.Clear();
             ink.Strokes.Clear();
 
-            Console.WriteLine($"\n{Utilities.pages.Count}\n{Pages()}{Utilities.listNotes[Utilities.currentNotesIndex].Name}\n");
+            Console.WriteLine($"\n{Utilities.pages.Count}\n{PageNames()}{Utilities.listNotes[Utilities.currentNotesIndex].Name}\n");
 
             if (Utilities.listNotes[Utilities.currentNotesIndex].PageIndex < 0 || Utilities.listNotes[Utilities.currentNotesIndex].PageIndex >= Utilities.pages.Count)
             { Utilities.listNotes[Utilities.currentNotesIndex].PageIndex = 0; }
