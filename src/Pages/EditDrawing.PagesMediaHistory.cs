@@ -240,7 +240,6 @@ namespace RaltaRo
             if (MediaSpeed.SelectedIndex >= 0 && ink.GetSelectedElements().Count == 1 && ink.GetSelectedElements()[0] is Grid)
             {
                 MediaElement media = new MediaElement();
-                Grid grid = new Grid();
                 foreach (UIElement e2 in ink.GetSelectedElements())
                 {
                     if (e2 is Grid)
@@ -295,7 +294,6 @@ namespace RaltaRo
             if (ink.GetSelectedElements().Count == 1 && ink.GetSelectedElements()[0] is Grid)
             {
                 MediaElement media = new MediaElement();
-                Grid grid = new Grid();
                 foreach (UIElement e2 in ink.GetSelectedElements())
                 {
                     if (e2 is Grid)
@@ -323,7 +321,6 @@ namespace RaltaRo
                 Button button = sender as Button;
 
                 MediaElement media = new MediaElement();
-                Grid grid = new Grid();
                 foreach (UIElement e2 in ink.GetSelectedElements())
                 {
                     if (e2 is Grid)
@@ -360,7 +357,6 @@ namespace RaltaRo
             if (ink.GetSelectedElements().Count == 1 && ink.GetSelectedElements()[0] is Grid && MediaProgress.IsMouseOver == true)
             {
                 MediaElement media = new MediaElement();
-                Grid grid = new Grid();
                 foreach (UIElement e2 in ink.GetSelectedElements())
                 {
                     if (e2 is Grid)
