@@ -58,12 +58,12 @@ namespace RaltaRo
         #region Shapes
         private void Shapes_Btn_Click(object sender, RoutedEventArgs e)
         {
-            popup1.IsOpen = true;
+            shapes_popup.IsOpen = true;
         }
 
         private void Rectangle_Btn_Click(object sender, RoutedEventArgs e)
         {
-            popup1.IsOpen = false;
+            shapes_popup.IsOpen = false;
             shapeType = "Rectangle";
             icem = ink.EditingMode;
             ink.EditingMode = InkCanvasEditingMode.None;
@@ -72,7 +72,7 @@ namespace RaltaRo
 
         private void Ellipse_Btn_Click(object sender, RoutedEventArgs e)
         {
-            popup1.IsOpen = false;
+            shapes_popup.IsOpen = false;
             shapeType = "Ellipse";
             icem = ink.EditingMode;
             ink.EditingMode = InkCanvasEditingMode.None;
@@ -81,7 +81,7 @@ namespace RaltaRo
 
         private void Line_Btn_Click(object sender, RoutedEventArgs e)
         {
-            popup1.IsOpen = false;
+            shapes_popup.IsOpen = false;
             shapeType = "Line";
             icem = ink.EditingMode;
             ink.EditingMode = InkCanvasEditingMode.None;

@@ -506,7 +506,7 @@ namespace RaltaRo {
             #line hidden
             return;
             case 51:
-            this.popup1 = ((System.Windows.Controls.Primitives.Popup)(target));
+            this.shapes_popup = ((System.Windows.Controls.Primitives.Popup)(target));
             return;
             case 52:
             this.CB_ShapeBorder = ((System.Windows.Controls.ComboBox)(target));

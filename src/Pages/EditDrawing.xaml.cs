@@ -150,14 +150,14 @@ namespace RaltaRo
 
             if (Utilities.IsMenuDropAlignmentOff == "0")
             {
-                popup1.HorizontalOffset = 0;
+                shapes_popup.HorizontalOffset = 0;
                 dialog_popup.HorizontalOffset = 0;
                 table_popup.HorizontalOffset = 0;
                 rtb_color_popup.HorizontalOffset = 0;
             }
             else
             {
-                popup1.HorizontalOffset = 100;
+                shapes_popup.HorizontalOffset = 100;
                 dialog_popup.HorizontalOffset = 190;
                 table_popup.HorizontalOffset = 180;
                 rtb_color_popup.HorizontalOffset = 160;
