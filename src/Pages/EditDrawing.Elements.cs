@@ -251,7 +251,7 @@ namespace RaltaRo
 
 
 
-        private void ExportPNG_Btn_Click(object sender, RoutedEventArgs e)
+        private void ExportPDF_Btn_Click(object sender, RoutedEventArgs e)
         {
             Export();
         }

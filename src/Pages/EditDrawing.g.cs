@@ -473,10 +473,10 @@ namespace RaltaRo {
             this.tgbtn = ((System.Windows.Controls.Primitives.ToggleButton)(target));
             return;
             case 48:
-            this.ExportHTML_Btn = ((System.Windows.Controls.Button)(target));
+            this.ExportPDF_Btn = ((System.Windows.Controls.Button)(target));
             
             #line 1343 "..\..\..\..\EditDrawing.xaml"
-            this.ExportHTML_Btn.Click += new System.Windows.RoutedEventHandler(this.ExportPNG_Btn_Click);
+            this.ExportPDF_Btn.Click += new System.Windows.RoutedEventHandler(this.ExportPDF_Btn_Click);
             
             #line default
             #line hidden
