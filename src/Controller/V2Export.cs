@@ -272,7 +272,7 @@ namespace RaltaRo.Controller
                     case "Yearly": unit = 4; break;
                     default: unit = 0; break;
                 }
-                int end2 = calendarEvent.RepeatCount > 0 ? 1
+                int repeatEnd = calendarEvent.RepeatCount > 0 ? 1
                     : ( calendarEvent.RepeatUntil.HasValue ? 2 : 0 );
 
                 result.Add( new EventRecord {
@@ -290,7 +290,7 @@ namespace RaltaRo.Controller
                     RepeatUnit = unit,
                     RepeatInterval = Math.Max( 1, calendarEvent.RepeatInterval ),
                     RepeatDays = unit == 2 ? DayFlags( calendarEvent.RepeatDays ) : 0,
-                    RepeatEnd = unit == 0 ? 0 : end2,
+                    RepeatEnd = unit == 0 ? 0 : repeatEnd,
                     RepeatCount = Math.Max( 1, calendarEvent.RepeatCount ),
                     RepeatUntil = Local( calendarEvent.RepeatUntil.HasValue ? calendarEvent.RepeatUntil.Value : start.Date ),
                     Overrides = unit == 0 ? new List<OverrideRecord>()
