@@ -471,7 +471,7 @@ namespace RaltaRo
             }
         }
 
-        private void TB_BGColor_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void CB_BGColor_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if (CB_BGColor.SelectedIndex >= 0)
             {

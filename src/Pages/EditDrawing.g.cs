@@ -979,7 +979,7 @@ namespace RaltaRo {
             this.CB_BGColor = ((System.Windows.Controls.ComboBox)(target));
             
             #line 2898 "..\..\..\..\EditDrawing.xaml"
-            this.CB_BGColor.SelectionChanged += new System.Windows.Controls.SelectionChangedEventHandler(this.TB_BGColor_SelectionChanged);
+            this.CB_BGColor.SelectionChanged += new System.Windows.Controls.SelectionChangedEventHandler(this.CB_BGColor_SelectionChanged);
             
             #line default
             #line hidden
