@@ -30,9 +30,9 @@ namespace RaltaRo
                 {
                     if (isEdit)
                     {
-                        string file = Utilities.pages[LB_Pages.SelectedIndex].Name;
+                        string oldName = Utilities.pages[LB_Pages.SelectedIndex].Name;
                         Utilities.pages[LB_Pages.SelectedIndex].Name = TB_PageName.Text.Trim();
-                        Utilities.pages[LB_Pages.SelectedIndex].File = PageController.RenamePage(file, TB_PageName.Text, noteFolderPath);
+                        Utilities.pages[LB_Pages.SelectedIndex].File = PageController.RenamePage(oldName, TB_PageName.Text, noteFolderPath);
 
 
                         int sel = LB_Pages.SelectedIndex;
