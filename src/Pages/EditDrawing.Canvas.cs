@@ -533,8 +533,7 @@ namespace RaltaRo
                 {
                     if (Utilities.goToPageIndex < Utilities.pages.Count)
                     {
-                        indexP = Utilities.goToPageIndex;
-                        ChangePage(indexP);
+                        ChangePage(Utilities.goToPageIndex);
                     }
                     Utilities.goToPageIndex = -1;
                 }

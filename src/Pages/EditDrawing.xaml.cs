@@ -67,8 +67,6 @@ namespace RaltaRo
 
         #region Variable Area for Notetaking-feature
 
-        private int indexP = -1;
-
         private int asCount = 30000;
 
         bool allowLeft = true;
