@@ -277,13 +277,13 @@ namespace RaltaRo
             TextBox TB = sender as TextBox;
             if (!String.IsNullOrEmpty(TB.Text) && !TB.Text.Contains("\"") && !TB.Text.Contains(" ") && !TB.Text.Contains("/") && !TB.Text.Contains("\\") && !TB.Text.Contains(":") && !TB.Text.Contains("*") && !TB.Text.Contains("?") && !TB.Text.Contains("<") && !TB.Text.Contains(">") && !TB.Text.Contains("|"))
             {
-                bool flag = true;
+                bool isNew = true;
                 foreach (var m in Utilities.listNotes)
                 {
-                    if (m.Name == TB_Name.Text.Trim()) { flag = false; break; }
+                    if (m.Name == TB_Name.Text.Trim()) { isNew = false; break; }
                 }
 
-                if (flag)
+                if (isNew)
                 {
                     DataHandler.RenameNotes(Utilities.listNotes[Utilities.currentNotesIndex].Name, TB_Name.Text.Trim());
 
