@@ -251,7 +251,7 @@ namespace RaltaRo
 
 
 
-        private void ExportPNG_Btn_Click(object sender, RoutedEventArgs e)
+        private void ExportPDF_Btn_Click(object sender, RoutedEventArgs e)
         {
             Export();
         }
@@ -316,7 +316,7 @@ namespace RaltaRo
                         XImage xImage = XImage.FromFile(bitmapList[i].filePath);
 
 
-                        xgr.DrawImage(xImage, 0, 0, (double)bitmapList[i].Width, (double)bitmapList[i].Height);
+                        xgr.DrawImage(xImage, 0, 0, bitmapList[i].Width, bitmapList[i].Height);
 
                     }
 
@@ -384,8 +384,7 @@ namespace RaltaRo
         {
             object helperObject = typeof(MediaElement).GetField("_helper", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(myMedia);
             FieldInfo stateField = helperObject.GetType().GetField("_currentState", BindingFlags.NonPublic | BindingFlags.Instance);
-            MediaState state = (MediaState)stateField.GetValue(helperObject);
-            return state;
+            return (MediaState)stateField.GetValue(helperObject);
         }
         private UIElement CreateElementFromFile(string filePath)
         {
@@ -437,7 +436,7 @@ namespace RaltaRo
                     MediaElement media = new MediaElement { Source = new Uri(filePath) , MinWidth=100, MinHeight = 60 };
                     media.UnloadedBehavior = MediaState.Stop;
 
-                    Button playBtn2 = new Button()
+                    Button videoPlayBtn = new Button()
                     {
                         Content = "\uF04C",
                         FontFamily = (FontFamily)Application.Current.Resources["FAsolid"],
@@ -454,9 +453,9 @@ namespace RaltaRo
                     media.Volume = 200;
                     media.LoadedBehavior = MediaState.Manual;
                     media.Play();
-                    playBtn2.Click += PlayBtnClicked;
+                    videoPlayBtn.Click += PlayBtnClicked;
                     grid.Children.Add(media);
-                    grid.Children.Add(playBtn2);
+                    grid.Children.Add(videoPlayBtn);
                     return grid;
 
                 case ".mp3":
@@ -476,7 +475,7 @@ namespace RaltaRo
                         UnloadedBehavior = MediaState.Stop,
                     };
 
-                    Button audioPlayPause2Btn2 = new Button()
+                    Button audioPlayBtn = new Button()
                     {
                         Content = "\uF04C",
                         FontFamily = (FontFamily)Application.Current.Resources["FAsolid"],
@@ -496,7 +495,7 @@ namespace RaltaRo
                     aMedia.LoadedBehavior = MediaState.Manual;
                     aMedia.Play();
                     aMedia.Stop();
-                    audioPlayPause2Btn2.Click += PlayBtnClicked;
+                    audioPlayBtn.Click += PlayBtnClicked;
 
                     TextBlock noteLabel = new TextBlock()
                     {
@@ -511,7 +510,7 @@ namespace RaltaRo
 
                     audioGrid.Children.Add(aMedia);
                     audioGrid.Children.Add(noteLabel);
-                    audioGrid.Children.Add(audioPlayPause2Btn2);
+                    audioGrid.Children.Add(audioPlayBtn);
 
                     return audioGrid;
 

@@ -30,9 +30,9 @@ namespace RaltaRo
                 {
                     if (isEdit)
                     {
-                        string file = Utilities.pages[LB_Pages.SelectedIndex].Name;
+                        string oldName = Utilities.pages[LB_Pages.SelectedIndex].Name;
                         Utilities.pages[LB_Pages.SelectedIndex].Name = TB_PageName.Text.Trim();
-                        Utilities.pages[LB_Pages.SelectedIndex].File = PageController.RenamePage(file, TB_PageName.Text, noteFolderPath);
+                        Utilities.pages[LB_Pages.SelectedIndex].File = PageController.RenamePage(oldName, TB_PageName.Text, noteFolderPath);
 
 
                         int sel = LB_Pages.SelectedIndex;
@@ -199,10 +199,10 @@ namespace RaltaRo
                 string folderPath = noteFolderPath + @"Files/";
                 string fileName = $"voice_{DateTime.Now.ToString("ddMMyyyy")}_{DateTime.Now.ToString("HHmmss")}.wav";
                 filePath = Path.Combine(folderPath, fileName);
-                r = new Recorder(RaltaRo.Properties.Settings.Default.SoundInputDeviceID, folderPath, fileName);
+                recorder = new Recorder(RaltaRo.Properties.Settings.Default.SoundInputDeviceID, folderPath, fileName);
                 try
                 {
-                    r.StartRecording();
+                    recorder.StartRecording();
                 }
                 catch (Exception ex)
                 {
@@ -220,9 +220,9 @@ namespace RaltaRo
 
         void StopRecording()
         {
-            if (Utilities.audioDevices.Count > 0 && r.isRecording == true)
+            if (Utilities.audioDevices.Count > 0 && recorder.isRecording == true)
             {
-                r.StopRecording();
+                recorder.StopRecording();
                 
                 ink.Children.Add(CreateElementFromFile(filePath));
             }
@@ -240,7 +240,6 @@ namespace RaltaRo
             if (MediaSpeed.SelectedIndex >= 0 && ink.GetSelectedElements().Count == 1 && ink.GetSelectedElements()[0] is Grid)
             {
                 MediaElement media = new MediaElement();
-                Grid grid = new Grid();
                 foreach (UIElement e2 in ink.GetSelectedElements())
                 {
                     if (e2 is Grid)
@@ -295,7 +294,6 @@ namespace RaltaRo
             if (ink.GetSelectedElements().Count == 1 && ink.GetSelectedElements()[0] is Grid)
             {
                 MediaElement media = new MediaElement();
-                Grid grid = new Grid();
                 foreach (UIElement e2 in ink.GetSelectedElements())
                 {
                     if (e2 is Grid)
@@ -323,7 +321,6 @@ namespace RaltaRo
                 Button button = sender as Button;
 
                 MediaElement media = new MediaElement();
-                Grid grid = new Grid();
                 foreach (UIElement e2 in ink.GetSelectedElements())
                 {
                     if (e2 is Grid)
@@ -360,7 +357,6 @@ namespace RaltaRo
             if (ink.GetSelectedElements().Count == 1 && ink.GetSelectedElements()[0] is Grid && MediaProgress.IsMouseOver == true)
             {
                 MediaElement media = new MediaElement();
-                Grid grid = new Grid();
                 foreach (UIElement e2 in ink.GetSelectedElements())
                 {
                     if (e2 is Grid)

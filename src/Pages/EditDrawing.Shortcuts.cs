@@ -46,7 +46,7 @@ namespace RaltaRo
             }
             if (Keyboard.IsKeyDown(Key.LeftCtrl) && Keyboard.IsKeyDown(Key.LeftShift) && !Keyboard.IsKeyDown(Key.LWin) && !Keyboard.IsKeyDown(Key.LeftAlt) && Keyboard.IsKeyDown(Key.G))
             {
-                popup1.IsOpen = true;
+                shapes_popup.IsOpen = true;
             }
             if (Keyboard.IsKeyDown(Key.LeftCtrl) && Keyboard.IsKeyDown(Key.LeftShift) && !Keyboard.IsKeyDown(Key.LWin) && !Keyboard.IsKeyDown(Key.LeftAlt) && Keyboard.IsKeyDown(Key.E) && allowExport)
             {
@@ -138,15 +138,15 @@ namespace RaltaRo
                 }
                 if (ink.GetSelectedElements()[0] is System.Windows.Controls.RichTextBox)
                 {
-                    var tt = ink.GetSelectedElements()[0] as System.Windows.Controls.RichTextBox;
-                    if (tt != null)
+                    var textBox = ink.GetSelectedElements()[0] as System.Windows.Controls.RichTextBox;
+                    if (textBox != null)
                     {
-                        double AngleRight = 0;
-                        if ((tt.RenderTransform as RotateTransform) is RotateTransform rr)
+                        double angle = 0;
+                        if ((textBox.RenderTransform as RotateTransform) is RotateTransform rotation)
                         {
-                            AngleRight = rr.Angle;
+                            angle = rotation.Angle;
                         }
-                        tt.RenderTransform = new RotateTransform(AngleRight + val, tt.Width / 2, tt.Height / 2);
+                        textBox.RenderTransform = new RotateTransform(angle + val, textBox.Width / 2, textBox.Height / 2);
                     }
                 }
                 else if (ink.GetSelectedElements()[0] is Image)
@@ -154,12 +154,12 @@ namespace RaltaRo
                     var im = ink.GetSelectedElements()[0] as System.Windows.Controls.Image;
                     if (im != null)
                     {
-                        double AngleRight = 0;
-                        if ((im.RenderTransform as RotateTransform) is RotateTransform rr)
+                        double angle = 0;
+                        if ((im.RenderTransform as RotateTransform) is RotateTransform rotation)
                         {
-                            AngleRight = rr.Angle;
+                            angle = rotation.Angle;
                         }
-                        im.RenderTransform = new RotateTransform(AngleRight + val, im.Width / 2, im.Height / 2);
+                        im.RenderTransform = new RotateTransform(angle + val, im.Width / 2, im.Height / 2);
                     }
                 }
                 else if (ink.GetSelectedElements()[0] is System.Windows.Shapes.Rectangle)
@@ -167,12 +167,12 @@ namespace RaltaRo
                     var Rect = ink.GetSelectedElements()[0] as System.Windows.Shapes.Rectangle;
                     if (Rect != null)
                     {
-                        double AngleRight = 0;
-                        if ((Rect.RenderTransform as RotateTransform) is RotateTransform rr)
+                        double angle = 0;
+                        if ((Rect.RenderTransform as RotateTransform) is RotateTransform rotation)
                         {
-                            AngleRight = rr.Angle;
+                            angle = rotation.Angle;
                         }
-                        Rect.RenderTransform = new RotateTransform(AngleRight + val, Rect.Width / 2, Rect.Height / 2);
+                        Rect.RenderTransform = new RotateTransform(angle + val, Rect.Width / 2, Rect.Height / 2);
                     }
                 }
                 else if (ink.GetSelectedElements()[0] is System.Windows.Shapes.Ellipse)
@@ -180,47 +180,47 @@ namespace RaltaRo
                     var Ellip = ink.GetSelectedElements()[0] as System.Windows.Shapes.Ellipse;
                     if (Ellip != null)
                     {
-                        double AngleRight = 0;
-                        if ((Ellip.RenderTransform as RotateTransform) is RotateTransform rr)
+                        double angle = 0;
+                        if ((Ellip.RenderTransform as RotateTransform) is RotateTransform rotation)
                         {
-                            AngleRight = rr.Angle;
+                            angle = rotation.Angle;
                         }
-                        Ellip.RenderTransform = new RotateTransform(AngleRight + val, Ellip.Width / 2, Ellip.Height / 2);
+                        Ellip.RenderTransform = new RotateTransform(angle + val, Ellip.Width / 2, Ellip.Height / 2);
                     }
                 }
             }
         }
-        Point GetUIElementWidth(UIElement ui)
+        Point GetUIElementSize(UIElement ui)
         {
             if(ui is RichTextBox)
             {
-                var RICH = ui as RichTextBox;
-                return new Point(RICH.Width, RICH.Height);
+                var richTextBox = ui as RichTextBox;
+                return new Point(richTextBox.Width, richTextBox.Height);
             }
             else if (ui is Grid)
             {
-                var Grid1 = ui as Grid;
-                return new Point(Grid1.Width, Grid1.Height);
+                var grid = ui as Grid;
+                return new Point(grid.Width, grid.Height);
             }
             else if (ui is Ellipse)
             {
-                var Grid1 = ui as Ellipse;
-                return new Point(Grid1.Width, Grid1.Height);
+                var ellipse = ui as Ellipse;
+                return new Point(ellipse.Width, ellipse.Height);
             }
             else if (ui is System.Windows.Shapes.Rectangle)
             {
-                var Grid1 = ui as System.Windows.Shapes.Rectangle;
-                return new Point(Grid1.Width, Grid1.Height); 
+                var rectangle = ui as System.Windows.Shapes.Rectangle;
+                return new Point(rectangle.Width, rectangle.Height); 
             }
             else if (ui is System.Windows.Shapes.Line)
             {
-                var Grid1 = ui as System.Windows.Shapes.Line;
-                return new Point(Grid1.Width, Grid1.Height);
+                var line = ui as System.Windows.Shapes.Line;
+                return new Point(line.Width, line.Height);
             }
             else if (ui is Image)
             {
-                var Grid1 = ui as Image;
-                return new Point(Grid1.Width, Grid1.Height);
+                var image = ui as Image;
+                return new Point(image.Width, image.Height);
             }
             return new Point();
         }
@@ -241,26 +241,26 @@ namespace RaltaRo
             {
                 if (e.Delta > 0)
                 {
-                    var Stokes = ink.Children;
-                    StrokeCollection s = ink.Strokes;
+                    var elements = ink.Children;
+                    StrokeCollection strokes = ink.Strokes;
                     Point HighestUIElement = new Point(0, 0);
                     Point HighestStroke = new Point(0, 0);
                     Point HighestFinal = new Point(0, 0);
-                    foreach (UIElement elem in Stokes)
+                    foreach (UIElement elem in elements)
                     {
-                        if (HighestUIElement.Y < (InkCanvas.GetTop(elem) + GetUIElementWidth(elem).Y))
+                        if (HighestUIElement.Y < (InkCanvas.GetTop(elem) + GetUIElementSize(elem).Y))
                         {
-                            HighestUIElement.Y = InkCanvas.GetTop(elem) + GetUIElementWidth(elem).Y; ;
+                            HighestUIElement.Y = InkCanvas.GetTop(elem) + GetUIElementSize(elem).Y; ;
                         }
                     }
-                    foreach(Stroke s1 in s)
+                    foreach(Stroke stroke in strokes)
                     {
                         Point highest = new Point(0, 0);
-                        foreach (var st in s1.StylusPoints)
+                        foreach (var point in stroke.StylusPoints)
                         {
-                            if(highest.Y < st.Y)
+                            if(highest.Y < point.Y)
                             {
-                                highest = (Point)st;
+                                highest = (Point)point;
                             }
                         }
                         if(HighestStroke.Y < highest.Y)
@@ -292,26 +292,26 @@ namespace RaltaRo
                 Console.WriteLine("TestWidth " + ink.Width.ToString());
                 if (e.Delta > 0)
                 {
-                    var Stokes = ink.Children;
-                    StrokeCollection s = ink.Strokes;
+                    var elements = ink.Children;
+                    StrokeCollection strokes = ink.Strokes;
                     Point HighestUIElement = new Point(0, 0);
                     Point HighestStroke = new Point(0, 0);
                     Point HighestFinal = new Point(0, 0);
-                    foreach (UIElement elem in Stokes)
+                    foreach (UIElement elem in elements)
                     {
-                        if (HighestUIElement.X < (InkCanvas.GetLeft(elem) + GetUIElementWidth(elem).X))
+                        if (HighestUIElement.X < (InkCanvas.GetLeft(elem) + GetUIElementSize(elem).X))
                         {
-                            HighestUIElement.X = InkCanvas.GetLeft(elem) + GetUIElementWidth(elem).X;
+                            HighestUIElement.X = InkCanvas.GetLeft(elem) + GetUIElementSize(elem).X;
                         }
                     }
-                    foreach (Stroke s1 in s)
+                    foreach (Stroke stroke in strokes)
                     {
                         Point highest = new Point(0, 0);
-                        foreach (var st in s1.StylusPoints)
+                        foreach (var point in stroke.StylusPoints)
                         {
-                            if (highest.X < st.X)
+                            if (highest.X < point.X)
                             {
-                                highest = (Point)st;
+                                highest = (Point)point;
                             }
                         }
                         if (HighestStroke.X < highest.X)
@@ -354,15 +354,15 @@ namespace RaltaRo
             {
                 if (ink.GetSelectedElements()[0] is System.Windows.Controls.RichTextBox)
                 {
-                    var tt = ink.GetSelectedElements()[0] as System.Windows.Controls.RichTextBox;
-                    if (tt != null)
+                    var textBox = ink.GetSelectedElements()[0] as System.Windows.Controls.RichTextBox;
+                    if (textBox != null)
                     {
-                        double AngleRight = 0;
-                        if((tt.RenderTransform as RotateTransform) is RotateTransform rr)
+                        double angle = 0;
+                        if((textBox.RenderTransform as RotateTransform) is RotateTransform rotation)
                         {
-                            AngleRight = rr.Angle;
+                            angle = rotation.Angle;
                         }
-                        tt.RenderTransform = new RotateTransform(AngleRight + val, tt.Width / 2, tt.Height / 2);
+                        textBox.RenderTransform = new RotateTransform(angle + val, textBox.Width / 2, textBox.Height / 2);
                     }
                 }
                 else if (ink.GetSelectedElements()[0] is Image)
@@ -370,12 +370,12 @@ namespace RaltaRo
                     var Imge = ink.GetSelectedElements()[0] as System.Windows.Controls.Image;
                     if (Imge != null)
                     {
-                        double AngleRight = 0;
-                        if ((Imge.RenderTransform as RotateTransform) is RotateTransform rr)
+                        double angle = 0;
+                        if ((Imge.RenderTransform as RotateTransform) is RotateTransform rotation)
                         {
-                            AngleRight = rr.Angle;
+                            angle = rotation.Angle;
                         }
-                        Imge.RenderTransform = new RotateTransform(AngleRight + val, Imge.Width / 2, Imge.Height / 2);
+                        Imge.RenderTransform = new RotateTransform(angle + val, Imge.Width / 2, Imge.Height / 2);
                     }
                 }
                 else if (ink.GetSelectedElements()[0] is System.Windows.Shapes.Rectangle)
@@ -383,12 +383,12 @@ namespace RaltaRo
                     var Rect = ink.GetSelectedElements()[0] as System.Windows.Shapes.Rectangle;
                     if (Rect != null)
                     {
-                        double AngleRight = 0;
-                        if ((Rect.RenderTransform as RotateTransform) is RotateTransform rr)
+                        double angle = 0;
+                        if ((Rect.RenderTransform as RotateTransform) is RotateTransform rotation)
                         {
-                            AngleRight = rr.Angle;
+                            angle = rotation.Angle;
                         }
-                        Rect.RenderTransform = new RotateTransform(AngleRight + val, Rect.Width / 2, Rect.Height / 2);
+                        Rect.RenderTransform = new RotateTransform(angle + val, Rect.Width / 2, Rect.Height / 2);
                     }
                 }
                 else if (ink.GetSelectedElements()[0] is System.Windows.Shapes.Ellipse)
@@ -396,12 +396,12 @@ namespace RaltaRo
                     var Ellip = ink.GetSelectedElements()[0] as System.Windows.Shapes.Ellipse;
                     if (Ellip != null)
                     {
-                        double AngleRight = 0;
-                        if ((Ellip.RenderTransform as RotateTransform) is RotateTransform rr)
+                        double angle = 0;
+                        if ((Ellip.RenderTransform as RotateTransform) is RotateTransform rotation)
                         {
-                            AngleRight = rr.Angle;
+                            angle = rotation.Angle;
                         }
-                        Ellip.RenderTransform = new RotateTransform(AngleRight + val, Ellip.Width / 2, Ellip.Height / 2);
+                        Ellip.RenderTransform = new RotateTransform(angle + val, Ellip.Width / 2, Ellip.Height / 2);
                     }
                 }
             }
@@ -413,15 +413,15 @@ namespace RaltaRo
             {
                 if (ink.GetSelectedElements()[0] is System.Windows.Controls.RichTextBox)
                 {
-                    var tt = ink.GetSelectedElements()[0] as System.Windows.Controls.RichTextBox;
-                    if (tt != null)
+                    var textBox = ink.GetSelectedElements()[0] as System.Windows.Controls.RichTextBox;
+                    if (textBox != null)
                     {
-                        double AngleRight = 0;
-                        if ((tt.RenderTransform as RotateTransform) is RotateTransform rr)
+                        double angle = 0;
+                        if ((textBox.RenderTransform as RotateTransform) is RotateTransform rotation)
                         {
-                            AngleRight = rr.Angle;
+                            angle = rotation.Angle;
                         }
-                        tt.RenderTransform = new RotateTransform(AngleRight + val, tt.Width / 2, tt.Height / 2);
+                        textBox.RenderTransform = new RotateTransform(angle + val, textBox.Width / 2, textBox.Height / 2);
                     }
                 }
                 else if (ink.GetSelectedElements()[0] is Image)
@@ -429,12 +429,12 @@ namespace RaltaRo
                     var Imge = ink.GetSelectedElements()[0] as System.Windows.Controls.Image;
                     if (Imge != null)
                     {
-                        double AngleRight = 0;
-                        if ((Imge.RenderTransform as RotateTransform) is RotateTransform rr)
+                        double angle = 0;
+                        if ((Imge.RenderTransform as RotateTransform) is RotateTransform rotation)
                         {
-                            AngleRight = rr.Angle;
+                            angle = rotation.Angle;
                         }
-                        Imge.RenderTransform = new RotateTransform(AngleRight + val, Imge.Width / 2, Imge.Height / 2);
+                        Imge.RenderTransform = new RotateTransform(angle + val, Imge.Width / 2, Imge.Height / 2);
                     }
                 }
                 else if (ink.GetSelectedElements()[0] is System.Windows.Shapes.Rectangle)
@@ -442,12 +442,12 @@ namespace RaltaRo
                     var Rect = ink.GetSelectedElements()[0] as System.Windows.Shapes.Rectangle;
                     if (Rect != null)
                     {
-                        double AngleRight = 0;
-                        if ((Rect.RenderTransform as RotateTransform) is RotateTransform rr)
+                        double angle = 0;
+                        if ((Rect.RenderTransform as RotateTransform) is RotateTransform rotation)
                         {
-                            AngleRight = rr.Angle;
+                            angle = rotation.Angle;
                         }
-                        Rect.RenderTransform = new RotateTransform(AngleRight + val, Rect.Width / 2, Rect.Height / 2);
+                        Rect.RenderTransform = new RotateTransform(angle + val, Rect.Width / 2, Rect.Height / 2);
                     }
                 }
                 else if (ink.GetSelectedElements()[0] is System.Windows.Shapes.Ellipse)
@@ -455,12 +455,12 @@ namespace RaltaRo
                     var Ellip = ink.GetSelectedElements()[0] as System.Windows.Shapes.Ellipse;
                     if (Ellip != null)
                     {
-                        double AngleRight = 0;
-                        if ((Ellip.RenderTransform as RotateTransform) is RotateTransform rr)
+                        double angle = 0;
+                        if ((Ellip.RenderTransform as RotateTransform) is RotateTransform rotation)
                         {
-                            AngleRight = rr.Angle;
+                            angle = rotation.Angle;
                         }
-                        Ellip.RenderTransform = new RotateTransform(AngleRight + val, Ellip.Width / 2, Ellip.Height / 2);
+                        Ellip.RenderTransform = new RotateTransform(angle + val, Ellip.Width / 2, Ellip.Height / 2);
                     }
                 }
             }

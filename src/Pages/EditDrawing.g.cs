@@ -473,10 +473,10 @@ namespace RaltaRo {
             this.tgbtn = ((System.Windows.Controls.Primitives.ToggleButton)(target));
             return;
             case 48:
-            this.ExportHTML_Btn = ((System.Windows.Controls.Button)(target));
+            this.ExportPDF_Btn = ((System.Windows.Controls.Button)(target));
             
             #line 1343 "..\..\..\..\EditDrawing.xaml"
-            this.ExportHTML_Btn.Click += new System.Windows.RoutedEventHandler(this.ExportPNG_Btn_Click);
+            this.ExportPDF_Btn.Click += new System.Windows.RoutedEventHandler(this.ExportPDF_Btn_Click);
             
             #line default
             #line hidden
@@ -506,7 +506,7 @@ namespace RaltaRo {
             #line hidden
             return;
             case 51:
-            this.popup1 = ((System.Windows.Controls.Primitives.Popup)(target));
+            this.shapes_popup = ((System.Windows.Controls.Primitives.Popup)(target));
             return;
             case 52:
             this.CB_ShapeBorder = ((System.Windows.Controls.ComboBox)(target));
@@ -979,7 +979,7 @@ namespace RaltaRo {
             this.CB_BGColor = ((System.Windows.Controls.ComboBox)(target));
             
             #line 2898 "..\..\..\..\EditDrawing.xaml"
-            this.CB_BGColor.SelectionChanged += new System.Windows.Controls.SelectionChangedEventHandler(this.TB_BGColor_SelectionChanged);
+            this.CB_BGColor.SelectionChanged += new System.Windows.Controls.SelectionChangedEventHandler(this.CB_BGColor_SelectionChanged);
             
             #line default
             #line hidden

@@ -49,7 +49,7 @@ namespace RaltaRo
             8, 9, 10, 11, 12, 13, 14, 16, 18, 20, 22, 24, 26, 28, 32, 36, 48, 72, 96
         };
 
-        private Controller.Recorder? r;
+        private Controller.Recorder? recorder;
 
         string shapeType = "Rectangle";
 
@@ -67,8 +67,6 @@ namespace RaltaRo
 
         #region Variable Area for Notetaking-feature
 
-        private int indexP = -1;
-
         private int asCount = 30000;
 
         bool allowLeft = true;
@@ -77,7 +75,7 @@ namespace RaltaRo
         bool allowSave = true, allowClear = true, allowExport = true;
         bool isEdit = false;
 
-        RichTextBox RTB_EMNone = new RichTextBox()!;
+        RichTextBox RTB_EMNone = new RichTextBox();
 
         int preIndex = -1;
 
@@ -150,14 +148,14 @@ namespace RaltaRo
 
             if (Utilities.IsMenuDropAlignmentOff == "0")
             {
-                popup1.HorizontalOffset = 0;
+                shapes_popup.HorizontalOffset = 0;
                 dialog_popup.HorizontalOffset = 0;
                 table_popup.HorizontalOffset = 0;
                 rtb_color_popup.HorizontalOffset = 0;
             }
             else
             {
-                popup1.HorizontalOffset = 100;
+                shapes_popup.HorizontalOffset = 100;
                 dialog_popup.HorizontalOffset = 190;
                 table_popup.HorizontalOffset = 180;
                 rtb_color_popup.HorizontalOffset = 160;
@@ -174,7 +172,7 @@ namespace RaltaRo
             Timer();
         }
 
-        private string Pages()
+        private string PageNames()
         {
             string s = "";
 
@@ -191,7 +189,7 @@ namespace RaltaRo
         {
             redo.Clear();
             undo.Clear();
-            Console.WriteLine($"\n{Utilities.pages.Count}\n{Pages()}{Utilities.listNotes[Utilities.currentNotesIndex].Name}\n");
+            Console.WriteLine($"\n{Utilities.pages.Count}\n{PageNames()}{Utilities.listNotes[Utilities.currentNotesIndex].Name}\n");
             Utilities.pages.Clear();
             Utilities.pages = PageController.LoadPages(noteFolderPath);
 
@@ -201,7 +199,7 @@ namespace RaltaRo
             ink.Children.Clear();
             ink.Strokes.Clear();
 
-            Console.WriteLine($"\n{Utilities.pages.Count}\n{Pages()}{Utilities.listNotes[Utilities.currentNotesIndex].Name}\n");
+            Console.WriteLine($"\n{Utilities.pages.Count}\n{PageNames()}{Utilities.listNotes[Utilities.currentNotesIndex].Name}\n");
 
             if (Utilities.listNotes[Utilities.currentNotesIndex].PageIndex < 0 || Utilities.listNotes[Utilities.currentNotesIndex].PageIndex >= Utilities.pages.Count)
             { Utilities.listNotes[Utilities.currentNotesIndex].PageIndex = 0; }
@@ -279,13 +277,13 @@ namespace RaltaRo
             TextBox TB = sender as TextBox;
             if (!String.IsNullOrEmpty(TB.Text) && !TB.Text.Contains("\"") && !TB.Text.Contains(" ") && !TB.Text.Contains("/") && !TB.Text.Contains("\\") && !TB.Text.Contains(":") && !TB.Text.Contains("*") && !TB.Text.Contains("?") && !TB.Text.Contains("<") && !TB.Text.Contains(">") && !TB.Text.Contains("|"))
             {
-                bool flag = true;
+                bool isNew = true;
                 foreach (var m in Utilities.listNotes)
                 {
-                    if (m.Name == TB_Name.Text.Trim()) { flag = false; break; }
+                    if (m.Name == TB_Name.Text.Trim()) { isNew = false; break; }
                 }
 
-                if (flag)
+                if (isNew)
                 {
                     DataHandler.RenameNotes(Utilities.listNotes[Utilities.currentNotesIndex].Name, TB_Name.Text.Trim());
 
