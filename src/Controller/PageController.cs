@@ -87,13 +87,13 @@ namespace RaltaRo.Controller
         /// <summary>
         /// Renames the files of a text page.
         /// </summary>
-        /// <param name="old">the old page's name.</param>
+        /// <param name="oldName">the old page's name.</param>
         /// <param name="newName">the new name to rename to.</param>
         /// <param name="path">the folder's full path to the notes.</param>
         /// <returns>the current page's path.</returns>
-        public static string RenamePageText(string old, string newName, string path)
+        public static string RenamePageText(string oldName, string newName, string path)
         {
-            string oldpath = Path.Combine(path, old);
+            string oldpath = Path.Combine(path, oldName);
             string newpath = Path.Combine(path, newName);
 
             try
@@ -183,13 +183,13 @@ namespace RaltaRo.Controller
         /// <summary>
         /// Renames an ink page, returns the current page's path.
         /// </summary>
-        /// <param name="old">the old page's name.</param>
+        /// <param name="oldName">the old page's name.</param>
         /// <param name="newName">the new name to be renamed to.</param>
         /// <param name="path">the folder's full path to the notes.</param>
         /// <returns>the current page's path.</returns>
-        public static string RenamePage(string old, string newName, string path)
+        public static string RenamePage(string oldName, string newName, string path)
         {
-            string oldpath = Path.Combine(path, old);
+            string oldpath = Path.Combine(path, oldName);
             string newpath = Path.Combine(path, newName);
 
             try
