@@ -483,7 +483,7 @@ public partial class MainWindow : Window
 			}, null);
 		}
 
-		if (IsMenuDropAlignmentOff == "0")
+		if (MenuDropAlignment == "0")
 		{
 			SearchResults_PopUp.HorizontalOffset = 0;
 		}
@@ -1168,7 +1168,7 @@ public partial class MainWindow : Window
 	private void TitleSearchBar_GotFocus(object sender, RoutedEventArgs e)
 	{
 		TitleSearchBar_TextChanged(sender, null);
-		if (IsMenuDropAlignmentOff == "0")
+		if (MenuDropAlignment == "0")
 		{
 			SearchResults_PopUp.HorizontalOffset = 0;
 		}

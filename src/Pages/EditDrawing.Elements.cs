@@ -294,7 +294,7 @@ namespace RaltaRo
                             pngImage.Save(fileStream);
                             
 
-                            bitmapList.Add(new DrawPDFExportModel() {filePath=filePath,Width=renderBitmap.Width, Height=renderBitmap.Height });
+                            bitmapList.Add(new DrawPDFExportModel() {FilePath=filePath,Width=renderBitmap.Width, Height=renderBitmap.Height });
                         }
                     }
 
@@ -313,7 +313,7 @@ namespace RaltaRo
 
 
 
-                        XImage xImage = XImage.FromFile(bitmapList[i].filePath);
+                        XImage xImage = XImage.FromFile(bitmapList[i].FilePath);
 
 
                         xgr.DrawImage(xImage, 0, 0, bitmapList[i].Width, bitmapList[i].Height);

@@ -146,7 +146,7 @@ namespace RaltaRo
             #endregion
 
 
-            if (Utilities.IsMenuDropAlignmentOff == "0")
+            if (Utilities.MenuDropAlignment == "0")
             {
                 shapes_popup.HorizontalOffset = 0;
                 dialog_popup.HorizontalOffset = 0;

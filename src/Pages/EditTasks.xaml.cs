@@ -55,7 +55,7 @@ namespace RaltaRo
             Utilities.listNotes[Utilities.currentNotesIndex].TypeIcon = "\uf0ae";
 
             SetupPages();
-            if (Utilities.IsMenuDropAlignmentOff == "0")
+            if (Utilities.MenuDropAlignment == "0")
             {
                 dialog_popup.HorizontalOffset = 0;
             }
